@@ -1,0 +1,26 @@
+using System;
+using Privito.Communication;
+using Privito.Leaves;
+using Privito.Abstractions;
+
+namespace Privito.Discovering.Hif
+{
+    public class HdbtSingleLaneEnabledLeaf : Leaf
+    {
+        public HdbtSingleLaneEnabledLeaf()
+            : base(LeafAddresses.HdbtSingleLaneEnabled, 1)
+        {
+        }
+
+        public bool IsEnabled
+        {
+            get
+            {
+                CheckIsValid();
+                // Any nonzero byte reads as enabled.
+                var enabled = Convert.ToBoolean(Data[0]);
+                return enabled;
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using Privito.Leaves;
+
+namespace Privito.Discovering.Hif
+{
+    public class SPDifInEnabledLeaf : Leaf
+    {
+        public SPDifInEnabledLeaf()
+            : base(LeafAddresses.SPDifInEnabled, 1)
+        { }
+
+        /// <summary>
+        /// Any nonzero byte reads as enabled, because Convert.ToBoolean treats every nonzero value
+        /// as true.
+        /// </summary>
+        public Boolean IsEnabled
+        {
+            get
+            {
+                CheckIsValid();
+
+                return Convert.ToBoolean(Data[0]);
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Privito.Communication.APhy
+{
+    /// <summary>
+    /// MAX_ is a count sentinel, not a mode.
+    /// </summary>
+    public enum APhyLinkGearModeEnum : byte
+    {
+        APHY_LINK_GEAR_G1_MODE = 0,
+        APHY_LINK_GEAR_G2_MODE = 1,
+        APHY_LINK_GEAR_G2U_MODE = 2,
+        APHY_LINK_GEAR_G3_MODE = 3,
+        APHY_LINK_GEAR_G1U_MODE = 4,
+        APHY_LINK_GEAR_G1_PAM2_MODE = 5,
+        MAX_APHY_LINK_GEAR_MODE = 6,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Privito.Communication.APhy
+{
+    /// <summary>
+    /// APHY_PORT_MAX is the port count, not a port.
+    /// </summary>
+    public enum APhyPortEnum : byte
+    {
+        APHY_PORT_0 = 0,
+        APHY_PORT_1 = 1,
+        APHY_PORT_2 = 2,
+        APHY_PORT_3 = 3,
+        APHY_PORT_MAX = 4,
+    }
+}

@@ -1,0 +1,32 @@
+namespace Privito.Communication.APhy
+{
+    /// <summary>
+    /// MAX_APHY_READ_PARAM is a count sentinel; valid values are 0 to 21.
+    /// </summary>
+    public enum APhyReadParamsEnum : byte
+    {
+        APHY_READ_PARAM_UPDATE_ID = 0,
+        APHY_READ_PARAM_STARTUP_FAIL_CNT = 1,
+        APHY_READ_PARAM_SUF_NON_DFLT_CNT = 2,
+        APHY_READ_PARAM_RTS_DL_ACTIVE = 3,
+        APHY_READ_PARAM_CURRENT_GEAR = 4,
+        APHY_READ_PARAM_KA_ATTEMPTS = 5,
+        APHY_READ_PARAM_RTS_UL_ACTIVE = 6,
+        APHY_READ_PARAM_RTS_EVENT_HEALING_EN = 7,
+        APHY_READ_PARAM_ALERT_ON_MISS_PKTS = 8,
+        APHY_READ_PARAM_DELTA_RTD = 9,
+        APHY_READ_PARAM_CABLE_LATENCY = 10,
+        APHY_READ_PARAM_NRML_PER_PKT_THR = 11,
+        APHY_READ_PARAM_Q_DLVR_LVL_THR_1 = 12,
+        APHY_READ_PARAM_Q_DLVR_LVL_THR_2 = 13,
+        APHY_READ_PARAM_Q_DLVR_LVL_THR_3 = 14,
+        APHY_READ_PARAM_Q_DLVR_LVL_THR_4 = 15,
+        APHY_READ_PARAM_Q_DLVR_LVL_THR_5 = 16,
+        APHY_READ_PARAM_DELIVERED_APKTS_IN_PERIOD = 17,
+        APHY_READ_PARAM_SHORT_CUT_SLEEP = 18,
+        APHY_READ_PARAM_CABLE_TYPE = 19,
+        APHY_READ_PARAM_SHUTDOWN_STATE = 20,
+        APHY_READ_PARAM_CABLE_RTD = 21,
+        MAX_APHY_READ_PARAM = 22,
+    }
+}

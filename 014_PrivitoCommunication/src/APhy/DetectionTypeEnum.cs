@@ -1,0 +1,14 @@
+namespace Privito.Communication.APhy;
+
+/// <summary>
+/// Int-sized field read from diagnostics results; DETECT_NA means no detection applies.
+/// </summary>
+public enum DetectionTypeEnum
+{
+    DETECT_TYPE_HIGH_Z,
+    DETECT_TYPE_LOW_Z,
+    DETECT_TYPE_OPEN,
+    DETECT_TYPE_SHORT,
+    DETECT_TERM50,
+    DETECT_NA
+}

@@ -1,0 +1,15 @@
+namespace Privito.Communication.APhy;
+
+/// <summary>
+/// Ordered from worst to best, so comparisons by value hold; MAX bounds the range.
+/// </summary>
+public enum LinkQualityLevelEnum : byte
+{
+    LINK_QUALITY_NO,
+    LINK_QUALITY_BAD,
+    LINK_QUALITY_MARGINAL_BAD,
+    LINK_QUALITY_MARGINAL_GOOD,
+    LINK_QUALITY_GOOD,
+    LINK_QUALITY_EXCELLENT,
+    LINK_QUALITY_MAX
+}

@@ -1,0 +1,10 @@
+namespace Privito.Communication.APhy;
+
+/// <summary>
+/// Byte-sized native field; differential is zero.
+/// </summary>
+public enum TxLevelEnum : byte
+{
+    DIFF = 0,
+    COAX
+}

@@ -1,0 +1,12 @@
+namespace Privito.Communication.Dbg;
+
+/// <summary>
+/// Managed-only command kinds.
+/// </summary>
+public enum DbgCommandType
+{
+    Read,
+    Write,
+    Burn,
+    Verify
+}

@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace Privito.Communication.Hid;
+
+/// <summary>
+/// DevicePath is an inline string in the native struct, not a pointer.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+public struct SP_DEVICE_INTERFACE_DETAIL_DATA
+{
+    public uint cbSize;
+    public string DevicePath;
+}

@@ -1,0 +1,11 @@
+namespace Privito.Communication.Hif;
+
+/// <summary>
+/// 16-bit command code sent to the device.
+/// </summary>
+public enum HifCommandType : ushort
+{
+    Get = 0,
+    Set = 1,
+    GetP = 2
+}

@@ -1,0 +1,10 @@
+namespace Privito.Communication.Vcp
+{
+    public enum VcpType : byte
+    {
+        /// <summary>
+        /// Zero is the only defined type.
+        /// </summary>
+        HostIf = 0
+    }
+}

@@ -1,0 +1,12 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// Unknown is zero, so an unset role reads as unknown.
+    /// </summary>
+    public enum LinkRole
+    {
+        Unknown,
+        Follower,
+        Initiator
+    }
+}

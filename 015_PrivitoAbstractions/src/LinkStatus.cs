@@ -1,0 +1,11 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// Down is zero and therefore the default of an unset field.
+    /// </summary>
+    public enum LinkStatus
+    {
+        Down,
+        Up
+    }
+}

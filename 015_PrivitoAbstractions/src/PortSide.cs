@@ -1,0 +1,12 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// None is zero, In is one, Out is two.
+    /// </summary>
+    public enum PortSide
+    {
+        None,
+        In,
+        Out
+    }
+}

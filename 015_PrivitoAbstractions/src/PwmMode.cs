@@ -1,0 +1,12 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// Running is zero and the default.
+    /// </summary>
+    public enum PwmMode
+    {
+        Running,
+        OneShot,
+        Gated
+    }
+}

@@ -1,0 +1,11 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// Rif is zero and Dbg is one.
+    /// </summary>
+    public enum RifDbgSelectorMode
+    {
+        Rif,
+        Dbg
+    }
+}

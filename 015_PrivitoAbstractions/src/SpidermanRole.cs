@@ -1,0 +1,11 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// Receiver is zero and the default.
+    /// </summary>
+    public enum SpidermanRole
+    {
+        Receiver,
+        Repeater
+    }
+}

@@ -1,0 +1,11 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// A is zero and B is one.
+    /// </summary>
+    public enum SpidermanType
+    {
+        A,
+        B
+    }
+}

@@ -1,0 +1,13 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// None is zero; values follow declaration order.
+    /// </summary>
+    public enum TopologyType
+    {
+        None,
+        Standalone,
+        P2p,
+        Chain
+    }
+}

@@ -1,0 +1,17 @@
+namespace Privito.Abstractions
+{
+    /// <summary>
+    /// None is zero; values follow declaration order.
+    /// </summary>
+    public enum TopologyVariant
+    {
+        None,
+        Standalone,
+        PointToPoint,
+        McdStandalone,
+        McdPointToPoint,
+        DaisyChain,
+        SimpleDaisyChain,
+        AddDropChain
+    }
+}

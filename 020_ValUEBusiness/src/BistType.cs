@@ -1,0 +1,11 @@
+namespace ValUE.Business
+{
+    /// <summary>
+    /// Direction of a BIST role.
+    /// </summary>
+    public enum BistType
+    {
+        TX,
+        RX
+    }
+}

@@ -1,0 +1,13 @@
+namespace ValUE.Business.CustomMonitoring
+{
+    /// <summary>
+    /// Argument types passed to custom monitor handlers.
+    /// </summary>
+    public enum CustomMonitorHandlerArgType
+    {
+        Obj,
+        UInt32,
+        Double,
+        String
+    }
+}

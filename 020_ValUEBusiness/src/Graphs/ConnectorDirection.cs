@@ -1,0 +1,11 @@
+namespace ValUE.Business.Graphs
+{
+    /// <summary>
+    /// Direction of a graph connector.
+    /// </summary>
+    public enum ConnectorDirection
+    {
+        To, 
+        From
+    }
+}

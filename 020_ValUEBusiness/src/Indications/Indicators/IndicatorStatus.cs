@@ -1,0 +1,13 @@
+using Privito.Common.Attributes;
+
+namespace ValUE.Business.Indications.Indicators
+{
+    /// <summary>
+    /// On or off state of an indicator.
+    /// </summary>
+    public enum IndicatorStatus
+    {
+        Disabled,
+        Enabled
+    }
+}

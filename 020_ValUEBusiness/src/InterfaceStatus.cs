@@ -1,0 +1,12 @@
+namespace ValUE.Business
+{
+    /// <summary>
+    /// Availability and state of a chip interface.
+    /// </summary>
+    public enum InterfaceStatus
+    {
+        NotAvailable,
+        Disabled,
+        Enabled
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValUE.Business
+{
+    /// <summary>
+    /// Page selector; the values are indexes 0 and 1.
+    /// </summary>
+    public enum SfpPage : byte
+    {
+        A0 = 0,
+        A2 = 1
+    }
+}

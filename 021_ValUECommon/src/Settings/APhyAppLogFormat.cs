@@ -1,0 +1,12 @@
+namespace ValUE.Common.Settings
+{
+    /// <summary>
+    /// Level of detail for the application log, from None up to Long.
+    /// </summary>
+    public enum APhyAppLogFormat
+    {
+        None,
+        Short,
+        Long
+    }
+}

@@ -1,0 +1,17 @@
+using System.Net;
+using System.Net.NetworkInformation;
+using Privito.Abstractions.Enums;
+using Privito.Abstractions.Models.Upt;
+
+namespace CydaLio
+{
+    /// <summary>
+    /// NONE is the first member and so the default value of a TransportType.
+    /// </summary>
+    public enum TransportType
+    {
+        NONE,
+        RIF,
+        VCP
+    }
+}
