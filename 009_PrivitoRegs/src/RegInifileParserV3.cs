@@ -302,7 +302,7 @@ namespace Privito.Regs
             if (!iniTokens.HasValue)
             {
                 regDb = default(RegIniDatabase);
-                error = parserError ?? new ParserError(iniTokens.ErrorMessage, iniTokens.ErrorPosition);
+                error = parserError ?? new ParserError(iniTokens.ToString(), iniTokens.ErrorPosition);
                 return false;
             }
 
@@ -310,7 +310,7 @@ namespace Privito.Regs
             if (!iniParseResult.HasValue)
             {
                 regDb = default(RegIniDatabase);
-                error = new ParserError(iniParseResult.ErrorMessage, iniParseResult.ErrorPosition);
+                error = new ParserError(iniParseResult.ToString(), iniParseResult.ErrorPosition);
                 return false;
             }
 

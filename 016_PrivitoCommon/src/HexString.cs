@@ -38,7 +38,7 @@ namespace Privito.Common
              ((c >= 'A') && (c <= 'F'));
     }
 
-    public static string ToHex(byte[] bytes, string separator = "")
+    public static string ToHex(this byte[] bytes, string separator = "")
     {
       return ToHex(bytes, bytes.Length, separator);
     }
@@ -47,7 +47,7 @@ namespace Privito.Common
     /// Only the first length bytes are written, capped at the array size; the separator goes
     /// between bytes, never after the last one.
     /// </summary>
-    public static string ToHex(byte[] bytes, int length, string separator = "")
+    public static string ToHex(this byte[] bytes, int length, string separator = "")
     {
       if (bytes == null)
         throw new ArgumentNullException("bytes");

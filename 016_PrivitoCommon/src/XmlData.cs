@@ -13,7 +13,7 @@ namespace Privito.Common
             Xml = xml ?? throw new ArgumentNullException(nameof(xml));
         }
 
-        public T GetOrDefault<T>(string path, Func<string, T>? parser = null, T @default = default!)
+        public T GetOrDefault<T>(string path, Func<string, T>? parser = null, T defaultValue = default!)
         {
             if (path == null)
                 throw new ArgumentException("path");
@@ -22,7 +22,7 @@ namespace Privito.Common
 
             string? rawValue = GetValue(path, false);
             if (rawValue == null)
-                return @default;
+                return defaultValue;
             try
             {
                 return parser(rawValue);

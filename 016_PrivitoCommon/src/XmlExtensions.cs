@@ -8,12 +8,13 @@ namespace Privito.Common
     /// The attribute is constructed even when condition is false, so a null or invalid name throws
     /// regardless.
     /// </summary>
-    public static void AddAttributeIf(this XContainer container, bool condition, string name, string value)
+    public static XContainer AddAttributeIf(this XContainer container, bool condition, string name, string value)
     {
       container.AddIf(condition, new XAttribute(name, value));
+      return container;
     }
 
-    public static void AddElement(this XContainer container, string name, string value)
+    public static void AddElement(this XContainer container, string name, string value = null)
     {
         container.Add(new XElement(name, value));
     }

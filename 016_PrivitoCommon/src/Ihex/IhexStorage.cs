@@ -28,6 +28,8 @@ namespace Privito.Common.Ihex
         /// </summary>
         public uint LastAddress => Address + Length - 1;  
 
+        public bool ContainsAddress(uint address) => Address <= address && address <= LastAddress;
+
         public bool CanGetData(uint offset, uint size)
         {
             // Uint arithmetic: a huge offset plus size can wrap and pass this check, leaving

@@ -63,13 +63,16 @@ namespace Privito.Common.Notifying
         }
 
         /// <summary>
-        /// Throws for any button set other than these three. None is handled before this is
-        /// reached.
+        /// Throws for any other button set. None is handled before this is reached.
         /// </summary>
         private static object[] GetOptions(DialogButtons buttons)
         {
             switch (buttons)
             {
+                case DialogButtons.OK:
+                    return new object[] { DialogResult.OK };
+                case DialogButtons.OkNotOkCancel:
+                    return new object[] { DialogResult.OK, DialogResult.No, DialogResult.Cancel };
                 case DialogButtons.OKCancel:
                     return new object[] { DialogResult.OK, DialogResult.Cancel };
                 case DialogButtons.YesNo:
@@ -83,7 +86,8 @@ namespace Privito.Common.Notifying
 
         public Task<(DialogResult, object)> ShowFromContextMenuAsync(DialogBoxArgs args)
         {
-            throw new NotImplementedException();
+            var result = Show(args, out var value);
+            return Task.FromResult((result, value));
         }
     }
 }

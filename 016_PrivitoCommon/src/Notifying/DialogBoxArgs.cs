@@ -19,6 +19,7 @@ namespace Privito.Common.Notifying
         public Func<object, string> Validator { get; set; }
         public double[] ChartXData { get; set; }
         public double[] ChartYData { get; set; }
+        public object Owner { get; set; }
 
         public DialogBoxArgs() { }
 
@@ -39,6 +40,7 @@ namespace Privito.Common.Notifying
             Validator = args.Validator;
             ChartXData = args.ChartXData;
             ChartYData = args.ChartYData;
+            Owner = args.Owner;
         }
     }
 }

@@ -43,6 +43,12 @@ namespace Privito.Common.Notifying
             };
         }
 
+        public System.Threading.Tasks.Task<(DialogResult, object)> ShowFromContextMenuAsync(DialogBoxArgs args)
+        {
+            var result = Show(args, out var value);
+            return System.Threading.Tasks.Task.FromResult((result, value));
+        }
+
         private string MapTitle(DialogIcon type) => type switch
         {
             DialogIcon.None => string.Empty,

@@ -11,6 +11,11 @@ namespace Privito.Common.Validation
   {
     public string ErrorMessage { get; set; } = "Invalid value";
 
+    /// <summary>
+    /// Values that derived validators accept without checking (e.g. "" for an optional field).
+    /// </summary>
+    public object[] ValidationSpecialCases { get; set; } = new object[0];
+
     public virtual string Validate(object value)
     {
       return string.Empty;

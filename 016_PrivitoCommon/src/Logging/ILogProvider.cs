@@ -1,0 +1,7 @@
+namespace Privito.Common.Logging
+{
+    public interface ILogProvider
+    {
+        ILog GetLog(string key);
+    }
+}

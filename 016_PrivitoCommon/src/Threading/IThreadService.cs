@@ -1,0 +1,7 @@
+namespace Privito.Common.Threading
+{
+    public interface IThreadService
+    {
+        void Sleep(int millisecondsTimeout);
+    }
+}
