@@ -3,6 +3,7 @@
 set -uo pipefail
 cd "$(dirname "$0")/.."
 log=$(mktemp)
+make -s -C stubs/libvalens_aphy || exit 1
 dotnet build InBuild.slnf -nologo -v q || exit 1
 dotnet test InBuild.slnf --no-build -nologo 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
