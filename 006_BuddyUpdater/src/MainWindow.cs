@@ -655,7 +655,7 @@ namespace BuddyUpdater
             // The preview writes physical pixels first, then applies the fixed 150% guarantee.
             // Diagnostics must use the same context scales; device-independent sizes are 150%.
             File.WriteAllText(Path.ChangeExtension(path, ".layout.txt"),
-                "Graphics DPI scale=" + deviceScale + "; preview scale=" + previewScale + "; DeviceDpi=" + DeviceDpi + "\r\n" +
+                "Graphics DPI scale=" + deviceScale + "; preview scale=" + previewScale + "; DeviceDpi=" + Math.Round(deviceScale * 96) + "\r\n" +
                 "Form=" + Bounds + " client=" + ClientSize + "\r\n" +
                 "Host=" + bodyHost.Bounds + " client=" + bodyHost.ClientSize + " display=" + bodyHost.DisplayRectangle + "\r\n" +
                 "Canvas=" + canvas.Bounds + "; VScroll=" + bodyHost.VerticalScroll.Visible + " max=" + bodyHost.VerticalScroll.Maximum + " large=" + bodyHost.VerticalScroll.LargeChange + "\r\n" +

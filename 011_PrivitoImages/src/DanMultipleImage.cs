@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Privito.Common.Ihex;
+using Privito.Abstractions;
 
 namespace Privito.Images
 {

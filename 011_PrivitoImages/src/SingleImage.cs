@@ -36,6 +36,8 @@ namespace Privito.Images
 
     public void SetBankNumber(uint bankNumber) => _bankNumber = bankNumber;
 
+    public void SetBank(uint bank) => SetBankNumber(bank);
+
     public virtual uint BankOffset => 0;
 
     protected abstract FirmwareInfo ParseFirmware(ImageStorage storage);

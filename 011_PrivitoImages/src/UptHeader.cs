@@ -82,7 +82,7 @@ namespace Privito.Images
     /// </summary>
     public uint HeaderAddress => Family.IsHdbtGen3() ? 0x00u : 0xFE4;
 
-    public uint MagicNumberAddress => Family.IsHdbtGen3() ? 4 : 0xFE4;
+    public uint MagicNumberAddress => Family.IsHdbtGen3() ? 4u : 0xFE4;
 
     public uint HeaderLength => Family.IsHdbtGen3() ? 0x20u : 0x1Cu;    
 

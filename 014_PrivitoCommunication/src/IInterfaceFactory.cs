@@ -16,5 +16,12 @@ namespace Privito.Communication
         /// </summary>
         PortInfo[] GetAPhyAppPorts(ushort[] ports);
         PortInfo[] GetAcmpPorts();
+
+        /// <summary>
+        /// The names of the ports the matching Get...Ports call lists.
+        /// </summary>
+        string[] GetUartNames();
+        string[] GetI2cNames(byte[] addresses);
+        string[] GetHidNames(bool activate);
     }
 }

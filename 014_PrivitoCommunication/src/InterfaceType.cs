@@ -12,5 +12,19 @@ namespace Privito.Communication
         Ethernet = 4,
         Dte = 5,
         Acmp = 6,
+        APhyApp = 7,
+        WebSocket = 8,
+
+        // Other spellings of the same kinds, used by the programs.
+        Undefined = None,
+        Invalid = None,
+        Serial = Uart,
+        Vcp = Uart,
+        I2C = I2c,
+        Eth = Ethernet,
+        ACmp = Acmp,
+        ACPHY = Acmp,
+        Mezzanine = Acmp,
+        APhy = APhyApp,
     }
 }

@@ -12,7 +12,7 @@ namespace Privito.Abstractions
 
         public override ChipFamily Family { get => _family; }
 
-        public bool IsSwProtocol { get; set; }
+        public override bool IsSwProtocol { get; set; }
 
         public bool IsLoadedFromRom { get; set; }
 

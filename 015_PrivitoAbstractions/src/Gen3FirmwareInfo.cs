@@ -9,9 +9,9 @@ namespace Privito.Abstractions
 
         public override ChipFamily Family => _family;
 
-        public bool IsWaitState { get; set; }
+        public override bool IsWaitState { get; set; }
 
-        public bool IsWaitForHost { get; set; }
+        public override bool IsWaitForHost { get; set; }
 
         /// <summary>
         /// Rejects any family for which IsHdbtGen3 is false. This constructor sets IsFull, but the

@@ -12,5 +12,6 @@ namespace Privito.Abstractions
         bool IsWaitState { get; }
         bool IsWaitForHost { get; }
         bool IsSwProtocol { get; }
+        void ResolveSubProductFamily(ChipType type);
     }
 }

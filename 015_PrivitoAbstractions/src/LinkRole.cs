@@ -7,6 +7,13 @@ namespace Privito.Abstractions
     {
         Unknown,
         Follower,
-        Initiator
+        Initiator,
+        None = Unknown,
+        Master = Initiator,
+        Slave = Follower,
+        Source,
+        Sink,
+        Leaf,
+        Disabled,
     }
 }

@@ -6,6 +6,13 @@ namespace Privito.Abstractions
     public enum LinkStatus
     {
         Down,
-        Up
+        Up,
+        Linked = Up,
+        NotLinked = Down,
+        Locked,
+        Unlocked,
+        NoLock = Unlocked,
+        None,
+        Unknown,
     }
 }

@@ -7,6 +7,18 @@ namespace Privito.Abstractions
     {
         None,
         In,
-        Out
+        Out,
+        Undefined = None,
+        Rx = In,
+        RxSide = In,
+        Sink = In,
+        Tx = Out,
+        TxSide = Out,
+        Source = Out,
+        Northbound,
+        North = Northbound,
+        Southbound,
+        Down = Southbound,
+        Device,
     }
 }

@@ -8,6 +8,10 @@ namespace Privito.Abstractions
         None,
         Upstream,
         Downstream,
-        SelfSession
+        SelfSession,
+        Undefined = None,
+        Drop,
+        End,
+        Source,
     }
 }

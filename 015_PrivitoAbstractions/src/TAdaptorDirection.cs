@@ -7,6 +7,11 @@ namespace Privito.Abstractions
     {
         None,
         In,
-        Out
+        Out,
+        Rx = In,
+        Tx = Out,
+        LeftDecoder,
+        RightDecoder,
+        Transparent,
     }
 }

@@ -9,6 +9,18 @@ namespace Privito.Abstractions
         UsbHub,
         UsbHost,
         UsbDevice,
-        UsbProxy
+        UsbProxy,
+        Unknown,
+        Unspecified = Unknown,
+        NA = Unknown,
+        Null = None,
+        Off,
+        Active,
+        Suspended,
+        USB2,
+        USB3,
+        USBExtend,
+        USBMixture,
+        NotS2P,
     }
 }

@@ -22,6 +22,9 @@ namespace Privito.Leaves {
         IEnumerable<LeafDefinition> Leaves { get; }
          
 
+        /// <summary>
+        /// Lookup of a leaf at an address, narrowed by chip, side and firmware.
+        /// </summary>
         LeafDefinition FindLeaf(LeafAddress address, ILeafFilter filter);
 
         IEnumerable<LeafDefinitionGroup> FindGroups(ChipFamily family);

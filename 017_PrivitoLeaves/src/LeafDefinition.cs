@@ -12,6 +12,11 @@ namespace Privito.Leaves
     {
         public LeafData Data { get; set; } = new LeafData();
         public LeafLocation Location { get; set; } = new LeafLocation();
+        /// <summary>
+        /// The field layout behind Data.Fields, created empty on first access.
+        /// </summary>
+        public FieldsDefinition Fields => (FieldsDefinition)(Data.Fields ??= new FieldsDefinition { Leaf = this });
+        public const string ParameterDefValuePropertyName = nameof(LeafData.ParameterDefValue);
         protected LeafDefinition _parent = null;
         public List<LeafDefinition> _overrides = new List<LeafDefinition>();
 
@@ -86,7 +91,7 @@ namespace Privito.Leaves
                 // The family name is shown with each range only when more than one family is
                 // present, so that ranges can be told apart.
                 var showChipFamily = Location.ByFamily.Count() > 1;
-                return string.Join(", ", Location.ByFamily.SelectMany(x => x.Versions.Ranges).Select(x => x.Format(showChipFamily, skipSeparator: true, showRange: false)));
+                return string.Join(", ", Location.ByFamily.SelectMany(x => x.Versions.Ranges).Select(x => x.Format(showChipFamily, collapseSingle: true, humanReadable: false)));
             }
         }
         public LeafFilter Filter { get; set; }

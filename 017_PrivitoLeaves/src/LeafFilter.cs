@@ -27,7 +27,7 @@ namespace Privito.Leaves
         /// </summary>
         /// <param name="chip">Chip or null (don't apply filter).</param>
         /// <param name="side">Chip side or null (don't apply filter).</param>
-        public LeafFilter(ChipType? chip, ChipSide? side, FirmwareVersion? version)
+        public LeafFilter(ChipType? chip, ChipSide? side = null, FirmwareVersion? version = null)
         {
             Chip = chip;
             Side = side;

@@ -5,6 +5,8 @@ namespace Privito.Leaves {
 		/// </summary>
 		User,
 		UserRestricted,
-		RnD
+		RnD,
+		EngineeringOnly = RnD,
+		Service
 	}
 }

@@ -9,6 +9,9 @@ namespace Privito.Leaves {
 		/// <summary>
 		/// Covers the field types plus string kinds and Collection for repeated groups.
 		/// </summary>
-		Collection
+		Collection,
+		Float,
+		Binary,
+		Bitset
 	}
 }

@@ -94,7 +94,7 @@ namespace Privito.Leaves
             else if (typeof(T) == typeof(FirmwareVersion?))
             {
                 FirmwareVersion version = FirmwareVersion.Empty;
-                FirmwareVersion.TryParse(value, ref version);
+                FirmwareVersion.TryParse(value, out version);
                 // The round trip rejects text that TryParse accepted but would print differently,
                 // as well as empty text, so only the canonical form passes.
                 if (!String.IsNullOrEmpty(value) && value == version.ToString())

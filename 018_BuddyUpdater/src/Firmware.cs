@@ -245,6 +245,6 @@ namespace BuddyUpdater {
         /// <summary>
         /// Standard reflected CRC-32 with polynomial 0xEDB88320, as stored in ZIP headers.
         /// </summary>
-        static uint Crc32(byte[] bytes) { uint crc = uint.MaxValue; foreach (byte b in bytes) { crc ^= b; for (int i = 0; i < 8; i++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1; } return ~crc; }
+        internal static uint Crc32(byte[] bytes) { uint crc = uint.MaxValue; foreach (byte b in bytes) { crc ^= b; for (int i = 0; i < 8; i++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1; } return ~crc; }
     }
 }

@@ -87,7 +87,7 @@ namespace TordeNo
 
         private static ServerAddress SelectServerAddress()
         {
-            const uint defaultPort = 11000;
+            const int defaultPort = 11000;
             List<ServerAddress> addresses = ServerUtils.GetAvailableAddresses(defaultPort);
             // Ask user to select server address
             return DialogBox.Prompt("Available Addresses:", addresses);

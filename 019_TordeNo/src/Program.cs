@@ -6,7 +6,6 @@ using Privito.Common.Notifying;
 using Privito.Communication.Server;
 using TordeNo.Config;
 using TordeNo.Core;
-using TordeNo.Pipes;
 using TordeNo.Tcp;
 using TordeNo.Logging;
 using Privito.Communication.APhy;

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Privito.Common.Threading;
 using Privito.Communication;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Privito.Communication.Acmp;
 using Privito.Discovering;
 using Privito.Discovering.APhy;

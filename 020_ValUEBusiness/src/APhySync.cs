@@ -12,7 +12,7 @@ using Privito.DeviceTree.APhy;
 using Privito.Discovering;
 using Privito.Discovering.APhy;
 using Privito.Discovering.APhyApp;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using ValUE.Common.Logging;
 
 namespace ValUE.Business

@@ -1,4 +1,3 @@
-using Tools.Common.Threading;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -2,7 +2,7 @@ using System;
 using Privito.Abstractions;
 using Privito.Communication.APhy;
 using Tools.Common;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business
 {

@@ -5,7 +5,7 @@ using ValUE.Business.Programming;
 using Privito.Abstractions;
 using Privito.Communication;
 using Privito.Discovering;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using ValUE.Common.Settings;
 using Privito.Regs;
 using Privito.Regs.Processing;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Security.Permissions;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Common.Settings;
 using Privito.Abstractions;
 using Privito.Common.Threading;

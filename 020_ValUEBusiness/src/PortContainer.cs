@@ -14,7 +14,7 @@ using Privito.Discovering;
 using Privito.Common.Extensions;
 using Privito.Abstractions;
 using Privito.Common.Threading;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business
 {

@@ -1,4 +1,3 @@
-using Tools.Common.DeviceTree;
 using Privito.Discovering;
 
 namespace ValUE.Business {

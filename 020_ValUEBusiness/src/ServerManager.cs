@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using ValUE.Common.Settings;
 using System.Linq;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using ValUE.Common.Logging;
 using ValUE.Common.Resources;
 using Privito.Discovering;

@@ -50,7 +50,7 @@ namespace ValUE.Business
                 Logs.Get(Port.Name).Info($"Sharing session started {uri} (duration {duration} min).");
                 (this as ITask).OnProgressChanged?.Invoke(this);
 
-                Tools.Common.PubSubEvents.EventAggregator.Publish(new ShareFollowerStartedEvent(Port));
+                Privito.Common.PubSubEvents.EventAggregator.Publish(new ShareFollowerStartedEvent(Port));
             }
             catch (Exception e)
             {
@@ -78,7 +78,7 @@ namespace ValUE.Business
             Logs.Get(Port.Name).Info(elapsed ? $"Sharing session elapsed." : $"Sharing session stopped.");
             (this as ITask).OnProgressChanged?.Invoke(this);
 
-            Tools.Common.PubSubEvents.EventAggregator.Publish(new ShareFollowerStoppedEvent(Port));
+            Privito.Common.PubSubEvents.EventAggregator.Publish(new ShareFollowerStoppedEvent(Port));
         }
 
         private void Duration_Elapsed(object sender, System.Timers.ElapsedEventArgs e)

@@ -53,7 +53,7 @@ namespace ValUE.Business
             // Dictionary.Add throws for a URI already present; check Contains first.
             _sessions.Add(session.Uri, session);
 
-            Tools.Common.PubSubEvents.EventAggregator.Publish(new ShareSessionAddedEvent(session));
+            Privito.Common.PubSubEvents.EventAggregator.Publish(new ShareSessionAddedEvent(session));
 
             Logs.Default.Info($"Share session {session.Uri} has been added.");
 
@@ -88,7 +88,7 @@ namespace ValUE.Business
 
             _sessions.Remove(session.Uri);
 
-            Tools.Common.PubSubEvents.EventAggregator.Publish(new ShareSessionRemovedEvent(session));
+            Privito.Common.PubSubEvents.EventAggregator.Publish(new ShareSessionRemovedEvent(session));
 
             Logs.Default.Info($"Share session {session.Uri} has been deleted.");
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Privito.Abstractions;
 using Privito.Communication;
 using Privito.Discovering;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
 using Privito.Communication.APhy;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using ValUE.Business;
 using Privito.Common.Threading;
 using ValUE.ViewModels.Validators;

@@ -1,4 +1,4 @@
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Graphs2;

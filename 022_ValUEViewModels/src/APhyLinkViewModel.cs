@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using Prism.Mvvm;
 using System.Windows.Input;
 using Tools.Mvvm;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.ViewModels
 {

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Graphs2;

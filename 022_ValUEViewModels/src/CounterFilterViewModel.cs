@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 
 namespace ValUE.ViewModels
 {

@@ -34,8 +34,8 @@ namespace ValUE.ViewModels {
             }
             // Only toolbar updates whose entity is one of this screen's port entries refresh the
             // running and availability flags.
-            Tools.Common.PubSubEvents.EventAggregator.Subscribe<UpdateToolBar>(x => Counters.Contains(x.Entity), m => UpdateUI());
-            Tools.Common.PubSubEvents.EventAggregator.Subscribe<ChipChangedEvent>(x => x.Chip == _chip, HandleChipChanged);
+            Privito.Common.PubSubEvents.EventAggregator.Subscribe<UpdateToolBar>(x => Counters.Contains(x.Entity), m => UpdateUI());
+            Privito.Common.PubSubEvents.EventAggregator.Subscribe<ChipChangedEvent>(x => x.Chip == _chip, HandleChipChanged);
             // Counters are read once at construction, so the screen shows values without the user
             // pressing refresh.
             RefreshCommand.Execute(null);

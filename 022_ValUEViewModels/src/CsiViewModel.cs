@@ -10,7 +10,7 @@ using Privito.Common.Threading;
 using ValUE.Common.Resources;
 using Privito.Discovering;
 using Tools.Common;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.ViewModels
 {

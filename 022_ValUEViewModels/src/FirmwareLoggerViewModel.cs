@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Logger;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tools.Common;
+using Privito.Common.PubSubEvents;
 using ValUE.Business;
 using System.Linq;
 using ValUE.Business.Extensions;

@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Prism.Mvvm;
-using Tools.Common;
+using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Microsoft.Msagl.Core.Layout;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Graphs2;

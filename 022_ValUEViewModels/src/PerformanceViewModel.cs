@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Prism.Mvvm;
 using ValUE.Business;
-using Tools.Common;
+using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Common;
 using Privito.Common.Threading;

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using Prism.Mvvm;
-using Tools.Common;
+using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Plugins;

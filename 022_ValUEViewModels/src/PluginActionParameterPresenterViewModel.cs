@@ -1,6 +1,6 @@
 using Prism.Mvvm;
 using ValUE.Business.Plugins;
-using Tools.Common;
+using Privito.Common.PubSubEvents;
 using ValUE.Business;
 
 namespace ValUE.ViewModels

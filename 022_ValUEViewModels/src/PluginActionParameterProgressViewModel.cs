@@ -1,7 +1,4 @@
 using System;
-using Tools.Extensions;
-using Tools.Extensions.Bindings;
-using Tools.Extensions.Collections.ObjectModel;
 using Tools.Mvvm;
 
 namespace ValUE.ViewModels
@@ -19,7 +16,7 @@ namespace ValUE.ViewModels
 		{
 			// The filter keeps only events for this parameter, so other parameters' progress never
 			// changes this view.
-			Tools.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.PluginActionParameterProgressChangedEvent>(e => e.Parameter == this.ParameterModel.Parameter, e =>
+			Privito.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.PluginActionParameterProgressChangedEvent>(e => e.Parameter == this.ParameterModel.Parameter, e =>
 			{
 				this.Value = e.Value;
 			});

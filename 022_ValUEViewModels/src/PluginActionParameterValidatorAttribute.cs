@@ -1,7 +1,5 @@
 using Tools;
-using Tools.Common.Validation;
-using Tools.Extensions;
-using Tools.Extensions.Collections;
+using Privito.Common.Validation;
 
 namespace ValUE.ViewModels
 {

@@ -1,8 +1,5 @@
 using System;
-using Tools.Extensions.Collections.ObjectModel;
-using Tools.Extensions;
 using Tools.Mvvm;
-using Tools.Extensions.Bindings.Collections;
 using Prism.Regions;
 
 namespace ValUE.ViewModels

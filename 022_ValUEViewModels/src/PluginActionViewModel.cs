@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Tools.Extensions;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Plugins;
@@ -24,11 +23,11 @@ namespace ValUE.ViewModels
             // this object.
             this.Parameters = action.Parameters.Select(x => new PluginActionParameterViewModel(this, x)).ToArray();
             this.IsExpanded = action.IsExpanded;
-            Tools.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.Plugins.PluginActionExecutingEvent>(e => e.Action.Plugin == this.Action.Plugin, e => UpdateOperations());
-            Tools.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.Plugins.PluginActionExecutedEvent>(e => e.Action.Plugin == this.Action.Plugin, e => UpdateOperations());
+            Privito.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.Plugins.PluginActionExecutingEvent>(e => e.Action.Plugin == this.Action.Plugin, e => UpdateOperations());
+            Privito.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.Plugins.PluginActionExecutedEvent>(e => e.Action.Plugin == this.Action.Plugin, e => UpdateOperations());
             // Value changes on the init action also count, since they can change whether this
             // action can execute.
-            Tools.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.PluginActionParameterValueChangedEvent>(e => e.Parameter.Action == this.Action || e.Parameter.Action == this.Action.InitAction, e => UpdateOperations());
+            Privito.Common.PubSubEvents.EventAggregator.Subscribe<ValUE.Business.PluginActionParameterValueChangedEvent>(e => e.Parameter.Action == this.Action || e.Parameter.Action == this.Action.InitAction, e => UpdateOperations());
         }
 
         public PluginViewModel PluginModel { get; }

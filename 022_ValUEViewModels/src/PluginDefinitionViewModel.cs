@@ -5,7 +5,7 @@ using System;
 using System.Windows.Input;
 using System.IO;
 using Prism.Mvvm;
-using Tools.Common;
+using Privito.Common.PubSubEvents;
 using ValUE.Business.Plugins;
 using Tools.Mvvm;
 using Privito.Common;

@@ -2,10 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Tools.Extensions;
-using Tools.Extensions.Bindings;
-using Tools.Extensions.Bindings.Collections;
-using Tools.Extensions.Collections.ObjectModel;
 using Tools.Mvvm;
 using Prism.Regions;
 using System.Collections.ObjectModel;
@@ -25,7 +21,7 @@ namespace ValUE.ViewModels
             // Existing definitions are loaded before subscribing, and ProcessPlugin skips
             // duplicates, so a definition arriving through both paths appears once.
             RefreshPlugins();
-            Tools.Common.PubSubEvents.EventAggregator.Subscribe<PluginDefinitionLoadedEvent>(e =>
+            Privito.Common.PubSubEvents.EventAggregator.Subscribe<PluginDefinitionLoadedEvent>(e =>
             {
                 this.ProcessPlugin(e.PluginDefinition);
             });

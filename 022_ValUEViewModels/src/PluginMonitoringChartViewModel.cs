@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tools.Extensions;
-using Tools.Extensions.Bindings;
 using Tools.Mvvm;
-using Tools.Mvvm.Wpf;
 using Privito.Common.Units.Optics;
 using System.Collections.ObjectModel;
-using Tools.Extensions.Collections;
 using ValUE.Business.Plugins;
 
 namespace ValUE.ViewModels

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tools.Extensions;
-using Tools.Extensions.Collections;
 using Tools.Mvvm;
-using Tools.Mvvm.Wpf;
 using Privito.Abstractions;
 using Privito.Common.Units;
 using ValUE.Business.Plugins;

@@ -2,7 +2,8 @@ using System;
 using System.Windows.Threading;
 using System.Windows.Input;
 
-using Tools.Common;
+using Privito.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using Tools.Scripting;
 
@@ -170,7 +171,7 @@ namespace ValUE.ViewModels
         {
             // Output is shared only when the message names no assembly or comes from this plugin's
             // script assembly; messages from other plugins are dropped.
-            if (e.Assembly == null || e.Assembly == Plugin.Script.Type.Assembly)
+            if (e.TagAssembly == null || e.TagAssembly == Plugin.Script.Type.Assembly)
             {
                 // The event can arrive off the UI thread, so the append is marshalled through
                 // InvokeUI before the bound Output changes.

@@ -6,7 +6,7 @@ using Privito.Communication.APhy;
 using Privito.Discovering;
 using Prism.Mvvm;
 using Tools.Mvvm;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Business.Programming;
 
 namespace ValUE.ViewModels

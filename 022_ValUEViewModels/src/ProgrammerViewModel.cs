@@ -5,7 +5,7 @@ using System;
 using System.Collections.ObjectModel;
 using Tools.Scripting;
 using Tools.Common;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using ValUE.Common.Resources;
 using Privito.Common.Threading;
 using System.Threading.Tasks;

@@ -5,7 +5,7 @@ using ValUE.Business;
 using Privito.Abstractions;
 using Privito.Images;
 using Tools.Common;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using System.Text;
 
 namespace ValUE.ViewModels

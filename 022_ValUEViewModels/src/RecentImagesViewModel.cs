@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tools.Common;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Tools.Common.Settings;
 using ValUE.Common.Settings;
 using System.Collections;

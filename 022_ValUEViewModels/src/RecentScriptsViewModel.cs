@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Tools.Common.Settings;
 
 namespace ValUE.ViewModels

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Prism.Mvvm;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Business;
 using Privito.Communication.Hif;
 using Privito.Discovering;

@@ -8,7 +8,7 @@ using ValUE.Common;
 using ValUE.Common.Resources;
 using ValUE.Common.Settings;
 using ValUE.ViewModels.Validators;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using Privito.Common.Notifying;
 using Privito.Common.Threading;

@@ -5,7 +5,7 @@ namespace ValUE.ViewModels
 	using System.Collections.ObjectModel;
 	using System.Linq;
 	using Business;
-	using Tools.Common;
+	using PubSubEvents = Privito.Common.PubSubEvents;
 	using Tools.Mvvm;
 
 	public class TreeViewModel : ViewModelBase

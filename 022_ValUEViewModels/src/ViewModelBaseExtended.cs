@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Tools.Common;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using Tools.Mvvm;
 
 namespace ValUE.ViewModels

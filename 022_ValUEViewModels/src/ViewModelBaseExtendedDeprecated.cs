@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Tools.Common;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using Tools.Mvvm;
 
 namespace ValUE.ViewModels

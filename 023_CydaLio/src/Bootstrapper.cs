@@ -7,7 +7,7 @@ using ValUE.Business.Logging;
 using ValUE.Common;
 using ValUE.Common.Logging;
 using ValUE.Common.Settings;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Privito.Communication;
 using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
@@ -38,7 +38,7 @@ namespace CydaLio
             InitExceptionHandling();
             InitNativeLibs();
 
-            EventAggregator.Configure(new Tools.Prism.PrismEventAggregator());
+            EventAggregator.Configure(new DefaultEventAggregator());
 
             Privito.Common.Notifying.DialogBox.Configure(new ConsoleDialogBox());
 

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Tools.Common.Platform;
 using Privito.Communication;
 
 namespace CydaLio

@@ -76,7 +76,7 @@ namespace Privito.Communication.APhyApp
             // In PassThrough mode a non-success status is returned to the caller with the payload
             // instead of being thrown.
             if (!context.Options.APhy.PassThrough)
-                if (pending.Response.Header.Status != APPTransportStatus.APP_TRANSPORT_SUCCESS)
+                if (pending.Response.Header.Status != HostStatusEnum.HOST_STATUS_SUCCESS)
                     throw new APhyAppNegativeResponseException(pending.Response.Header.Status);
             return pending.Response.Payload;
         }

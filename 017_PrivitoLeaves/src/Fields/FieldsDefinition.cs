@@ -22,6 +22,8 @@ namespace Privito.Leaves.Fields {
 			Deserialize(xml);
 		}
 
+		public void Add(FieldNodeDefinition node) => AddChild(node);
+
 		public override void Deserialize(XElement xml) {
 			DeserializeFields(xml);
 		}

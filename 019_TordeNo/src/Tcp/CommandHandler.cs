@@ -44,7 +44,7 @@ namespace TordeNo.Tcp
             {
                 { ServerCommand.Ports, GetPortsInfo },
                 { ServerCommand.Exchange, RunExchange },
-                { ServerCommand.FwLogsTimestamp, GetFwLogsLastTimestamp },
+                { ServerCommand.FwLogsLastTimestamp, GetFwLogsLastTimestamp },
                 { ServerCommand.FwLogs, GetFwLogs },
                 { ServerCommand.GetStatistics, GetStatistics },
                 { ServerCommand.GetConfig, GetConfig },
@@ -78,7 +78,7 @@ namespace TordeNo.Tcp
                 }
                 else
                 {
-                    response = new ServerCommandResponse(ServerCommand.RequestParseFailure);
+                    response = new ServerCommandResponse(ServerCommand.Undefined);
                     response.AddError($"Failed to parse request message - '{requestContainer.Payload}'");
                 }
                 response.AddError(e.Message);

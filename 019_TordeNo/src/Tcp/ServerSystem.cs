@@ -11,7 +11,6 @@ using Privito.Communication.Server.Commands;
 using TordeNo.Config;
 using TordeNo.Core;
 using TordeNo.Logging;
-using TordeNo.Pipes;
 
 namespace TordeNo.Tcp
 {

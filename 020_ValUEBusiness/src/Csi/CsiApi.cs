@@ -8,7 +8,6 @@ using Privito.Abstractions;
 using Privito.Discovering;
 using Privito.Discovering.APhy;
 using Privito.Discovering.Csi;
-using Tools.Common.Scripting;
 using ValUE.Common.Logging;
 using Privito.Communication.APhyApp;
 

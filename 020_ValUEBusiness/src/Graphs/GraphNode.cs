@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business.Graphs {
     public abstract class GraphNode {

@@ -2,7 +2,8 @@ using System;
 using System.ComponentModel.Design;
 using System.Linq;
 using System.Reflection;
-using Tools.Common;
+using Privito.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Scripting;
 using ValUE.Common.Logging;
 
@@ -50,7 +51,7 @@ namespace ValUE.Business.Plugins
             Script = Definition.Compilation?.CreateScript();
             if (Script != null)
             {
-                ConsoleRedirect.RegisterScriptAssembly(Script.Type.Assembly);
+                ConsoleRedirect.RegisterTagAssembly(Script.Type.Assembly);
             }
 
             Port = port;

@@ -16,7 +16,7 @@ using ValUE.Common.Logging;
 using ValUE.Common.Utilities;
 using System.IO.Ports;
 using ValUE.Common.Services;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business.Plugins {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Privito.Common.Logging;
 using Privito.Common.Threading;
 using ValUE.Common.Logging;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Privito.Abstractions;
 using Privito.Common;
 using Privito.Helpers;

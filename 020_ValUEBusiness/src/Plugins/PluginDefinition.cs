@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Tools.Scripting;
 using ValUE.Common.Settings;
 using ValUE.Common;

@@ -10,7 +10,7 @@ using Privito.Discovering;
 using Privito.Helpers;
 using ValUE.Common.Logging;
 using ValUE.Common.Services;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business.Programming {
     /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValUE.Common.Logging;
 using ValUE.Business.Resources;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business.Programming {
     /// <summary>

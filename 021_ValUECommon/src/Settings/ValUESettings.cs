@@ -5,7 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Tools.Common;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Tools.Common.Settings;
 using Privito.Abstractions;
 using Privito.Common;

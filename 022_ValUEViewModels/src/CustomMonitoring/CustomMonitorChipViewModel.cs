@@ -1,5 +1,5 @@
 using System;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using ValUE.Business;
 using ValUE.Business.Programming;
 using ValUE.Business.Settings;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Business;
 
 namespace ValUE.ViewModels.CustomMonitoring {

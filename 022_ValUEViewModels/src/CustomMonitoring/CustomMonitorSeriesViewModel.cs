@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using ValUE.Business;
 using ValUE.Business.CustomMonitoring;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using Prism.Mvvm;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Input;
-using Tools.Common.PubSubEvents;
+using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business.Monitoring;
 using Privito.Abstractions;

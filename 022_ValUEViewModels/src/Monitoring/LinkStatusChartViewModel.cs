@@ -5,7 +5,7 @@ using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Communication;
 using ValUE.Business.Monitoring;
-using Tools.Common;
+using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Common;
 using Privito.Abstractions;
 using Privito.Communication.APhy;

@@ -1,5 +1,5 @@
 using System;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using ValUE.Common.Settings;
 
 namespace ValUE.ViewModels.Validators

@@ -1,4 +1,4 @@
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using ValUE.Common.Settings;
 
 namespace ValUE.ViewModels.Validators

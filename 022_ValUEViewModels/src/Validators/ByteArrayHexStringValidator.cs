@@ -1,4 +1,4 @@
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using Privito.Common;
 
 namespace ValUE.ViewModels.Validators

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 
 namespace ValUE.ViewModels.Validators
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 
 namespace ValUE.ViewModels.Validators
 {

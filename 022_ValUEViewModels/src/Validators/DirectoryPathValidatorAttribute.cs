@@ -1,5 +1,6 @@
 using System;
 using Tools.Common.Validation;
+using Privito.Common.Validation;
 
 namespace ValUE.ViewModels.Validators
 {

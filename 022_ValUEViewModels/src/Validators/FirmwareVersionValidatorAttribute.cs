@@ -1,4 +1,4 @@
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using Privito.Abstractions;
 
 namespace ValUE.ViewModels.Validators

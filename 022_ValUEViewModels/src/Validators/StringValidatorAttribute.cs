@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 
 namespace ValUE.ViewModels.Validators
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Tools.Common.Validation;
+using Privito.Common.Validation;
 using Privito.Common;
 
 namespace ValUE.ViewModels.Validators
