@@ -7,5 +7,9 @@ make -s -C stubs/libvalens_aphy || exit 1
 dotnet build InBuild.slnf -nologo -v q || exit 1
 dotnet test InBuild.slnf --no-build -nologo 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
-awk -F'[:,]' '/^(Passed|Failed)!/ { f += $2; p += $4 } END { printf "%d passed, %d failed\n", p, f }' "$log"
+# The net48 tests run under mono with the xunit console runner.
+mono tests/Buddy.Tests/bin/Debug/net48/xunit/xunit.console.exe tests/Buddy.Tests/bin/Debug/net48/Buddy.Tests.dll -nologo 2>&1 | tee -a "$log"
+[ "${PIPESTATUS[0]}" = 0 ] || status=1
+awk -F'[:,]' '/^(Passed|Failed)!/ { f += $2; p += $4 }
+  / Total: [0-9]+, Errors: / { f += $4 + $6; p += $2 - $4 - $6 - $8 } END { printf "%d passed, %d failed\n", p, f }' "$log"
 exit $status

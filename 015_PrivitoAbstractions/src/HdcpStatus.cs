@@ -11,13 +11,6 @@ namespace Privito.Abstractions
         HDCP_AUTHENTICATION_PROCESS = 3,
         HDCP_AUTHENTICATED = 4,
         HDCP_UNAUTHENTICATED = 5,
-        HDCP_FAILED = 6,
-        Disconnected = HDCP_DISCONNECTED,
-        Authenticating = HDCP_AUTHENTICATION_PROCESS,
-        Authenticated = HDCP_AUTHENTICATED,
-        Unauthenticated = HDCP_UNAUTHENTICATED,
-        LinkIntegrityFail = HDCP_FAILED,
-        NotSupported = 7,
-        Repeater = 8,
+        HDCP_FAILED = 6
     }
 }

@@ -7,7 +7,6 @@ namespace Privito.Abstractions
     {
         NoHdmi,
         HdmiOn,
-        HdcpOn,
-        Connected = HdmiOn,
+        HdcpOn
     }
 }

@@ -8,16 +8,6 @@ namespace Privito.Abstractions
         UsingStraps,
         LongReachMode250,
         HDBaseTMode500,
-        LinkIsNotActive,
-        AccordingToStrapPin = UsingStraps,
-        Lr250 = LongReachMode250,
-        Hdbt500 = HDBaseTMode500,
-        NotActive = LinkIsNotActive,
-        Annapurna,
-        Netmate1,
-        Netmate2,
-        INTERNAL_DAN_OVL,
-        EXTERNAL_DAN_OVL,
-        NotAvailable,
+        LinkIsNotActive
     }
 }

@@ -14,10 +14,6 @@ namespace Privito.Abstractions
         Mbps1000,
         Gbps1_33,
         Gbps1_5,
-        Gbps2,
-        Unknown,
-        DP162,
-        DP540,
-        QuadLinkData,
+        Gbps2
     }
 }

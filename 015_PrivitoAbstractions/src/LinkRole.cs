@@ -7,13 +7,6 @@ namespace Privito.Abstractions
     {
         Unknown,
         Follower,
-        Initiator,
-        None = Unknown,
-        Master = Initiator,
-        Slave = Follower,
-        Source,
-        Sink,
-        Leaf,
-        Disabled,
+        Initiator
     }
 }

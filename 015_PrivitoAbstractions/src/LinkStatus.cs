@@ -6,13 +6,6 @@ namespace Privito.Abstractions
     public enum LinkStatus
     {
         Down,
-        Up,
-        Linked = Up,
-        NotLinked = Down,
-        Locked,
-        Unlocked,
-        NoLock = Unlocked,
-        None,
-        Unknown,
+        Up
     }
 }

@@ -39,7 +39,6 @@ namespace Privito.Abstractions
         Reserved29 = 29,
         Reserved30 = 30,
         Reserved31 = 31,
-        Reserved32 = 32,
-        Unknown = 0xFFFFFFFF,
+        Reserved32 = 32
     }
 }

@@ -7,18 +7,6 @@ namespace Privito.Abstractions
     {
         None,
         In,
-        Out,
-        Undefined = None,
-        Rx = In,
-        RxSide = In,
-        Sink = In,
-        Tx = Out,
-        TxSide = Out,
-        Source = Out,
-        Northbound,
-        North = Northbound,
-        Southbound,
-        Down = Southbound,
-        Device,
+        Out
     }
 }

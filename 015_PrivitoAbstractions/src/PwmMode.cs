@@ -7,10 +7,6 @@ namespace Privito.Abstractions
     {
         Running,
         OneShot,
-        Gated,
-        FreeRunning = Running,
-        Free_running = Running,
-        One_shot = OneShot,
-        GatedRun = Gated,
+        Gated
     }
 }

@@ -6,8 +6,6 @@ namespace Privito.Abstractions
     public enum RMIIMode
     {
         RMII,
-        MII,
-        Off,
-        On,
+        MII
     }
 }

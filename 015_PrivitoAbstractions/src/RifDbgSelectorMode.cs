@@ -6,9 +6,6 @@ namespace Privito.Abstractions
     public enum RifDbgSelectorMode
     {
         Rif,
-        Dbg,
-        RifMode = Rif,
-        DbgMode = Dbg,
-        Base,
+        Dbg
     }
 }

@@ -8,10 +8,6 @@ namespace Privito.Abstractions
         None,
         Upstream,
         Downstream,
-        SelfSession,
-        Undefined = None,
-        Drop,
-        End,
-        Source,
+        SelfSession
     }
 }

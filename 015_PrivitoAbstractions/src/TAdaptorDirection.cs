@@ -7,11 +7,6 @@ namespace Privito.Abstractions
     {
         None,
         In,
-        Out,
-        Rx = In,
-        Tx = Out,
-        LeftDecoder,
-        RightDecoder,
-        Transparent,
+        Out
     }
 }

@@ -27,16 +27,6 @@ namespace Privito.Abstractions
         Ethernet,
         BIST,
         PCIe,
-        FrameSync,
-        ETHERNET = Ethernet,
-        UART = Uart,
-        IRRX = IrRx,
-        IRTX = IrTx,
-        I2SIn = I2SRx,
-        I2SOut = I2STx,
-        HdmiRx,
-        LogHdmi,
-        LogControl,
-        Unknown,
+        FrameSync
     }
 }

@@ -8,14 +8,6 @@ namespace Privito.Abstractions
         None,
         Standalone,
         P2p,
-        Chain,
-        Empty = None,
-        SingleUnit = Standalone,
-        DaisyChain = Chain,
-        BasicTopology,
-        Line,
-        Network,
-        Star,
-        Tunneling,
+        Chain
     }
 }

@@ -12,13 +12,6 @@ namespace Privito.Abstractions
         McdPointToPoint,
         DaisyChain,
         SimpleDaisyChain,
-        AddDropChain,
-        Unknown,
-        A,
-        A1,
-        A3,
-        B,
-        C,
-        D,
+        AddDropChain
     }
 }

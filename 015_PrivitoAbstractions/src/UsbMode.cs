@@ -9,18 +9,6 @@ namespace Privito.Abstractions
         UsbHub,
         UsbHost,
         UsbDevice,
-        UsbProxy,
-        Unknown,
-        Unspecified = Unknown,
-        NA = Unknown,
-        Null = None,
-        Off,
-        Active,
-        Suspended,
-        USB2,
-        USB3,
-        USBExtend,
-        USBMixture,
-        NotS2P,
+        UsbProxy
     }
 }

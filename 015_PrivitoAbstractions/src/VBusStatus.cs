@@ -6,8 +6,6 @@ namespace Privito.Abstractions
     public enum VBusStatus
     {
         Off,
-        On,
-        Disconnected = Off,
-        Connected = On,
+        On
     }
 }

@@ -6,10 +6,6 @@ namespace Privito.Abstractions
     public enum Va70xxProfile
     {
         P1,
-        P2,
-        SP1_PROFILE = P1,
-        SP2_PROFILE = P2,
-        Trained,
-        Untrained,
+        P2
     }
 }

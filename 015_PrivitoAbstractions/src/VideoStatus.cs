@@ -8,8 +8,6 @@ namespace Privito.Abstractions
         Flashing,
         Steady,
         Off,
-        NoHdmi,
-        Synced = Steady,
-        NotSynced = Flashing,
+        NoHdmi
     }
 }
