@@ -100,7 +100,7 @@ namespace Privito.Communication
 
         protected virtual IInterface CreateInterface(PortName port)
         {
-            switch (port)
+            switch ((object)port)
             {
                 case UartPortName _:
                     return new UartInterface(port);

@@ -46,6 +46,8 @@ namespace Privito.Communication
 
         public bool IsLocal => !IsServer && !IsShare;
 
+        public bool IsServerOrShare => IsServer || IsShare;
+
         public abstract override string ToString();
 
         public static PortName Create(string name)

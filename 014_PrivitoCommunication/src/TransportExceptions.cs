@@ -53,7 +53,7 @@ namespace Privito.Communication.Rif
     }
 }
 
-namespace Privito.Communication.Acmp
+namespace Privito.Communication
 {
     /// <summary>
     /// A native SDK call returned a status other than ACMP_STATUS_OK.

@@ -128,9 +128,9 @@ namespace Privito.Abstractions
 
         int Compare(int major, int minor, int patch)
         {
-            if (Major != major) return Major.CompareTo(major);
-            if (Minor != minor) return Minor.CompareTo(minor);
-            return Patch.CompareTo(patch);
+            if (Major != major) return ((int)Major).CompareTo(major);
+            if (Minor != minor) return ((int)Minor).CompareTo(minor);
+            return ((int)Patch).CompareTo(patch);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace Privito.Abstractions
         {
             var bld = new StringBuilder();
             if (showFamily)
-                bld.Append($"{Family}: ");
+                bld.Append($"{Family.GetOfficialName()}: ");
             // A single-version range always prints as one version in plain form, whatever flags
             // were passed.
             if (From == To)

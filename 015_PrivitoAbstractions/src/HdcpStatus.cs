@@ -11,6 +11,13 @@ namespace Privito.Abstractions
         HDCP_AUTHENTICATION_PROCESS = 3,
         HDCP_AUTHENTICATED = 4,
         HDCP_UNAUTHENTICATED = 5,
-        HDCP_FAILED = 6
+        HDCP_FAILED = 6,
+        NotSupported = 7,
+        Repeater = 8,
+        Disconnected = HDCP_DISCONNECTED,
+        Authenticating = HDCP_AUTHENTICATION_PROCESS,
+        Authenticated = HDCP_AUTHENTICATED,
+        Unauthenticated = HDCP_UNAUTHENTICATED,
+        LinkIntegrityFail = HDCP_FAILED,
     }
 }

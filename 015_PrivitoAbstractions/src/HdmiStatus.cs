@@ -7,6 +7,7 @@ namespace Privito.Abstractions
     {
         NoHdmi,
         HdmiOn,
-        HdcpOn
+        HdcpOn,
+        Connected = HdmiOn,
     }
 }

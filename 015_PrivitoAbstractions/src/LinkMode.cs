@@ -8,6 +8,16 @@ namespace Privito.Abstractions
         UsingStraps,
         LongReachMode250,
         HDBaseTMode500,
-        LinkIsNotActive
+        LinkIsNotActive,
+        Annapurna,
+        Netmate1,
+        Netmate2,
+        INTERNAL_DAN_OVL,
+        EXTERNAL_DAN_OVL,
+        NotAvailable,
+        AccordingToStrapPin = UsingStraps,
+        Lr250 = LongReachMode250,
+        Hdbt500 = HDBaseTMode500,
+        NotActive = LinkIsNotActive,
     }
 }

@@ -14,6 +14,10 @@ namespace Privito.Abstractions
         Mbps1000,
         Gbps1_33,
         Gbps1_5,
-        Gbps2
+        Gbps2,
+        Unknown,
+        DP162,
+        DP540,
+        QuadLinkData,
     }
 }

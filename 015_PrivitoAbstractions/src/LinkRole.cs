@@ -7,6 +7,13 @@ namespace Privito.Abstractions
     {
         Unknown,
         Follower,
-        Initiator
+        Initiator,
+        Source,
+        Sink,
+        Leaf,
+        Disabled,
+        None = Unknown,
+        Master = Initiator,
+        Slave = Follower,
     }
 }

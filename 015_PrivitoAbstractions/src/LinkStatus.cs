@@ -6,6 +6,13 @@ namespace Privito.Abstractions
     public enum LinkStatus
     {
         Down,
-        Up
+        Up,
+        Locked,
+        Unlocked,
+        None,
+        Unknown,
+        Linked = Up,
+        NotLinked = Down,
+        NoLock = Unlocked,
     }
 }

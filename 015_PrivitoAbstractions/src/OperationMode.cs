@@ -1,7 +1,7 @@
 namespace Privito.Abstractions
 {
     /// <summary>
-    /// No explicit values, so members take their positions 0 to 18; adding a member anywhere but
+    /// No explicit values, so members take their positions in order; adding a member anywhere but
     /// the end shifts every later value, and stored or exchanged numbers would then map to the
     /// wrong mode. None is zero.
     /// </summary>
@@ -25,6 +25,39 @@ namespace Privito.Abstractions
         Active250,
         Active500,
         Active1000,
-        SingleLaneActive1000
+        SingleLaneActive1000,
+        ActiveTransferCapPD,
+        ActiveTransferDanCapPD,
+        ActiveTransferExternalDanOverlay,
+        ActiveTransferInternalDanOverlay,
+        Automatic,
+        B0,
+        CompressionX2,
+        CompressionX3,
+        CompressionX10,
+        Deactivated,
+        Default,
+        DeviceSpecific,
+        Dual,
+        EdidEmulation,
+        EdidThrough,
+        Fabric4K30Hz,
+        Flex,
+        ForcedMute,
+        Hex,
+        HighCompression,
+        IsActive,
+        LLPPF,
+        LowCompression,
+        LowCompressionAudio,
+        NotAvailable,
+        Penta,
+        Quadruple,
+        Single,
+        Speed4K30Hz,
+        Speed4K30HzHdbaseT,
+        Triple,
+        Unknown,
+        Wit,
     }
 }

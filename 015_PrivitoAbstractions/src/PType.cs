@@ -39,6 +39,7 @@ namespace Privito.Abstractions
         Reserved29 = 29,
         Reserved30 = 30,
         Reserved31 = 31,
-        Reserved32 = 32
+        Reserved32 = 32,
+        Unknown = 0xFFFFFFFF,
     }
 }

@@ -30,6 +30,24 @@ namespace Privito.Abstractions
                 case PamMode.PAM_VAL_2:
                     return "PAM2";
 
+                case PamMode.Pam3:
+                    return "PAM3";
+
+                case PamMode.Pam1:
+                    return "PAM1";
+
+                case PamMode.PAM2_32p4G:
+                    return "PAM2 32.4G";
+
+                case PamMode.On:
+                case PamMode.Off:
+                case PamMode.Gated:
+                case PamMode.Swing:
+                    return pam.ToString();
+
+                case PamMode.NotAvailable:
+                    return "N/A";
+
                 default:
                     throw new ArgumentException("Unknown enum member: " + pam.ToString());
             }

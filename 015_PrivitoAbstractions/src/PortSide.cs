@@ -7,6 +7,18 @@ namespace Privito.Abstractions
     {
         None,
         In,
-        Out
+        Out,
+        Northbound,
+        Southbound,
+        Device,
+        Undefined = None,
+        Rx = In,
+        RxSide = In,
+        Sink = In,
+        Tx = Out,
+        TxSide = Out,
+        Source = Out,
+        North = Northbound,
+        Down = Southbound,
     }
 }

@@ -7,6 +7,10 @@ namespace Privito.Abstractions
     {
         Running,
         OneShot,
-        Gated
+        Gated,
+        FreeRunning = Running,
+        Free_running = Running,
+        One_shot = OneShot,
+        GatedRun = Gated,
     }
 }

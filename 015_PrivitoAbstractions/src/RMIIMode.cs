@@ -6,6 +6,8 @@ namespace Privito.Abstractions
     public enum RMIIMode
     {
         RMII,
-        MII
+        MII,
+        Off,
+        On,
     }
 }

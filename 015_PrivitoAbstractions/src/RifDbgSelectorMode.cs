@@ -6,6 +6,9 @@ namespace Privito.Abstractions
     public enum RifDbgSelectorMode
     {
         Rif,
-        Dbg
+        Dbg,
+        Base,
+        RifMode = Rif,
+        DbgMode = Dbg,
     }
 }

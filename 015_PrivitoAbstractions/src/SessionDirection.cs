@@ -8,6 +8,10 @@ namespace Privito.Abstractions
         None,
         Upstream,
         Downstream,
-        SelfSession
+        SelfSession,
+        Drop,
+        End,
+        Source,
+        Undefined = None,
     }
 }

@@ -7,6 +7,11 @@ namespace Privito.Abstractions
     {
         None,
         In,
-        Out
+        Out,
+        LeftDecoder,
+        RightDecoder,
+        Transparent,
+        Rx = In,
+        Tx = Out,
     }
 }

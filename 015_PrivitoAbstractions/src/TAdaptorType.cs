@@ -27,6 +27,16 @@ namespace Privito.Abstractions
         Ethernet,
         BIST,
         PCIe,
-        FrameSync
+        FrameSync,
+        HdmiRx,
+        LogHdmi,
+        LogControl,
+        Unknown,
+        ETHERNET = Ethernet,
+        UART = Uart,
+        IRRX = IrRx,
+        IRTX = IrTx,
+        I2SIn = I2SRx,
+        I2SOut = I2STx,
     }
 }

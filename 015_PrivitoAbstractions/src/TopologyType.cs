@@ -8,6 +8,14 @@ namespace Privito.Abstractions
         None,
         Standalone,
         P2p,
-        Chain
+        Chain,
+        BasicTopology,
+        Line,
+        Network,
+        Star,
+        Tunneling,
+        Empty = None,
+        SingleUnit = Standalone,
+        DaisyChain = Chain,
     }
 }

@@ -12,6 +12,13 @@ namespace Privito.Abstractions
         McdPointToPoint,
         DaisyChain,
         SimpleDaisyChain,
-        AddDropChain
+        AddDropChain,
+        Unknown,
+        A,
+        A1,
+        A3,
+        B,
+        C,
+        D,
     }
 }

@@ -9,6 +9,18 @@ namespace Privito.Abstractions
         UsbHub,
         UsbHost,
         UsbDevice,
-        UsbProxy
+        UsbProxy,
+        Unknown,
+        Off,
+        Active,
+        Suspended,
+        USB2,
+        USB3,
+        USBExtend,
+        USBMixture,
+        NotS2P,
+        Unspecified = Unknown,
+        NA = Unknown,
+        Null = None,
     }
 }

@@ -6,6 +6,8 @@ namespace Privito.Abstractions
     public enum VBusStatus
     {
         Off,
-        On
+        On,
+        Disconnected = Off,
+        Connected = On,
     }
 }

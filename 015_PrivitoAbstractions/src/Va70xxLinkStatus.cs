@@ -10,6 +10,9 @@ namespace Privito.Abstractions
         Start_Up = 2,
         Sleep = 3,
         Normal = 4,
-        Reserved = 5
+        Reserved = 5,
+        Alarm = 6,
+        DownBadLink = 7,
+        MASTER_SLAVE_POWER_GOOD_CORE_GOOD_RATE_LOCK = 8,
     }
 }

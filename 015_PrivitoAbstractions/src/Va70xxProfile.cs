@@ -6,6 +6,10 @@ namespace Privito.Abstractions
     public enum Va70xxProfile
     {
         P1,
-        P2
+        P2,
+        Trained,
+        Untrained,
+        SP1_PROFILE = P1,
+        SP2_PROFILE = P2,
     }
 }

@@ -8,6 +8,8 @@ namespace Privito.Abstractions
         Flashing,
         Steady,
         Off,
-        NoHdmi
+        NoHdmi,
+        Synced = Steady,
+        NotSynced = Flashing,
     }
 }

@@ -23,6 +23,16 @@ namespace ValUE.Common
         /// <summary>
         /// RnD ValUE edition for internal use.
         /// </summary>
-        RnD = 3
+        RnD = 3,
+
+        /// <summary>
+        /// Professional ValUE edition (plugins must be encrypted).
+        /// </summary>
+        Professional = 4,
+
+        /// <summary>
+        /// Spec verification ValUE edition (plugins must be encrypted).
+        /// </summary>
+        SpecVerification = 5
     }
 }

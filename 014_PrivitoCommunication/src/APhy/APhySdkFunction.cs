@@ -41,5 +41,9 @@ public enum APhySdkFunction
     va70xx_native_fifo_init,
     va70xx_native_fifo_destroy,
     va70xx_native_fifo_exchange,
-    run_sw_warm_reset_va70xx
+    run_sw_warm_reset_va70xx,
+    app_transport_get_or_create,
+    app_transport_send,
+    app_transport_receive,
+    app_transport_destroy
 }

@@ -191,7 +191,13 @@ namespace Privito.Communication.APhy
 		BLOCK_ID_CSI_SNK_PHY,
 		BLOCK_ID_CSI_SRC_PHY,
 		BLOCK_ID_SPI,
-		MAX_BLOCK_ID
+		MAX_BLOCK_ID,
+
+		// Other names the log decoder uses: the A-PHY block is the SERDES.
+		BLOCK_ID_SERDES = BLOCK_ID_APHY,
+		BLOCK_ID_MSIO = BLOCK_ID_MSIO_AL,
+		BLOCK_ID_BIST = BLOCK_ID_BIST_AL,
+		BLOCK_ID_RCLK = BLOCK_ID_RCLK_AL
 	}
 
 	[Flags]

@@ -17,11 +17,11 @@ namespace  Privito.Communication.APhy
         public ushort udpPort;
         public AppTransportStatusEnum pStatus;
 
-        public override APhySdkFunction Function
+        public override string FunctionName
         {
             get
             {
-                return APhySdkFunction.app_transport_get_or_create;
+                return nameof(APhySdkFunction.app_transport_get_or_create);
             }
         }
 
@@ -124,11 +124,11 @@ namespace  Privito.Communication.APhy
     {
         public IntPtr pTransport;
 
-        public override APhySdkFunction Function
+        public override string FunctionName
         {
             get
             {
-                return APhySdkFunction.app_transport_destroy;
+                return nameof(APhySdkFunction.app_transport_destroy);
             }
         }
 

@@ -6,6 +6,8 @@ namespace Privito.Communication.APhy;
 public enum CyletraReturnEnum : byte
 {
     CYLETRA_SUCCESS = 0, /* Success */
+    CYLETRA_RET_OK = CYLETRA_SUCCESS,
+    RETURN_OK = CYLETRA_SUCCESS,
 
     /* EEPROM access */
     CYLETRA_ERR_EEPROM_INVALID_ARGUMENT = 1, /* EEPROM: Invalid argument */

@@ -10,6 +10,7 @@ namespace Privito.Communication.APhy;
 public enum NativeStatusEnum : ushort
 {
     NATIVE_SUCCESS = 0,
+    ACMP_STATUS_OK = NATIVE_SUCCESS,
     NATIVE_MALLOC_FAILED = 1 << 0,
     NATIVE_ADAPTER_LOAD_FAILED = 1 << 1,
     NATIVE_ADAPTER_OPEN_FAILED = 1 << 2,

@@ -19,7 +19,7 @@ namespace Privito.Communication.APhy
             set => ReturnValue = value;
         }
 
-        public Acmp.AcmpAddress pAcmpAddress => new Acmp.AcmpAddress(logical, physical);
+        public Privito.Communication.Acmp.AcmpAddress pAcmpAddress => new Privito.Communication.Acmp.AcmpAddress(logical, physical);
         public IntPtr pAcmp { get => Handle; set => Handle = value; } /* [In]  */
         public ushort address; /* [In]  */
         /// <summary>
@@ -93,7 +93,7 @@ namespace Privito.Communication.APhy
             return responseLogMessage;
         }
 
-        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, ref uint pData)
+        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, ref uint pData)
         {
             var requestLogMessage = new APhySdkRequestLogMessage("acmp_read_acmd_reg");
 
@@ -105,7 +105,7 @@ namespace Privito.Communication.APhy
             return requestLogMessage;
         }
 
-        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, ref uint pData)
+        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, ref uint pData)
         {
             var responseLogMessage = new APhySdkResponseLogMessage("acmp_read_acmd_reg");
 

@@ -25,7 +25,7 @@ namespace Privito.Communication.APhy
         /// Built from the logical and physical fields of the base class, not from the handle, so it
         /// is only meaningful where those fields were filled.
         /// </summary>
-        public Acmp.AcmpAddress pAcmpAddress => new Acmp.AcmpAddress(logical, physical);
+        public Privito.Communication.Acmp.AcmpAddress pAcmpAddress => new Privito.Communication.Acmp.AcmpAddress(logical, physical);
         public IntPtr pAcmp { get => Handle; set => Handle = value; } /* [In]  */
         public RegInfo[] pRegsArray; /* [In,Out]  */
         public uint countOfRegs; /* [In]  */
@@ -100,7 +100,7 @@ namespace Privito.Communication.APhy
             return responseLogMessage;
         }
 
-        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, RegInfo[] pRegsArray, uint countOfRegs)
+        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, RegInfo[] pRegsArray, uint countOfRegs)
         {
             var requestLogMessage = new APhySdkRequestLogMessage("acmp_read_rif_registers");
 
@@ -112,7 +112,7 @@ namespace Privito.Communication.APhy
             return requestLogMessage;
         }
 
-        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, RegInfo[] pRegsArray, uint countOfRegs)
+        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, RegInfo[] pRegsArray, uint countOfRegs)
         {
             var responseLogMessage = new APhySdkResponseLogMessage("acmp_read_rif_registers");
 

@@ -19,7 +19,7 @@ namespace Privito.Communication.APhy
             set => ReturnValue = value;
         }
 
-        public Acmp.AcmpAddress pAcmpAddress => new Acmp.AcmpAddress(logical, physical);
+        public Privito.Communication.Acmp.AcmpAddress pAcmpAddress => new Privito.Communication.Acmp.AcmpAddress(logical, physical);
         public IntPtr pAcmp { get => Handle; set => Handle = value; } /* [In]  */
         public ushort address; /* [In]  */
         public uint data; /* [In]  */
@@ -90,7 +90,7 @@ namespace Privito.Communication.APhy
             return responseLogMessage;
         }
 
-        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, uint data)
+        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, uint data)
         {
             var requestLogMessage = new APhySdkRequestLogMessage("acmp_write_acmd_reg");
 
@@ -102,7 +102,7 @@ namespace Privito.Communication.APhy
             return requestLogMessage;
         }
 
-        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, uint data)
+        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, ushort address, uint data)
         {
             var responseLogMessage = new APhySdkResponseLogMessage("acmp_write_acmd_reg");
 

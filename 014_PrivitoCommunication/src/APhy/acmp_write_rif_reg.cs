@@ -19,7 +19,7 @@ namespace Privito.Communication.APhy
             set => ReturnValue = value;
         }
 
-        public Acmp.AcmpAddress pAcmpAddress => new Acmp.AcmpAddress(logical, physical);
+        public Privito.Communication.Acmp.AcmpAddress pAcmpAddress => new Privito.Communication.Acmp.AcmpAddress(logical, physical);
         public IntPtr pAcmp { get => Handle; set => Handle = value; } /* [In]  */
         /// <summary>
         /// This 32-bit register address shares its name with the "address" log key used for the
@@ -93,7 +93,7 @@ namespace Privito.Communication.APhy
             return responseLogMessage;
         }
 
-        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, uint address, uint data)
+        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, uint address, uint data)
         {
             var requestLogMessage = new APhySdkRequestLogMessage("acmp_write_rif_reg");
 
@@ -105,7 +105,7 @@ namespace Privito.Communication.APhy
             return requestLogMessage;
         }
 
-        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, uint address, uint data)
+        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(NativeStatusEnum @return, Privito.Communication.Acmp.AcmpAddress pAcmpAddress, IntPtr pAcmp, uint address, uint data)
         {
             var responseLogMessage = new APhySdkResponseLogMessage("acmp_write_rif_reg");
 

@@ -278,6 +278,20 @@ ref Byte pResultSize);
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
     public static extern NativeStatusEnum run_sw_warm_reset_va70xx(IntPtr pAcmp);
 
+    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
+    public static extern IntPtr app_transport_get_or_create(string pIpAddress, UInt16 devId, UInt16 udpPort,
+ref AppTransportStatusEnum pStatus);
+
+    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
+    public static extern AppTransportStatusEnum app_transport_send(IntPtr pTransport, [In] Byte[] pData, UInt32 dataSize);
+
+    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
+    public static extern AppTransportStatusEnum app_transport_receive(IntPtr pTransport, [In] [Out] Byte[] pBuffer,
+UInt32 bufferSize, ref UInt32 pReceivedSize, Int32 timeoutMs);
+
+    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
+    public static extern AppTransportStatusEnum app_transport_destroy(IntPtr pTransport);
+
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)] 
     public static extern void reset_config_unpack_va7044(UInt32 actualRegValue, UInt32 ovdRegValue, 
 UInt32 selRegValue, [In] [Out] ref ResetConfig pConfig);

@@ -4,7 +4,6 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using Privito.Common;
 using Privito.Common.Bytes;
-using Privito.Common.Log.Messages;
 using Privito.Communication.APhy;
 using Privito.Communication.Acmp;
 

@@ -26,7 +26,7 @@ namespace Privito.Communication.APhy
         /// Combines the logical, physical and EEPROM addresses from the base class; this is the
         /// address shown by the instance log methods.
         /// </summary>
-        public Acmp.AcmpEepromAddress pSelfAddress => new Acmp.AcmpEepromAddress(logical, physical, eeprom);
+        public Privito.Communication.Acmp.AcmpEepromAddress pSelfAddress => new Privito.Communication.Acmp.AcmpEepromAddress(logical, physical, eeprom);
         public IntPtr pSelf { get => Handle; set => Handle = value; } /* [In]  */
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Privito.Communication.APhy
             return responseLogMessage;
         }
 
-        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Acmp.AcmpEepromAddress pSelfAddress, IntPtr pSelf)
+        public static APhySdkRequestLogMessage CreateRequestLogMessageStatic(Privito.Communication.Acmp.AcmpEepromAddress pSelfAddress, IntPtr pSelf)
         {
             var requestLogMessage = new APhySdkRequestLogMessage("va7031_acmp_init_eeprom");
 
@@ -92,7 +92,7 @@ namespace Privito.Communication.APhy
             return requestLogMessage;
         }
 
-        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(CyletraReturnEnum @return, Acmp.AcmpEepromAddress pSelfAddress, IntPtr pSelf)
+        public static APhySdkResponseLogMessage CreateResponseLogMessageStatic(CyletraReturnEnum @return, Privito.Communication.Acmp.AcmpEepromAddress pSelfAddress, IntPtr pSelf)
         {
             var responseLogMessage = new APhySdkResponseLogMessage("va7031_acmp_init_eeprom");
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Privito.Common;
 using Privito.Common.Bytes;
 using Privito.Common.Diagnostics;
-using Privito.Common.Enums;
 using Privito.Common.Platform;
 using Privito.Communication.APhy;
 

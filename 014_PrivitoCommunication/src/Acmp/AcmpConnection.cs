@@ -35,9 +35,9 @@ namespace Privito.Communication.Acmp
                 : (ushort)0 /* rate=0 (AUTO) is only applicable for aardvark, for others should be 0 as well because rate is ignored for i2c-dev */;
 
             var handle = APhySdk.acmp_get_or_create_auto(
-                    dev_name: devName,
-                    logical: address.Logical,
-                    physical: address.Physical,
+                    devName: devName,
+                    logAddr: address.Logical,
+                    phyAddr: address.Physical,
                     rate: aarvarrkDefaultRate);
             if (handle == IntPtr.Zero)
             {

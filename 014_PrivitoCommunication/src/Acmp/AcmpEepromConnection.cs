@@ -51,11 +51,11 @@ namespace Privito.Communication.Acmp
         {
             // Rate 0 is passed, so the native layer picks the bus rate.
             var handle = APhySdk.va7031_acmp_create_eeprom(
-                    dev_name: devName,
-                    logical: address.Logical,
-                    physical: address.Physical,
-                    eeprom: address.Eeprom,
-                    rate: 0);
+                    devName: devName,
+                    logicalAddr: address.Logical,
+                    physicalAddr: address.Physical,
+                    eepromAddress: address.Eeprom,
+                    i2cHostRate: 0);
             if (handle == IntPtr.Zero)
             {
                 throw new Exception($"Failed to create acmp eeprom api on \"{devName}\" with address \"{address}\".");

@@ -28,14 +28,14 @@ namespace Privito.Communication.Acmp
 
         public static AcmpFifoConnection Create(string devName, AcmpAddress address)
         {
-            // Created with rate 0, no init file and _sync 0.
+            // Created with I2C rate 0, no SPI device and SPI rate 0.
             var handle = APhySdk.aphy_native_create(
-                    dev_name: devName,
-                    logical: address.Logical,
-                    physical: address.Physical,
-                    rate: 0,
-                    init_file: null,
-                    _sync: 0);
+                    i2cDevName: devName,
+                    logAddr: address.Logical,
+                    phyAddr: address.Physical,
+                    i2cRate: 0,
+                    spiDevName: null,
+                    spiRate: 0);
             if (handle == IntPtr.Zero)
             {
                 throw new Exception($"Failed to create acmp fifo api on \"{devName}\" with address \"{address}\".");

@@ -13,7 +13,7 @@ namespace Privito.Communication.Acmp
     /// </summary>
     public class AcmpInterface : IInterface
     {
-        public const int AARDVARK_DEFAULT_RATE = 400;
+        public const ushort AARDVARK_DEFAULT_RATE = 400;
 
         private readonly AcmpPortName _def;
         private readonly string _alias;

@@ -1,5 +1,4 @@
 using System;
-using Privito.Common.Processes;
 
 namespace Privito.Communication.Acmp
 {

@@ -62,9 +62,9 @@ public class HidPortWindows : HidPort
       throw new Exception("HID device \"" + _portName.NativeName + "\" does not exist." + scannedInfo);
     }
 
-    // NativeName is the generated "hn{index}zu" label from GetPortsInfo, not the device path
-    // stored as the request name, and CreateFile is given this label.
-    string path = port.NativeName;
+    // NativeName is the generated "hn{index}zu" label from GetPortsInfo; CreateFile is given the
+    // device path, which GetPortsInfo stores as the port's Name.
+    string path = port.Name;
     // The overlapped flag is fixed into the handle when it is opened, so it must agree with the
     // Read and Write path chosen later.
     int overlappedFlag = _useAsyncReadWrite ? FILE_FLAG_OVERLAPPED : 0;
@@ -913,7 +913,7 @@ public class HidPortWindows : HidPort
                 string willNeverBeUsed = "";
                 workingHidPorts.Add(new HidPortInfo(
                   nativeName: $"hn{newIndex}zu",
-                  requestName: detailedInterfaceData.DevicePath,
+                  name: detailedInterfaceData.DevicePath,
                   description: willNeverBeUsed));
               }
             }

@@ -7,7 +7,7 @@ namespace Privito.Communication.Hid
     /// <summary>
     /// Responsible for USB Hub port address enumeration.
     /// </summary>
-    public static class Kernel32Wrapper
+    public static partial class Kernel32Wrapper
     {
         /// <summary>
         /// This struct has an 18-byte sequential layout that the Parse methods skip over by size.

@@ -7,5 +7,11 @@ public enum HifCommandType : ushort
 {
     Get = 0,
     Set = 1,
-    GetP = 2
+    GetP = 2,
+
+    // Other spellings used by the callers.
+    CONTENT_GET = Get,
+    Read = Get,
+    CONTENT_SET = Set,
+    Write = Set
 }

@@ -11,4 +11,8 @@ public enum HifReturnCode : ushort
     CommandFailed, // 0x63
     CommandReady, // 0x64
     CommandNotReady, // 0x65
+
+    // Other spellings used by the programs.
+    Ok = CommandReady,
+    WaitForCompletion = CommandNotReady,
 }

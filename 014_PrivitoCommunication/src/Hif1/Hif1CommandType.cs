@@ -112,6 +112,37 @@ namespace Privito.Communication.Hif1
         WriteHdcdLoadBuffer,
 
         [Hif1CommandInfo("13", "93", 2, 0)]
-        WriteHdcd
+        WriteHdcd,
+
+        // The names the 008 command classes use; each is the member above that its command sends.
+        EPROM_WRITE_COMMAND = EpromWriteSetAddress,
+        EPROM_WRITE_FAST_COMMAND = EpromWriteFastSetAddress,
+        EPROM_WRITE_WRITE = EpromWrite,
+        EPROM_WRITE_STOP = EpromWriteStop,
+        EPROM_READ_COMMAND = EpromReadSetAddress,
+        EPROM_READ_READ = EpromRead,
+        EPROM_READ_STOP = EpromReadStop,
+        EPROM_ERASE_COMMAND = EpromErase,
+        RESET_COMMAND = Reset,
+        MEMORY_WRITE_PROTECTION = MemoryWriteProtection,
+        GetWriteProtectionStatus = GetMemoryWriteProtection,
+        GET_INFO = GetFirmwareInfo,
+        GetHpd5VStatus = GetHpd5Volt,
+        GET_MSE = GetMse,
+        GET_MAX_ERROR = GetMaxError,
+        CLEAR_MAX_ERROR = ClearMaxError,
+        GetBER = GetBer,
+        Read_Reg_Local = ReadRegLocal,
+        Read_Reg_Remote_SetAddress = ReadRegRemoteSetAddress,
+        Read_Reg_Remote = ReadRegRemote,
+        Write_Reg_SetAddress = WriteRegSetAddress,
+        Write_Reg = WriteReg,
+        SAFE_BURN_START = SafeBurnStart,
+        SAFE_BURN_START_VALIDATION = SafeBurnStartValidation,
+        GET_SAFE_BURN_SUPPORT = SafeBurnSupport,
+        GET_LINK = GetLinkStatus,
+        GET_HDMI_STATUS = GetHdmiStatus,
+        GET_OPERATION_MODE = GetOperationMode,
+        Cable_Length = GetCableLength
     }
 }

@@ -92,7 +92,7 @@ namespace Privito.Communication.Hif1
                 var hdcdCommand = transaction.Commands.First();
                 var response = SingleExchange(hdcdCommand, context);
                 var functionField = (int)response[0];
-                var entityId = Packer.GetUInt16(response, index: 1);
+                var entityId = Packer.GetUInt16(response, offset: 1);
                 var hdcdRepeat = Math.Max(functionField / 4, 1);
                 var dataCommands = transaction.Commands.Skip(1).ToArray();
                 if (hdcdRepeat != dataCommands.Length)

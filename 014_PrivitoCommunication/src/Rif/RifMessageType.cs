@@ -1,13 +1,14 @@
 namespace Privito.Communication.Rif
 {
     /// <summary>
-    /// Values are the leading byte identifying a message kind; 0xA4 to 0xAE are unassigned here.
+    /// Values are the leading byte identifying a message kind; 0xA5 to 0xAE are unassigned here.
     /// </summary>
     public enum RifMessageType : byte
     {
         Log = 0xA1,
         Vcp = 0xA2,
         MultipleLog = 0xA3,
+        MultipleVcp = 0xA4,
         LogWithTimestamp = 0xAF
     }
 }

@@ -57,7 +57,7 @@ namespace Privito.Communication.Server
                 version: 1,
                 port: definition,
                 protocol: protocol,
-                buffer: payload,
+                payload: payload,
                 expectedResponseLength: context.Options.ExpectedResponseLength,
                 rate: context.Options.Rate);
         }

@@ -13,6 +13,9 @@ namespace Privito.Communication.Vcp
         InvalidVcpSubType = 5,
         InvalidStartByte = 6,
         ResponseNotReady = 7,
-        UnknownSubsystemId = 8
+        UnknownSubsystemId = 8,
+
+        // Other spelling used by the programs.
+        Ok = Acknowledgement
     }
 }

@@ -6,6 +6,10 @@ namespace Privito.Communication.Vcp
         /// Selects how the transported payload is framed.
         /// </summary>
         Tlv,
-        VcpFrame
+        VcpFrame,
+
+        // The callers' names for a payload that goes out as it is (already a whole VCP frame).
+        Rif = VcpFrame,
+        Raw = VcpFrame
     }
 }

@@ -5,6 +5,9 @@ namespace Privito.Communication.Vcp
         /// <summary>
         /// Zero is the only defined type.
         /// </summary>
-        HostIf = 0
+        HostIf = 0,
+
+        // Other spelling used by the programs.
+        Hif = HostIf
     }
 }

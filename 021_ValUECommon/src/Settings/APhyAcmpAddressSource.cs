@@ -7,5 +7,7 @@ namespace ValUE.Common.Settings
     {
         DeviceTree,
         Custom,
+        Manual = DeviceTree,
+        Default = DeviceTree,
     }
 }

@@ -7,5 +7,8 @@ namespace ValUE.Common.Settings
     {
         All,
         Custom,
+        Auto = All,
+        Common = All,
+        Default = All,
     }
 }

@@ -7,6 +7,9 @@ namespace ValUE.Common.Settings
     {
         None,
         Short,
-        Long
+        Long,
+        ShortUserLog = Short,
+        LongDebugLog = Long,
+        Hex = Short
     }
 }

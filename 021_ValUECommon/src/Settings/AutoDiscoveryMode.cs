@@ -19,5 +19,8 @@ namespace ValUE.Common.Settings
         /// Automatic discovery of devices is disabled
         /// </summary>
         Never = 2,
+
+        Enabled = Always,
+        Auto = Always,
     }
 }

@@ -10,6 +10,9 @@ namespace ValUE.Common.Settings
         /// </summary>
         Disabled = 0,
         I2c = 1,
-        Acmp = 2
+        Acmp = 2,
+        Device = I2c,
+        APhy = Acmp,
+        Enabled = I2c
     }
 }

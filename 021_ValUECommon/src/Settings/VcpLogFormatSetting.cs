@@ -19,6 +19,8 @@ namespace ValUE.Common.Settings
         /// Messages will be formatted as: transfer, parity error, framing error, overflow error, direction and data.
         /// </summary>
         Long,
+
+        Hex = Short,
     }
 
     /// <summary>

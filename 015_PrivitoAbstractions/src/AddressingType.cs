@@ -1,0 +1,11 @@
+namespace Privito.Abstractions
+{
+    public enum AddressingType
+    {
+        Undefined,
+        Vcp,
+        Hif1,
+        DbgPort,
+        Automatic,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Privito.Abstractions
+{
+    public enum EpromInterfaceType
+    {
+        Standard,
+        TinyEprom,
+    }
+}

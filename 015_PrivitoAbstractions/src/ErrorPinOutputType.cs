@@ -1,0 +1,12 @@
+namespace Privito.Abstractions
+{
+    public enum ErrorPinOutputType
+    {
+        Disabled,
+        HighImpedance,
+        Level,
+        Pulse,
+        Sink,
+        Source,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Privito.Abstractions
+{
+    public enum FiberPortStatus
+    {
+        OFF,
+        NoPhase,
+        Operational,
+        Enabled,
+        Disabled,
+        GpioBased,
+    }
+}

@@ -1,0 +1,29 @@
+namespace Privito.Abstractions
+{
+    public enum SymbolRate
+    {
+        None,
+        Msps62_5,
+        Msps125,
+        Msps250,
+        Msps333,
+        Msps500,
+        Msps1000,
+        DP162,
+        DP216,
+        DP270,
+        DP324,
+        DP540,
+        Pixel18bit,
+        Pixel20_8bit,
+        Pixel24_2bit,
+        Pixel30bit,
+        Pixel36bit,
+        Mhz24,
+        Mhz44Dot1,
+        Mhz48,
+        Autoselect,
+        NotSupported,
+        Unknown,
+    }
+}
