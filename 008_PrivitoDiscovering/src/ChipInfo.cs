@@ -91,6 +91,9 @@ public class ChipInfo : IChip {
   public ChipGender Gender { get; set; }
   public Va70xxDeviceIdEnum APhyDeviceType { get; set; }
   public DeviceStateEnum APhyDeviceState { get; set; }
+  public HostStateEnum APhyHostState { get; set; }
+  public HostStateEnum APhyHostDeviceState { get; set; }
+  public IAPhyApp APhyApp { get; set; } = APhyAppInfo.Empty;
   public ChipInfo? HdbtPartner { get; set; }
   public ChipInfo? APhyPartner { get; set; }
   public ushort? APhyPartnerPortId { get; set; }

@@ -9,6 +9,10 @@ namespace Privito.Discovering {
 			_message = message;
 		}
 
+		public static DiscoveryLogMessage New(string message) {
+			return new DiscoveryLogMessage(message);
+		}
+
 		public override string ToString() {
 			return _message;
 		}

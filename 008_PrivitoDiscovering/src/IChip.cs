@@ -19,6 +19,7 @@ public interface IChip
     ChipSide Side { get; }
     ChipGender Gender { get; }
     IFirmware Firmware { get; }
+    IAPhyApp APhyApp { get; }
     ChipIdentity UniqueId { get; }
     UsbMode Usb2Mode { get; }
     UsbMode Usb3Mode { get; }

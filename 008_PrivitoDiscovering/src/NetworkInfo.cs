@@ -21,6 +21,13 @@ namespace Privito.Discovering
         public NetworkAddress LocalAddress { get; set; }
         public ProtocolType Protocol { get; set; }
 
+        public APhyAppVersion APhyVa7044AppVersion { get; set; } = APhyAppVersion.Empty;
+        public string APhyVa7044DriverVersion { get; set; }
+        public string APhyVa7044DriverLibVersion { get; set; }
+        public APhyAppVersion APhyVa7031AppVersion { get; set; } = APhyAppVersion.Empty;
+        public string APhyVa7031DriverVersion { get; set; }
+        public string APhyVa7031DriverLibVersion { get; set; }
+
         public UnitInfo[] Units { get; } = new UnitInfo[0];
         public LinkInfo[] Links { get; } = new LinkInfo[0];
         

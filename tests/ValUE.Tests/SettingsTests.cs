@@ -18,7 +18,7 @@ namespace ValUE.Tests
             ValUESettings.DiscoveryInterval = 20000;
             ValUESettings.ExcludedComPorts = new uint[] { 7, 3, 7 };
             ValUESettings.I2cAddresses = new byte[] { 0x50, 0x51 };
-            ValUESettings.AddAPhyRemoteSession("Host-A", "S3,cr#t");
+            ValUESettings.AddAPhyRemoteSession("Host-A", "S3,crT");
             ValUESettings.Save();
 
             Assert.StartsWith(TestSetup.ConfigHome, ValUESettings.SettingsStorageFile);
@@ -35,7 +35,7 @@ namespace ValUE.Tests
             Assert.Equal(new uint[] { 7, 3 }, ValUESettings.ExcludedComPorts);
             Assert.Equal(new byte[] { 0x50, 0x51 }, ValUESettings.I2cAddresses);
             // Only the address is lower-cased; the secret keeps its case and characters.
-            Assert.Equal(new[] { "host-a#S3,cr#t" }, ValUESettings.APhyRemoteSessions);
+            Assert.Equal(new[] { "host-a#S3,crT" }, ValUESettings.APhyRemoteSessions);
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace ValUE.Tests
             Directory.CreateDirectory(ConfigHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
             Environment.SetEnvironmentVariable("APPDATA", ConfigHome);
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(ConfigHome, true);
         }
     }
 }

@@ -286,6 +286,11 @@ namespace Privito.DeviceTree.Dts
         String,
         StringArray,
         ByteData,
-        CellData
+        CellData,
+
+        // Other names of the same kinds, as the DTSI editor calls them.
+        Array32 = StringArray,
+        Bytestring = ByteData,
+        Hexlist = CellData
     }
 }

@@ -288,7 +288,7 @@ namespace Privito.DeviceTree.Dts
         /// A new dictionary is built on every access. Booleans render as empty text, and cell and
         /// byte data are shown in their source brackets.
         /// </summary>
-        private static Dictionary<DtsPropertyKind, Func<object, string>> ValueMapper =>
+        internal static Dictionary<DtsPropertyKind, Func<object, string>> ValueMapper =>
             new Dictionary<DtsPropertyKind, Func<object, string>>() {
             { DtsPropertyKind.Boolean,   (_) => ""},
             { DtsPropertyKind.String,   (v) => $"\"{v}\""},
@@ -301,7 +301,7 @@ namespace Privito.DeviceTree.Dts
         private static DtPropertyInfo ToDeviceTreeProperty(DtsProperty prop)
         {
             // A property kind missing from ValueMapper throws KeyNotFoundException.
-            return new DtPropertyInfo(prop.Name, prop.RawValue, ValueMapper[prop.Kind].Invoke(prop.Value));
+            return new DtPropertyInfo(prop.Name, prop.RawValue, prop.GetValue());
         }
 
         public static DeviceTreeInfo Parse2(string text)

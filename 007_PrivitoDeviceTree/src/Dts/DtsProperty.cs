@@ -44,6 +44,12 @@ namespace Privito.DeviceTree.Dts
         public byte[] RawValue => _dtsValue.RawValue;
 
         /// <summary>
+        /// The value as DTS text: strings quoted, byte data in [..], cells in &lt;..&gt;, empty for a
+        /// boolean property.
+        /// </summary>
+        public string GetValue() => DtsParser.ValueMapper[Kind].Invoke(Value);
+
+        /// <summary>
         /// The dts property identifier specifically
         /// </summary>
         public new DtsPropertyIdentifier Identifier => base.Identifier as DtsPropertyIdentifier;

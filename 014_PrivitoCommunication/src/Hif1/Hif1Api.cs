@@ -38,7 +38,7 @@ namespace Privito.Communication.Hif1
             return TransportHub.GetOrCreate(port).CreateHif1Api();
         }
 
-        private TransportContext CreateContext(System.Action<TransportContextOptions> configure)
+        private TransportContext CreateContext(Action<TransportContextOptions> configure)
         {
             return TransportContext.Create(configure).ApplyCommunicationOptions(Transport.PortDefinition);
         }

@@ -33,6 +33,9 @@ namespace Privito.Communication.Server
         Help,
 
         [EnumMember(Value = "undefined")]
-        Undefined
+        Undefined,
+
+        [EnumMember(Value = "request-parse-failure")]
+        RequestParseFailure
     }
 }

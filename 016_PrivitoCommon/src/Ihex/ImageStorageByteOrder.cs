@@ -2,7 +2,8 @@ namespace Privito.Common.Ihex
 {
     /// <summary>
     /// Word byte order of a storage. Adapters whose order differs from their storage's reverse each
-    /// 32-bit word. .hex and binary files are Direct; .upt and .ihex files are Reversed.
+    /// 32-bit word. .hex and binary files are Direct; .upt and .ihex files are Reversed. An image is
+    /// read in Intel HEX order, which is the Direct order of a .hex file.
     /// </summary>
     public enum ImageStorageByteOrder
     {
@@ -11,6 +12,6 @@ namespace Privito.Common.Ihex
         AsIs = Direct,
         BigEndian = Direct,
         LittleEndian = Reversed,
-        IntelLittleEndian = Reversed,
+        IntelLittleEndian = Direct,
     }
 }

@@ -79,6 +79,14 @@ namespace Privito.Communication.Server.Commands
         {
             return JsonConvert.DeserializeObject<TPayload>(data);
         }
+
+        /// <summary>
+        /// The wire form: the command as its EnumMember name, e.g. {"command":"ports","args":{...}}.
+        /// </summary>
+        public string ToJson(bool withIndents)
+        {
+            return JsonConvert.SerializeObject(this, withIndents ? Formatting.Indented : Formatting.None, new Newtonsoft.Json.Converters.StringEnumConverter());
+        }
     }
 
     public class ServerCommandFrame
