@@ -1,7 +1,7 @@
 namespace Privito.Discovering;
 
 using System;
-using APhy = Privito.Communication.APhy;
+using CommAPhy = Privito.Communication.APhy;
 
 /// <summary>
 /// Holds one cable fault found by either diagnostics source, together with its readable text and
@@ -25,7 +25,7 @@ public class CableDiagnosticsIssueInfo {
     IsCritical = IsCriticalType(type);
   }
 
-  public CableDiagnosticsIssueInfo(APhy.DetectionTypeEnum type, float distance) {
+  public CableDiagnosticsIssueInfo(CommAPhy.DetectionTypeEnum type, float distance) {
     _type = type;
     Distance = distance;
     Description = GetDescription(type);
@@ -44,14 +44,14 @@ public class CableDiagnosticsIssueInfo {
     };
   }
 
-  public static string GetDescription(APhy.DetectionTypeEnum type) {
+  public static string GetDescription(CommAPhy.DetectionTypeEnum type) {
     return type switch {
-      APhy.DetectionTypeEnum.HighImpedance => "High Impedance",
-      APhy.DetectionTypeEnum.LowImpedance => "Low Impedance",
-      APhy.DetectionTypeEnum.OpenCircuit => "Open Circuit",
-      APhy.DetectionTypeEnum.ShortCircuit => "Short Circuit",
-      APhy.DetectionTypeEnum.Undefined or
-      APhy.DetectionTypeEnum.PresentButInvalid => type.ToString(),
+      CommAPhy.DetectionTypeEnum.HighImpedance => "High Impedance",
+      CommAPhy.DetectionTypeEnum.LowImpedance => "Low Impedance",
+      CommAPhy.DetectionTypeEnum.OpenCircuit => "Open Circuit",
+      CommAPhy.DetectionTypeEnum.ShortCircuit => "Short Circuit",
+      CommAPhy.DetectionTypeEnum.Undefined or
+      CommAPhy.DetectionTypeEnum.PresentButInvalid => type.ToString(),
       _ => throw new Exception($"Unexpected ${nameof(CableDiagnosticsIssueType)} enum member: {type}."),
     };
   }
@@ -67,10 +67,10 @@ public class CableDiagnosticsIssueInfo {
       type == CableDiagnosticsIssueType.DifferentialPairOpen;
   }
 
-  public static bool IsCriticalType(APhy.DetectionTypeEnum type) {
+  public static bool IsCriticalType(CommAPhy.DetectionTypeEnum type) {
     return
-      type == APhy.DetectionTypeEnum.OpenCircuit ||
-      type == APhy.DetectionTypeEnum.ShortCircuit;
+      type == CommAPhy.DetectionTypeEnum.OpenCircuit ||
+      type == CommAPhy.DetectionTypeEnum.ShortCircuit;
   }
 
 }

@@ -16,6 +16,7 @@ namespace Privito.Discovering
         public LocalDetectorFsm Fsm { get; }
         public IDiscoveryLog DiscoveryLog { get; }
         public APhyDeviceTree DeviceTree { get; }
+        public IAPhyAppTopology APhyTopology { get; set; }
 
         public ChipInfo Chip { get; set; }
 
@@ -105,6 +106,7 @@ namespace Privito.Discovering
                 InterfaceType.Ethernet => new EthernetLocalDetectorFsm(detector),
                 InterfaceType.Dte => new DteLocalDetectorFsm(detector),
                 InterfaceType.Mezzanine => new AcmpLocalDetectorFsm(detector),
+                InterfaceType.APhyApp => new APhyLocalDetectorFsm(detector),
                 _ => throw new InvalidOperationException("Invalid InterfaceType: " + detector.Port.Interface.Type),
             };
         }

@@ -38,11 +38,16 @@ namespace Privito.Discovering
         /// The HDBT check comes before the ACMP check, so an HDBT chip on an ACMP interface uses
         /// the HDBT detector.
         /// </summary>
-        public static NetworkDetector Create(IPortConnection port, IDiscoveryLog log, LocalInfo local, APhyDeviceTree dt)
+        public static NetworkDetector Create(IPortConnection port, IDiscoveryLog log, LocalInfo local, APhyDeviceTree dt, IAPhyAppTopology topology = null)
         {
             if (local is not null && local.Chip.Family.IsHdbt())
             {
                 return new HdbtNetworkDetector(port, log, local);
+            }
+
+            if (port.Interface.Type.IsAPhyApp())
+            {
+                return new APhyAppNetworkDetector(port, local, dt, topology);
             }
 
             if (port.Interface.Type.IsAcmp())

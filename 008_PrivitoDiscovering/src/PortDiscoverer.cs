@@ -17,18 +17,25 @@ namespace Privito.Discovering
         {
         }
 
-        public PortDiscoverer(IPortConnection port, APhyDeviceTree dt)
+        public PortDiscoverer(IPortConnection port, APhyDeviceTree dt) : this(port, dt, null)
+        {
+        }
+
+        public PortDiscoverer(IPortConnection port, APhyDeviceTree dt, IAPhyAppTopology topology)
         {
             Port = port;
             DeviceTree = dt;
+            APhyTopology = topology;
         }
+
+        public IAPhyAppTopology APhyTopology { get; }
 
         public NetworkInfo Discover(Abstractions.IFirmware localFirmware = null, IDiscoveryLog log = null)
         {
-            var localDetector = new LocalDetector(Port, log, DeviceTree);
+            var localDetector = new LocalDetector(Port, log, DeviceTree) { APhyTopology = APhyTopology };
             var localInfo = localDetector.Detect(Port.Protocol, localFirmware);
 
-            var network = NetworkDetector.Create(Port, log, localInfo, DeviceTree).Detect();
+            var network = NetworkDetector.Create(Port, log, localInfo, DeviceTree, APhyTopology).Detect();
 
             foreach (var link in network.Links)
             {

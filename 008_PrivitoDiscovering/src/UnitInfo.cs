@@ -95,6 +95,8 @@ namespace Privito.Discovering
 
         IFirmware IChip.Firmware => Firmware;
 
+        IAPhyApp IChip.APhyApp => APhyAppInfo.Empty;
+
         ChipIdentity IChip.UniqueId => ChipIdentity.Empty;
 
         UsbMode IChip.Usb2Mode => UsbMode.Unspecified;

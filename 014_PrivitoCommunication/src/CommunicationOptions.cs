@@ -76,19 +76,27 @@ namespace Privito.Communication
 
         public int this[string port]
         {
-            get { lock (_rates) return port != null && _rates.TryGetValue(Key(port), out var rate) ? rate : DefaultRate; }
+            get { return Get(port == null ? null : Key(port)); }
             set { lock (_rates) _rates[Key(port)] = value; }
         }
 
+        /// <summary>
+        /// A PortName already prints its canonical form, so it is not parsed again.
+        /// </summary>
         public int this[PortName port]
         {
-            get { return this[port?.ToString()]; }
-            set { this[port.ToString()] = value; }
+            get { return Get(port?.ToString()); }
+            set { lock (_rates) _rates[port.ToString()] = value; }
         }
 
         public void Clear()
         {
             lock (_rates) _rates.Clear();
+        }
+
+        private int Get(string key)
+        {
+            lock (_rates) return key != null && _rates.TryGetValue(key, out var rate) ? rate : DefaultRate;
         }
 
         /// <summary>

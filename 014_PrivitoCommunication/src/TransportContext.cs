@@ -35,8 +35,8 @@ namespace Privito.Communication
         }
 
         /// <summary>
-        /// Sets the UART rate of the port (or of the serial console an ACMP terminal port runs on)
-        /// unless the caller already chose one.
+        /// Sets the UART rate that CommunicationOptions gives the port (or the serial console an ACMP
+        /// terminal port runs on), so a rate changed there reaches contexts applied again.
         /// </summary>
         public TransportContext ApplyCommunicationOptions(PortName port)
         {
@@ -47,10 +47,7 @@ namespace Privito.Communication
 
             if (port != null && port.Interface == InterfaceType.Uart && port.IsLocal)
             {
-                if (!Options.Rate.HasValue)
-                {
-                    Options.Rate = CommunicationOptions.UartBaudRates[port];
-                }
+                Options.Rate = CommunicationOptions.UartBaudRates[port];
             }
 
             return this;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using ValUE.Common;
 using ValUE.Common.Settings;
 using System.Linq;
 using Privito.Common.PubSubEvents;

@@ -15,9 +15,16 @@ namespace TordeNo.Tests
     // One server at a time: the pipe name TORDENO_PIPE is fixed, so the tests of this class run in turn.
     public class TordeNoTests
     {
-        static readonly string ConfigHome = Path.Combine(Path.GetTempPath(), "tordeno-tests-" + Environment.ProcessId);
+        static readonly string ConfigHome = Path.Combine(Path.GetTempPath(), "tordeno-tests");
+        static readonly string ConfigFile = Path.Combine(ConfigHome, "Privito", "TordeNo", "TordeNo.vconfig");
 
-        static TordeNoTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+        // the server keeps its configuration under XDG_CONFIG_HOME; .NET uses that folder only once it exists
+        static TordeNoTests()
+        {
+            Directory.CreateDirectory(ConfigHome);
+            if (File.Exists(ConfigFile)) File.Delete(ConfigFile);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+        }
 
         static int FreePort()
         {
@@ -113,7 +120,7 @@ namespace TordeNo.Tests
         {
             using var server = new Server("127.0.0.1");
             // the configuration file is written with defaults when missing
-            Assert.True(File.Exists(Path.Combine(ConfigHome, "Privito", "TordeNo", "TordeNo.vconfig")));
+            Assert.True(File.Exists(ConfigFile));
 
             Assert.Equal(server.Address, LocalServerPipe.RunRequest(ServerPipeMessage.GET_ADDRESS_REQUEST));
             Assert.False(server.Main.IsCompleted);

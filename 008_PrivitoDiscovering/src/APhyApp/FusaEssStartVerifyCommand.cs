@@ -1,6 +1,5 @@
 using Privito.Common.Bytes;
 using Privito.Communication.APhy;
-using Privito.Discovering.ChipApi;
 using System.Collections.Generic;
 
 namespace Privito.Discovering.APhyApp

@@ -1,5 +1,4 @@
 using Privito.Communication.APhy;
-using Privito.Discovering.ChipApi;
 using System.Collections.Generic;
 using Privito.Common.Bytes;
 

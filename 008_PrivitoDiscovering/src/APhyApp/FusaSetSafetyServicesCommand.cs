@@ -1,7 +1,6 @@
 using Privito.Common.Bytes;
 using Privito.Communication.APhy;
 using System;
-using Privito.Discovering.ChipApi;
 using System.Collections.Generic;
 
 namespace Privito.Discovering.APhyApp

@@ -10,7 +10,6 @@ using Privito.Regs;
 using Privito.Regs.Apb;
 using Privito.Regs.APhy;
 using Privito.Regs.Hif;
-using Packet = Privito.Communication.Packet;
 using Privito.Common;
 
 namespace Privito.Discovering.Hif

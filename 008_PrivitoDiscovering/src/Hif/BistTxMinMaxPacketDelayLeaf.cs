@@ -3,7 +3,6 @@ using Privito.Common.Bytes;
 using Privito.Leaves;
 using System.Collections.Generic;
 using System.Linq;
-using Privito.Communication.Messages;
 using Privito.Abstractions;
 
 namespace Privito.Discovering.Hif

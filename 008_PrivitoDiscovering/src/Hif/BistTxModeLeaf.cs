@@ -3,7 +3,6 @@ using Privito.Leaves;
 using Privito.Common.Bytes;
 using System.Collections.Generic;
 using System.Linq;
-using Privito.Communication.Messages;
 using Privito.Abstractions;
 
 namespace Privito.Discovering.Hif

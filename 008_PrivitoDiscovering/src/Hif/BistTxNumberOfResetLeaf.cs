@@ -1,4 +1,3 @@
-using Privito.Communication.Messages;
 using Privito.Leaves;
 using System;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Privito.Abstractions;
 using Privito.Leaves;
-using Privito.Communication.Messages;
 
 namespace Privito.Discovering.Hif
 {

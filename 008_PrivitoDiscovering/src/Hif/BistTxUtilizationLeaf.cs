@@ -2,7 +2,6 @@ using System;
 using Privito.Leaves;
 using System.Collections.Generic;
 using System.Linq;
-using Privito.Communication.Messages;
 
 namespace Privito.Discovering.Hif
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Privito.Leaves;
 
-using Privito.Communication.Messages;
 
 namespace Privito.Discovering.Hif
 {

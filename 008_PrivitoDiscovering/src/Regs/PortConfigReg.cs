@@ -1,12 +1,11 @@
 using Privito.Regs;
-using Privito.Utilities;
 
 namespace Privito.Discovering.Regs
 {
     /// <summary>
     /// One register definition per port index 0..3, spaced 2048 apart, e.g. 36868 + 2048 = 38916.
     /// </summary>
-    [RegDefinition(36868, 0)]
+    [RegDefinition(36868, (byte)0)]
     [RegDefinition(38916, 1)]
     [RegDefinition(40964, 2)]
     [RegDefinition(43012, 3)]

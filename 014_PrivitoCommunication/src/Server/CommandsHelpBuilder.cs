@@ -52,9 +52,9 @@ namespace Privito.Communication.Server
             var attribute = typeof(ServerCommand).GetMember(request.Command.ToString())[0].GetCustomAttributes(false).Cast<EnumMemberAttribute>();
             var command = $"--command {attribute.Single().Value}";
             var args = string.Empty;
-            // Inherited attributes are included, and every class attribute is treated as an
-            // ArgumentInfoAttribute.
-            var parameters = requestType.GetCustomAttributes(true);
+            // Inherited attributes are included; only the ArgumentInfoAttribute ones are read (the
+            // compiler adds others, such as NullableContextAttribute).
+            var parameters = requestType.GetCustomAttributes(typeof(ArgumentInfoAttribute), true);
             if (parameters.Length > 0)
             {
                 var list = new List<string>();

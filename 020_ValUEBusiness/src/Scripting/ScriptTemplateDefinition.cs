@@ -101,7 +101,7 @@ namespace ValUE.Business.Scripting
 
             // Level None means the template applies to every chip of a matching edition, with no
             // family or protocol check.
-            if (Config.Level == UserLevel.None)
+            if (Config.Level == PluginLevel.None)
             {
                 return true;
             }
@@ -115,7 +115,7 @@ namespace ValUE.Business.Scripting
                 return false;
             }
 
-            return Config.Level == UserLevel.None || Config.IsOnlineToolsLevel;
+            return Config.Level == PluginLevel.None || Config.IsOnlineToolsLevel;
         }
         void UpdateMetadata()
         {

@@ -103,6 +103,11 @@ namespace Privito.Communication.Server.Commands
         [JsonProperty("args")]
         public Dictionary<string, string> Args { get; set; }
 
+        public string ToJson(bool withIndents)
+        {
+            return JsonConvert.SerializeObject(this, withIndents ? Formatting.Indented : Formatting.None);
+        }
+
         /// <summary>
         /// Goes through an XML tree so that nested or array-valued args flatten into strings. A
         /// JSON array under one key becomes repeated elements, which are joined with commas, e.g.

@@ -135,14 +135,23 @@ namespace Privito.Communication.Server.Tcp
         /// </summary>
         private ServerCommandResponse Run(ServerCommandRequest request)
         {
+            var reply = RunCommand(new ServerCommandContainer(request.ToJson(withIndents: false)));
+            var response = ServerCommandResponse.Parse(reply.Payload);
+            response.Validate();
+            return response;
+        }
+
+        /// <summary>
+        /// Sends one framed command as it is and returns the server's framed reply unchecked.
+        /// </summary>
+        public ServerCommandContainer RunCommand(ServerCommandContainer command)
+        {
             lock (_lock)
             {
-                var container = new ServerCommandContainer(request.ToJson(withIndents: false));
-                string reply;
                 try
                 {
-                    _channel.Send(container.ToBytes());
-                    reply = ReceiveFrame();
+                    _channel.Send(command.ToBytes());
+                    return ServerCommandContainer.Parse(ReceiveFrame());
                 }
                 catch
                 {
@@ -151,10 +160,6 @@ namespace Privito.Communication.Server.Tcp
                     _channel.Close();
                     throw;
                 }
-
-                var response = ServerCommandResponse.Parse(ServerCommandContainer.Parse(reply).Payload);
-                response.Validate();
-                return response;
             }
         }
 
