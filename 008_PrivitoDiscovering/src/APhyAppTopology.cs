@@ -49,7 +49,7 @@ namespace Privito.Discovering
                 return;
             }
 
-            var basic = APhyAppApi.Create(_def);
+            var basic = APhyAppApi.Create((PortName)_def);
 
             try
             {

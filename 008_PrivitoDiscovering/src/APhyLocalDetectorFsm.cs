@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Privito.Communication;
+using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
 using Privito.Discovering.APhy;
 using Privito.Discovering.APhyApp;

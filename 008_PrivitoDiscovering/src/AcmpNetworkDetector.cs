@@ -79,7 +79,7 @@ namespace Privito.Discovering
                 // matching uses their handles.
                 ResolveVa7031Ports(DeviceTree, units);
                 var links = ResolveLinks(units);
-                network = new NetworkInfo(detectingSource: null, chip.Address, units.ToArray(), links.ToArray()) { Protocol = protocol };
+                network = new NetworkInfo(ddm: null, chip.Address, units.ToArray(), links.ToArray()) { Protocol = protocol };
             }
             return network;
         }

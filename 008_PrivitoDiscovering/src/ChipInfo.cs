@@ -94,6 +94,7 @@ public class ChipInfo : IChip {
   public HostStateEnum APhyHostState { get; set; }
   public HostStateEnum APhyHostDeviceState { get; set; }
   public IAPhyApp APhyApp { get; set; } = APhyAppInfo.Empty;
+  public SpiCsModeEnum SpiCsMode { get; set; } = SpiCsModeEnum.ALWAYS_DRIVEN;
   public ChipInfo? HdbtPartner { get; set; }
   public ChipInfo? APhyPartner { get; set; }
   public ushort? APhyPartnerPortId { get; set; }

@@ -57,13 +57,13 @@ namespace Privito.Discovering
             }
 
             // detect remote chip if supported
-            if (this.SupportsRemote(localProt))
+            if (SupportsRemote(localProt))
             {
                 // try to detect identical board comunication
                 var chain = (ChainInfo)null;
                 // The wait state was already rejected above, so only the chain support check can
                 // skip this block.
-                if (local.Firmware.IsWaitState == false && this.SupportsChain(local.Firmware))
+                if (local.Firmware.IsWaitState == false && SupportsChain(local.Firmware))
                 {
                     chain = this.DetectChain(api, local);
                     if (chain != null)
@@ -87,7 +87,7 @@ namespace Privito.Discovering
                     {
                         this.ResolvePorts(local, remote);
 
-                        var link = new LinkInfo(local.Address, local.Ports[0].Id, remote.Address, remote.Ports[0].Id);
+                        var link = new LinkInfo(local.Address, local.Ports[0].Id, remote.Address, remote.Ports[0].Id, LinkType.Hdbt);
                         network = new NetworkInfo(null, local.Address, local, remote, new[] { link }) { Protocol = localProt };
                     }
                 }
@@ -231,7 +231,7 @@ namespace Privito.Discovering
                 }
 
                 var remote = new ChipInfo() { Address = Hif1NetworkAddress.Remote };
-                remote.Firmware = api.GetFirmwareInfo(remote, bootloader: false);
+                remote.Firmware = api.GetFirmwareInfo(remote, false);
                 remote.Family = remote.Firmware.Family;
                 // Families without sides are treated as Center, so later code that checks Left or
                 // Right does not act on them.
@@ -273,7 +273,7 @@ namespace Privito.Discovering
                 remote.Type = (remote.Firmware.Family == ChipFamily.Ayalon)
                     ? ((AyalonFirmwareInfo)remote.Firmware).ChipType
                     : api.GetChipType(remote, false);
-                remote.UniqueId = api.GetUniqueChipId(remote, bootloader: false);
+                remote.UniqueId = api.GetUniqueChipId(remote, false);
                 remote.Gender = api.GetGender(remote);
 
                 return remote;

@@ -16,4 +16,11 @@ public enum HdcdEntityId : ushort
     FirmwareInfoExtended = 0xBE1F,
     ClearMaxError = 0xBE27,
     HdmiStatus = 0xBE28,
+
+    // Other spellings used by the HDCD transactions.
+    VENDOR_ID = VendorId,
+    PRODUCT_TYPE = ProductType,
+    DMXV_PRODUCT_TYPE = ProductTypeAyalon,
+    ChipInterfacesBitmap = ChipInterfaces,
+    EntityFwVersion = FirmwareInfoExtended,
 }

@@ -2,6 +2,8 @@ namespace Privito.Discovering
 {
     using System;
     using Privito.Abstractions;
+    using Privito.Communication;
+    using Privito.Communication.APhy;
     using Privito.Communication.Vcp;
 
     public static class IChipExtensions
@@ -163,6 +165,30 @@ namespace Privito.Discovering
         public static bool SupportsUsb3(this IChip chip)
         {
             return chip.Family.In(ChipFamily.Idun, ChipFamily.Nemea);
+        }
+
+        /// <summary>
+        /// B0 parts are told apart by the same revision and firmware rule as IsVa70xxBx.
+        /// </summary>
+        public static bool IsVa70xxB0(this IChip chip)
+        {
+            return chip.IsVa70xxBx();
+        }
+
+        /// <summary>
+        /// The FuSa process on the chip's own device.
+        /// </summary>
+        public static NetworkAddress GetFuSaAddress(this IChip chip)
+        {
+            return ((APhyNetworkAddress)chip.Address).ToFuSaAddress();
+        }
+
+        /// <summary>
+        /// The SPI cs-mode the device tree gives a discovered chip; other chips keep the default.
+        /// </summary>
+        public static SpiCsModeEnum GetSpiCsMode(this IChip chip)
+        {
+            return chip is ChipInfo info ? info.SpiCsMode : SpiCsModeEnum.ALWAYS_DRIVEN;
         }
     }
 }

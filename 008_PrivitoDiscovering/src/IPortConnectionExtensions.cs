@@ -1,5 +1,6 @@
 using Privito.Communication;
 using Privito.Communication.Acmp;
+using Privito.Communication.APhyApp;
 using Privito.Communication.Dbg;
 using Privito.Communication.Hif;
 using Privito.Communication.Hif1;
@@ -53,6 +54,11 @@ namespace Privito.Discovering
         public static AcmpApi CreateAcmpApi(this IPortConnection port)
         {
             return port.Transports.CreateAcmpApi();
+        }
+
+        public static APhyAppApi CreateAPhyApi(this IPortConnection port)
+        {
+            return port.Transports.CreateAPhyApi();
         }
     }
 }

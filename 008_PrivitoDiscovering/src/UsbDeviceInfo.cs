@@ -12,6 +12,11 @@ namespace Privito.Discovering
         public byte[] Usb2Data { get; set; }
         public byte[] Usb3Data { get; set; }
 
+        /// <summary>
+        /// The older leaf's name for the USB 2 data.
+        /// </summary>
+        public byte[] Data { get => Usb2Data; set => Usb2Data = value; }
+
         public bool IsHub { get; set; }
 
         public uint Address { get; set; }

@@ -61,11 +61,24 @@ namespace Privito.Programming
         /// </summary>
         public void EraseFull(IChip target, Common.Progress progress, CancellationToken cancel)
         {
+            Erase(target, () => StartEraseFull(target), progress, cancel);
+        }
+
+        /// <summary>
+        /// Erases one bank, the bank number as Burn gives it, with the same polling as EraseFull.
+        /// </summary>
+        public void EraseBank(IChip target, UInt32 bank, Progress progress, CancellationToken cancel)
+        {
+            Erase(target, () => AcmpApi.FifoVcpSet<EpromLeaf>(x => x.InitEraseBankGen3((Byte)bank)).On(target).Execute(), progress, cancel);
+        }
+
+        private void Erase(IChip target, Action start, Progress progress, CancellationToken cancel)
+        {
             progress.Report(0);
 
             Init(target);
 
-            StartEraseFull(target);
+            start();
 
             var success = false;
 

@@ -7,6 +7,7 @@ using Privito.Communication.Acmp;
 using Privito.Communication;
 using Privito.Discovering;
 using Privito.Discovering.Acmp;
+using Privito.Discovering.Hif;
 using Privito.Images;
 
 namespace Privito.Programming
@@ -154,12 +155,24 @@ namespace Privito.Programming
         {
             try
             {
-                AcmpApi.Reset(target);
+                AcmpApi.SoftwareWarmReset(target);
             }
             catch (Exception ex) when (ex.ContainsAcmpResetIgnoredError())
             {
                 Logs.Get(PortName).Debug("Exception after reset is expected and ignored.", ex);
             }
+        }
+
+        /// <summary>
+        /// As AcmpProgrammingApi.Revert: the IRAM revert goes through the FIFO, then the warm reset
+        /// restarts the chip.
+        /// </summary>
+        public void Revert(IChip target)
+        {
+            var addr = (AcmpNetworkAddress)target.Address;
+            AcmpApi.FifoInit(addr.LogicalAddress, addr.PhysicalAddress);
+            AcmpApi.FifoVcpSet<IramAPhyLeaf>(x => x.InitIramRevert()).On(target).Execute();
+            Reset(target);
         }
 
         public bool IsInternalMode(IChip target)

@@ -6,6 +6,12 @@ namespace Privito.Programming
     public enum DumpMode
     {
         Relative,
-        Absolute
+        Absolute,
+
+        // Other spellings used by the programs: a linear dump of an entire bank starts at 0.
+        Linear = Relative,
+        EntireBank = Relative,
+        GlobalOffset = Relative,
+        AbsoluteOffset = Absolute,
     }
 }

@@ -209,6 +209,40 @@ namespace Privito.Programming
         }
 
         /// <summary>
+        /// Reads back the same 128-byte absolute blocks that Burn writes; the first mismatch
+        /// throws.
+        /// </summary>
+        public void Verify(IChip target, Image image, Progress progress, CancellationToken cancellationToken)
+        {
+            var api = new Hif1Api(Transport);
+            var blocks = image.GetBlocksAbsolute(128, 128).ToList();
+            var progressTotal = new ProgressCounter(progress, blocks.Count);
+            progress.Report(0);
+            foreach (var block in blocks)
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                api.RunCommand<EpromReadSetAddressCommand>(target, c => c.Address = block.Address);
+                VerifyEpromBlock(api, target, block.Data, block.Address);
+                api.RunCommand<EpromReadStopCommand>(target);
+                progressTotal.Increment();
+            }
+
+            progress.Report(100);
+        }
+
+        /// <summary>
+        /// Burns the image's bank (EraseBank with a non-zero bank starts the safe burn), then asks
+        /// the chip to validate the new firmware.
+        /// </summary>
+        public void SafeBurn(IChip target, Image image, Progress progress, CancellationToken cancellationToken)
+        {
+            EraseBank(target, image.BankNumberFromImage(target.Family), progress, cancellationToken);
+            Burn(target, image, progress, cancellationToken);
+            new Hif1Api(Transport).RunCommand<SafeBurnStartValidationCommand>(target);
+            System.Threading.Thread.Sleep(HIF_TIME_WAIT_AFTER_VALIDCOMMAND_MS);
+        }
+
+        /// <summary>
         /// Reads words back one at a time from the chip's current read position and compares them
         /// with data, which must also be a multiple of 4 bytes long.
         /// </summary>

@@ -36,6 +36,7 @@ namespace Privito.Helpers
         private ChipSide _side;
         private ChipGender _gender;
         private IFirmware _firmware;
+        private IAPhyApp _aphyApp;
         private ChipIdentity _uniqueId;
         private UsbMode _usb2Mode;
         private UsbMode _usb3Mode;
@@ -65,6 +66,7 @@ namespace Privito.Helpers
         public ChipSide Side => IsProxyMode ? Owner.Side : _side;
         public ChipGender Gender => IsProxyMode ? Owner.Gender : _gender;
         public IFirmware Firmware => IsProxyMode ? Owner.Firmware : _firmware;
+        public IAPhyApp APhyApp => IsProxyMode ? Owner.APhyApp : _aphyApp;
         public ChipIdentity UniqueId => IsProxyMode ? Owner.UniqueId : _uniqueId;
         public UsbMode Usb2Mode => IsProxyMode ? Owner.Usb2Mode : _usb2Mode;
         public UsbMode Usb3Mode => IsProxyMode ? Owner.Usb3Mode : _usb3Mode;
@@ -102,6 +104,7 @@ namespace Privito.Helpers
             _side = chip.Side;
             _gender = chip.Gender;
             _firmware = chip.Firmware;
+            _aphyApp = chip.APhyApp;
             _uniqueId = chip.UniqueId;
             _usb2Mode = chip.Usb2Mode;
             _usb3Mode = chip.Usb3Mode;

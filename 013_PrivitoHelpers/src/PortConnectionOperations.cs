@@ -30,7 +30,7 @@ internal static class PortConnectionOperations
   internal static uint DbgRead(PortConnection port, string reg, IRegDatabase database)
   {
     var regUri = RegUri.Parse(reg);
-    var regDef = database.GetReg(reg);
+    var regDef = database.GetReg(regUri);
 
     var value = port.DbgRead(regDef.Address);
     if (!regUri.FieldExists)

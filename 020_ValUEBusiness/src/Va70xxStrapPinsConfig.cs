@@ -9,7 +9,7 @@ namespace ValUE.Business {
         private RegApi _regApi;
 
 
-        public APhyCableType APhyCableType { get; protected set; }
+        public APhyCableTypeEnum APhyCableType { get; protected set; }
         public Chip Chip { get; protected set; }
         /// <summary>
         /// Starts as an empty array rather than null, so callers can iterate it before any load.

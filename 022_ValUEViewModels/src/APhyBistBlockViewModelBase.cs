@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Prism.Mvvm;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 

@@ -2,13 +2,11 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel.DataAnnotations;
 using ValUE.Business.Programming;
 using Processor = ValUE.Business.Programming.Processor;
-using Register = Privito.Regs.StdRegister;
 using Microsoft.Win32;
 using Privito.Regs;
 using ValUE.Common;
 using ValUE.Common.Resources;
 using Tools.Mvvm;
-using PropertyChanged;
 using ValUE.Business;
 
 namespace ValUE.ViewModels

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ValUE.Business;
 using System.Collections.ObjectModel;
-using Prism.Mvvm;
 using System.Windows.Input;
 using Tools.Mvvm;
 using Privito.Common.PubSubEvents;

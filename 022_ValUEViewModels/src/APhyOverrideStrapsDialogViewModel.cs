@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Linq;

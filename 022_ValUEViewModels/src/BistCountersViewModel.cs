@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Prism.Mvvm;
 using System.Windows.Input;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

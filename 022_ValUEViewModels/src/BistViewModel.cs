@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using System.Linq;
 using ValUE.Business;
 

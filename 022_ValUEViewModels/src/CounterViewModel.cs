@@ -1,8 +1,6 @@
-using PropertyChanged;
 using ValUE.Business;
 using ValUE.Common;
 using ValUE.Common.Resources;
-using Prism.Mvvm;
 
 namespace ValUE.ViewModels
 {

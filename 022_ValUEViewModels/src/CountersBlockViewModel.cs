@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Privito.Abstractions;
 using ValUE.Business;
-using PropertyChanged;
 using Privito.Images;
-using Prism.Mvvm;
 
 namespace ValUE.ViewModels
 {

@@ -6,7 +6,6 @@ using Privito.Abstractions;
 using ValUE.Business;
 using ValUE.Common;
 using ValUE.Common.Resources;
-using PropertyChanged;
 
 namespace ValUE.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Mvvm;
 using Tools.Mvvm;
 using ValUE.Business;
 using Privito.Common.Threading;

@@ -5,7 +5,6 @@ using System.Linq;
 using ValUE.Business.Extensions;
 using ValUE.Business.Graphs2;
 using ValUE.Common;
-using Prism.Mvvm;
 using System;
 using Tools.Mvvm;
 

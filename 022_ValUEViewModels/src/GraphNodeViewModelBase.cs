@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using Prism.Mvvm;
 using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;

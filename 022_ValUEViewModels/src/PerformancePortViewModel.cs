@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Prism.Mvvm;
 using ValUE.Business;
 using Tools.Mvvm;
 using Privito.Common;

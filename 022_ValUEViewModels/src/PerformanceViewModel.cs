@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Prism.Mvvm;
 using ValUE.Business;
 using Privito.Common.PubSubEvents;
 using Tools.Mvvm;

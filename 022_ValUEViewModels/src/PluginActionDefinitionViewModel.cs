@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using Prism.Mvvm;
 using ValUE.Business.Plugins;
 using Tools.Common;
 

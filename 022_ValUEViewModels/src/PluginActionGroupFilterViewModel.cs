@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using ValUE.Business.Plugins;
 using Tools.Common;
 using Tools.Mvvm;

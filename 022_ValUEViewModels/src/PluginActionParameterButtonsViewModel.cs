@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Input;
-using Prism.Mvvm;
 using Tools.Common;
 using Tools.Mvvm;
 using ValUE.Business;

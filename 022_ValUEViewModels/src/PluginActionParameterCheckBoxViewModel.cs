@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using Prism.Mvvm;
 using Tools.Mvvm;
 using Privito.Common;
 using ValUE.Business;

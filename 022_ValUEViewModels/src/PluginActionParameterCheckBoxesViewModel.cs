@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Prism.Mvvm;
 using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Collections.Generic;
-using Prism.Mvvm;
 using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Prism.Mvvm;
 using ValUE.Business.Plugins;
 using Tools.Common;
 

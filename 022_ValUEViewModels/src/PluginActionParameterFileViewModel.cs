@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Windows.Input;
-using Prism.Mvvm;
 using Tools.Mvvm;
 using Privito.Common;
 using Privito.Common.Notifying;

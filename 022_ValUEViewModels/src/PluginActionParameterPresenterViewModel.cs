@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using ValUE.Business.Plugins;
 using Privito.Common.PubSubEvents;
 using ValUE.Business;

@@ -1,4 +1,3 @@
-using Prism.Mvvm;
 using Tools.Common;
 using ValUE.Business;
 using ValUE.Business.Plugins;

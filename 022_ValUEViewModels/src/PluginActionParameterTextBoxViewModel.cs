@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using Prism.Mvvm;
 using Tools.Mvvm;
 using Privito.Common;
 using ValUE.Business;

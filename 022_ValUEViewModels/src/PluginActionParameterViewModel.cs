@@ -1,6 +1,5 @@
 using System;
 using Tools.Mvvm;
-using Prism.Regions;
 
 namespace ValUE.ViewModels
 {

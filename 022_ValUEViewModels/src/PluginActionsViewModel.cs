@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Tools.Mvvm;
-using Prism.Regions;
 using PubSubEvents = Privito.Common.PubSubEvents;
 using System.Threading;
 using System.Dynamic;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using System.Windows.Input;
 using System.IO;
-using Prism.Mvvm;
 using Privito.Common.PubSubEvents;
 using ValUE.Business.Plugins;
 using Tools.Mvvm;

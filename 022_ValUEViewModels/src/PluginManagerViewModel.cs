@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Tools.Mvvm;
-using Prism.Regions;
 using System.Collections.ObjectModel;
 using ValUE.Business.Plugins;
 

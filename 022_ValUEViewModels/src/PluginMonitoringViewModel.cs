@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Tools.Mvvm;
-using Privito.Common.Plugins;
 using Privito.Common.Threading;
 using ValUE.Business.Plugins;
 using ValUE.Business.Plugins.PlotFactory;

@@ -4,7 +4,6 @@ using ValUE.Business;
 using ValUE.Common.Resources;
 using Privito.Communication.APhy;
 using Privito.Discovering;
-using Prism.Mvvm;
 using Tools.Mvvm;
 using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Business.Programming;

@@ -1,6 +1,4 @@
-using Prism.Mvvm;
 using Tools.Mvvm;
-using Prism.Commands;
 using System;
 using System.Collections.ObjectModel;
 using Tools.Scripting;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Prism.Mvvm;
 using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Business;
 using Privito.Communication.Hif;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Prism.Mvvm;
 using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using ValUE.Business;

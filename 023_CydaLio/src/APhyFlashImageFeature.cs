@@ -24,7 +24,7 @@ namespace CydaLio
         {
             ImageFileName = parameters.GetFilename(ParameterId.Filename);
             // The bank number is parsed as hex; when absent the image keeps its own bank.
-            BankNumber = parameters.GetCustomOrDefault(ParameterId.BankNumber, x => (uint?)Convert.ToUInt32(x, 16), null);
+            BankNumber = parameters.GetCustomOrDefault(ParameterId.Bank, x => (uint?)Convert.ToUInt32(x, 16), null);
 
             var portName = new APhyAppSingleSocketPortName(parameters[ParameterId.Port]);
             var networkAddress = new APhyNetworkAddress(portName.Process);

@@ -11,7 +11,7 @@ namespace CydaLio
         public AcmpReadFeature(CydaLioApp app, FeatureParameters parameters) : base(app, parameters)
         {
             RegAddress = parameters.GetCustom<uint>(ParameterId.RegAddress, x => Convert.ToUInt32(x, 16));
-            Size = parameters.GetCustomOrDefault(ParameterId.RegSize, x => (ushort?)Convert.ToUInt16(x), null);
+            Size = parameters.GetCustomOrDefault(ParameterId.Size, x => (ushort?)Convert.ToUInt16(x), null);
         }
         
         /// <summary>

@@ -1,4 +1,3 @@
-using CommandLine.Columns;
 using CydaLio.CommandAttributes;
 
 namespace CydaLio
@@ -312,9 +311,9 @@ namespace CydaLio
         AcmpVerify,
 
         /// <summary>
-        /// TEST has no help example, unlike most commands here.
+        /// TEST has no help example, unlike most commands here; the port is the ACMP port to test.
         /// </summary>
-        [ArgumentsVariant(ParameterId.Command)]
+        [ArgumentsVariant(ParameterId.Port, ParameterId.Command)]
         [Names("TEST")]
         Test
     }

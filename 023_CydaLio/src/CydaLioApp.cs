@@ -182,6 +182,7 @@ namespace CydaLio
                     case CommandId.VcpBurnSmart:
                     case CommandId.VcpVerify:
                     case CommandId.VcpLoad:
+                    case CommandId.IramWrite:
                         return new VcpFlashImageFeature(this, arguments);
                     case CommandId.DscErase:
                     case CommandId.DscBurn:

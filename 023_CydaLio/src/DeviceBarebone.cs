@@ -87,10 +87,11 @@ namespace CydaLio
             get { return ChipIdentity.Empty; }
         }
 
-        UsbMode IChip.UsbMode
-        {
-            get { return UsbMode.Unknown; }
-        }
+        UsbMode IChip.Usb2Mode => UsbMode.Unknown;
+
+        UsbMode IChip.Usb3Mode => UsbMode.Unknown;
+
+        byte IChip.Revision => 0;
 
         IAPhyApp IChip.APhyApp
         {
@@ -103,7 +104,7 @@ namespace CydaLio
         }
 
         /// <summary>
-        /// Both partner links are always null for this type.
+        /// Both partner links and the partner port are always null for this type.
         /// </summary>
         IChip IChip.HdbtPartner
         {
@@ -115,9 +116,9 @@ namespace CydaLio
             get { return null; }
         }
 
-        IConfig IChip.Config
+        ushort? IChip.APhyPartnerPortId
         {
-            get { return EmptyConfig.Instance; }
+            get { return null; }
         }
     }
 }

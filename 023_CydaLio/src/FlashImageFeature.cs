@@ -1,5 +1,4 @@
 using System;
-using ValUE_Core.Common;
 
 namespace CydaLio
 {

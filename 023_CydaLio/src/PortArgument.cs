@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Privito.Common.Platform;
 using Privito.Communication;
-using Privito.Communication.Interfaces;
 using Privito.Communication.Server;
 
 namespace CydaLio

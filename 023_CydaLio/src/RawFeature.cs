@@ -2,7 +2,6 @@ using System.Linq;
 using Privito.Common;
 using Privito.Common.Converters;
 using Privito.Communication;
-using Privito.Communication.Interfaces;
 using Privito.Communication.Vcp;
 using StringExtensions = Privito.Common.StringExtensions;
 

@@ -15,7 +15,7 @@ namespace CydaLio
         }
         public override void Execute()
         {
-            var port = Execute_Discover("COM14:/home/lab/labuser/aphysdk.dev/aphy_host:/dev/i2c-30");
+            var port = Execute_Discover(Parameters[ParameterId.Port]);
             foreach (var chip in port.Chips)
             {
                 Logs.Get(port.Name).Info(String.Format("Detected chip {0} {1} {2}", chip.Address, chip.Family, chip.Firmware));

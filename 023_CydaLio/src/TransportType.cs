@@ -1,7 +1,5 @@
 using System.Net;
 using System.Net.NetworkInformation;
-using Privito.Abstractions.Enums;
-using Privito.Abstractions.Models.Upt;
 
 namespace CydaLio
 {

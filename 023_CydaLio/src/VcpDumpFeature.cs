@@ -32,7 +32,7 @@ namespace CydaLio
         {
             FileName = parameters.GetFilename(ParameterId.Filename);
             // The bank number is given in hexadecimal on the command line.
-            Bank = parameters.GetCustomOrDefault(ParameterId.Bank, t => Convert.ToUInt32(t, 16));
+            Bank = parameters.GetCustomOrDefault(ParameterId.Bank, t => Convert.ToUInt32(t, 16), 0u);
             _command = parameters.Command;
         }
 

@@ -55,13 +55,13 @@ namespace CydaLio
 
             var timeout = TimeSpan.FromSeconds(_waitTimeout);
             var stopwatch = Stopwatch.StartNew();
-            // Any status other than Busy ends the wait, including failure states, and the response
+            // Any status other than WriteInProgress ends the wait, including failure states, and the response
             // is printed.
             while(stopwatch.Elapsed < timeout)
             {
                 var responseFrame = api.Hif.Vcp.Exchange(frame, api.Context);
                 var status = VcpCommandHelper.VcpEprWait.ParseEpromStatusRegisterFromResponse(responseFrame.Bytes);
-                var success = status != EpromStatus.Busy;
+                var success = status != EpromStatus.WriteInProgress;
                 if(success)
                 {
                     Console.WriteLine(VcpCommandHelper.ParseAndFormatResponse(responseFrame.Bytes));

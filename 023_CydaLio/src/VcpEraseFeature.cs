@@ -67,14 +67,14 @@ namespace CydaLio
                     p => p,
                     String.Empty);
                 BankNumber = parameters.GetCustomOrDefault(
-                    ParameterId.BankNumber,
+                    ParameterId.Bank,
                     s =>
                     {
                         uint n;
                         // A bank number that is not decimal leaves the bank unset, so it is taken
                         // from the image in Execute.
                         return uint.TryParse(s, out n) ? n : (uint?) null;
-                    });
+                    }, null);
                 UseSmartErase = true;
             }
         }

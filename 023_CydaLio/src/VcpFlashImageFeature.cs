@@ -2,7 +2,6 @@ using Privito.Abstractions;
 using Privito.Common;
 using Privito.Communication;
 using Privito.Discovering;
-using Privito.Discovering.Vcp;
 using Privito.Images;
 using Privito.Programming;
 using System;
@@ -26,7 +25,7 @@ namespace CydaLio
             ImageFileName = parameters.GetFilename(ParameterId.Filename);
             // The bank option is read as hexadecimal; when it is absent BankNumber stays null and
             // the bank found in the image is kept.
-            BankNumber = parameters.GetCustomOrDefault(ParameterId.BankNumber, t => (uint?)Convert.ToUInt32(t, 16));
+            BankNumber = parameters.GetCustomOrDefault(ParameterId.Bank, t => (uint?)Convert.ToUInt32(t, 16), null);
         }
 
         public override void Execute()

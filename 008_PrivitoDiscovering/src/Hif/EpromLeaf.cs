@@ -4,6 +4,7 @@ using System.Linq;
 using Privito.Communication;
 using Privito.Communication.Utils;
 using Privito.Leaves;
+using Opcode = Privito.Discovering.Hif.EpromOpcode;
 
 namespace Privito.Discovering.Hif
 {

@@ -12,4 +12,7 @@ public enum EpromOpcode : byte
     StartSafeBurn = 4,
     StartFwValidation = 5,
     FastVerify = 6,
+
+    // Other spelling used by EpromLeaf.
+    ReadStatus = ReadStatusRegister,
 };

@@ -6,5 +6,6 @@ namespace Privito.Discovering.Hif;
 [Flags]
 public enum EpromStatus : int
 {
-    WriteInProgress = 1
+    WriteInProgress = 1,
+    WIP = WriteInProgress
 }

@@ -363,5 +363,13 @@ namespace Privito.Discovering.Hif
 		public static readonly LeafInfo TbaRecordingMode = Get("0.1.20.1", (ChipFamily.Va41000, "*"));
 		public static readonly LeafInfo TbaRecordingDone = Get("0.1.20.2", (ChipFamily.Va41000, "*"));
 		public static readonly LeafInfo TbaReadData = Get("0.1.20.3", (ChipFamily.Va41000, "*"));
+
+		// Codes of the leaves that older leaf classes name; chosen apart from every address above.
+		public static readonly LeafInfo ABNetTopology = Get("0.4.1.6");
+		public static readonly LeafInfo AutomotiveTGroup = Get("0.5.0.13");
+		public static readonly LeafInfo CurrentUsbMode = Get("0.2.9.39");
+		public static readonly LeafInfo PortRouting = Get("0.5.0.6");
+		public static readonly LeafInfo TotalDeliveredPacket = Get("0.3.1.21");
+		public static readonly LeafInfo UsbDevicesInfo = Get("0.2.9.47");
 	}
 }

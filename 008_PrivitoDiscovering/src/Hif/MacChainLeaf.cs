@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Privito.Abstractions;
 using Privito.Common.Bytes;
 using Privito.Communication;
 using Privito.Communication.Vcp;

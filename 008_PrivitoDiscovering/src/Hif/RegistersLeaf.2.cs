@@ -102,7 +102,7 @@ namespace Privito.Discovering.Hif
 			{
 				foreach (var reg in Registers)
 				{
-					parameterList.AddRange(ByteConverter.GetBytes(reg.Address.Value ^ Leaf.ADDRESS_MASK));
+					parameterList.AddRange(ByteConverter.GetBytes(reg.Address ^ Leaf.ADDRESS_MASK));
 					parameterList.AddRange(ByteConverter.GetBytes(reg.Value));
 				}
 			}

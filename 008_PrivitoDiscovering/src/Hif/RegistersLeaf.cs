@@ -94,7 +94,7 @@ namespace Privito.Discovering.Hif
         public void InitWriteList(IFirmware firmware, Reg[] registers)
         {
             Firmware = firmware;
-            Addresses = registers.Select(x => x.Address.Value).ToArray();
+            Addresses = registers.Select(x => x.Address).ToArray();
 
             var request = new WriteRequest(this, registers);
 			// A write request goes into Data, not Parameter, unlike the reads.
@@ -104,7 +104,7 @@ namespace Privito.Discovering.Hif
         public void InitWriteRange(IFirmware firmware, uint startAddress, Reg[] registers)
         {
             Firmware = firmware;
-            Addresses = registers.Select(x => x.Address.Value).ToArray();
+            Addresses = registers.Select(x => x.Address).ToArray();
 
             var request = new WriteRequest(this, startAddress, registers);
             Data = request.Serialize();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Privito.Abstractions;
 using Privito.Common.Bytes;
 using Privito.Leaves;
 

@@ -26,7 +26,7 @@ namespace Privito.Discovering.Hif
 
 				// Address and value arrays are built from the same slice, so index i of each
 				// refers to the same register.
-				uint[] addresses = registersToSend.Select(x => x.Address.Value).ToArray();
+				uint[] addresses = registersToSend.Select(x => x.Address).ToArray();
 				uint[] datas = registersToSend.Select(x => x.Value).ToArray();
 
 				var addressLeaf = new MultiregAddressLeaf(addresses, Firmware);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using Privito.Abstractions;
@@ -57,6 +58,43 @@ namespace Privito.Discovering.Hif1
         private static byte[] AyalonHIFReadEepromVCP(this Communication.Hif.HifApi api, IChip target, uint startAddress, uint size)
         {
             return api.ReadEepromBlockAyalon(target, startAddress, (ushort)size);
+        }
+    }
+
+    public static partial class AyalonEepromVCPExtensions
+    {
+        /// <summary>
+        /// EPROM size in bytes, from the header of the given bank.
+        /// </summary>
+        public static uint GetAyalonEepromSizeOverVCP(this Communication.Hif.HifApi api, IChip target, byte bank = 0)
+        {
+            return AyalonFlashGeneric.ReadBankSize(target, bank, api.AyalonHIFReadEepromVCP);
+        }
+
+        /// <summary>
+        /// With safe burn, bank 1 is current when its validity bytes are set, as over HIF1.
+        /// </summary>
+        public static AyalonFlashInfo GetAyalonFlashInfoOverVCP(this Communication.Hif.HifApi api, IChip target)
+        {
+            byte currentBank = 0;
+            if (api.GetAyalonSafeBurnSupported(target)
+                && api.ReadEepromBlockAyalon(target, AyalonSBHeaderParams.FW_VALIDITY_BYTES_ADDRESS, 4).SequenceEqual(new byte[] { 0x55, 0x55, 0x55, 0x55 }))
+            {
+                currentBank = 1;
+            }
+
+            return AyalonFlashGeneric.ReadFlashInfo(target, currentBank, api.AyalonHIFReadEepromVCP);
+        }
+
+        /// <summary>
+        /// Reads EPROM bytes of the chip through the EPROM leaf; the reply body is the data.
+        /// </summary>
+        public static byte[] ReadEepromBlockAyalon(this Communication.Hif.HifApi api, IChip target, uint address, ushort size)
+        {
+            var leaf = new EpromLeaf();
+            leaf.InitRead(0, address, size);
+            api.Set(target, leaf);
+            return leaf.Data;
         }
     }
 
@@ -136,6 +174,27 @@ namespace Privito.Discovering.Hif1
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Banks 0 and 1 that carry a firmware; the current bank reads its version from the
+        /// running firmware.
+        /// </summary>
+        public static AyalonFlashInfo ReadFlashInfo(IChip target, byte currentBank, Func<IChip, uint, uint, byte[]> readEepromFunc)
+        {
+            var banks = new List<BankInfo>();
+            foreach (uint number in new uint[] { 0, 1 })
+            {
+                var bank = ReadBankInfo(target, number, number == currentBank, readEepromFunc);
+                if (bank != null)
+                {
+                    bank.Number = number;
+                    bank.Family = ChipFamily.Ayalon;
+                    banks.Add(bank);
+                }
+            }
+
+            return new AyalonFlashInfo(banks.ToArray(), currentBank);
         }
 
         /// <summary>
@@ -537,7 +596,7 @@ namespace Privito.Discovering.Hif1
         public uint Length
         {
             // The byte order is whatever Packer.GetUInt32 uses.
-            get => Packer.GetUInt32(Data);
+            get => Packer.GetUInt32(Data, 0);
         }
     }
 }

@@ -158,7 +158,7 @@ namespace Privito.Discovering.Hif1
             where T : Reg, new()
         {
             // If no side is passed, the chip's own side picks the register definition.
-            var reg = RegDefs.CreateReg<T>(target.Family, side ?? target.Side);
+            var reg = RegDefs.CreateReg<T>(target.Family, side ?? target.Side, 0);
             reg.Value = api.ReadReg(target, reg.Address, retry);
             return reg;
         }
@@ -563,6 +563,19 @@ namespace Privito.Discovering.Hif1
             api.ReadEpromBlock(target, startAddress, ref epromBlock);
             return epromBlock;
         }
+
+        /// <summary>
+        /// The banks of an Ayalon EPROM; the current bank is the one GetCurrentBankIfSupported
+        /// reports.
+        /// </summary>
+        public static AyalonFlashInfo GetAyalonFlashInfo(this Hif1Api api, IChip target)
+            => AyalonFlashGeneric.ReadFlashInfo(target, api.GetCurrentBankIfSupported(target), api.AyalonHIFReadEeprom);
+
+        /// <summary>
+        /// EPROM size in bytes, from the bank 0 header.
+        /// </summary>
+        public static uint GetEpromSize(this Hif1Api api, IChip target)
+            => AyalonFlashGeneric.ReadBankSize(target, 0, api.AyalonHIFReadEeprom);
 
         /// <summary>
         /// Get current EB Safe Burn bank (from chip).

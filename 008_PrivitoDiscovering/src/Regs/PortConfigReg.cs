@@ -62,5 +62,15 @@ namespace Privito.Discovering.Regs
 
         [RegFieldDefinition(24, 8)]
         public uint Comp32Reserved0 { get => FieldValue(); set => FieldValue(value); }
+
+        /// <summary>
+        /// Values of ConGearSelect.
+        /// </summary>
+        public static class GearSelectEnum
+        {
+            public const uint Gear0 = 0;
+            public const uint Gear12 = 1;
+            public const uint Gear3 = 3;
+        }
     }
 }

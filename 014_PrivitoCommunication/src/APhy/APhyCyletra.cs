@@ -356,6 +356,14 @@ namespace Privito.Communication.APhy
         PROC_VA7031_2,
         PROC_VA7031_3,
         PROC_FUSA,
+
+        // Other spellings used by Privito.Discovering.
+        CyletraProcId_va7044App = PROC_VA7044,
+        CyletraProcId_va7031App0 = PROC_VA7031_0,
+        CyletraProcId_va7031App1 = PROC_VA7031_1,
+        CyletraProcId_va7031App2 = PROC_VA7031_2,
+        CyletraProcId_va7031App3 = PROC_VA7031_3,
+        CyletraProcId_aphyFusa = PROC_FUSA,
     }
 
     /// <summary>

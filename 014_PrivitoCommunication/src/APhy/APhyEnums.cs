@@ -50,6 +50,14 @@ namespace Privito.Communication.APhy
         VA70XX_EVENT_BITMASK_FUSA_SW_EVT         = 0x10,
         VA70XX_EVENT_BITMASK_TX_FIFO_DATA        = 0x20,
         VA70XX_EVENT_BITMASK_CTRL_UNREGISTERED   = 0x40,
+
+        // Bits of the registered link events word (GetRegisteredEventsCommand), a word of its own.
+        VA70XX_EVENTS_LL_POLICE_LOST_BIT = 0x01,
+        VA70XX_EVENTS_LL_CRC_ERROR_BIT = 0x02,
+        VA70XX_EVENTS_LL_GLOBAL_ERROR_BIT = 0x04,
+        VA70XX_EVENTS_DEVICE_IS_LOST_BIT = 0x08,
+        VA70XX_EVENTS_DOWNSTREAM_ERROR_BIT = 0x10,
+        VA70XX_EVENTS_FREQ_DEV_THRESHOLD_CROSSED_BIT = 0x20,
     }
 
     /// Matches C-SDK va70xx_event_type_t
@@ -69,5 +77,17 @@ namespace Privito.Communication.APhy
         /// Count sentinel, one past the last real event; not an event to register or handle.
         /// </summary>
         VA70XX_EVENT_MAX                 = 0x07,
+
+        // Other spellings and the link events used by Privito.Discovering.
+        Notification = VA70XX_EVENT_NOTIFICATION_RECV,
+        HwEvent = VA70XX_EVENT_FUSA_HW_EVT,
+        SwEvent = VA70XX_EVENT_FUSA_SW_EVT,
+        Fifo = VA70XX_EVENT_TX_FIFO_DATA,
+        VA70XX_EVENTS_LL_POLICE_LOST = 0x08,
+        VA70XX_EVENTS_LL_CRC_ERROR = 0x09,
+        VA70XX_EVENTS_LL_GLOBAL_ERROR = 0x0A,
+        VA70XX_EVENTS_DEVICE_IS_LOST = 0x0B,
+        VA70XX_EVENTS_DOWNSTREAM_ERROR = 0x0C,
+        VA70XX_EVENTS_FREQ_DEV_THRESHOLD_CROSSED = 0x0D,
     }
 }

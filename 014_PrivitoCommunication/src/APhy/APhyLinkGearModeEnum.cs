@@ -12,5 +12,11 @@ namespace Privito.Communication.APhy
         APHY_LINK_GEAR_G1U_MODE = 4,
         APHY_LINK_GEAR_G1_PAM2_MODE = 5,
         MAX_APHY_LINK_GEAR_MODE = 6,
+
+        // Other spellings used by Privito.Discovering.
+        GEAR0_MODE = APHY_LINK_GEAR_G1_MODE,
+        GEAR1_MODE = APHY_LINK_GEAR_G2_MODE,
+        GEAR2_MODE = APHY_LINK_GEAR_G2U_MODE,
+        GEAR3_MODE = APHY_LINK_GEAR_G3_MODE,
     }
 }

@@ -10,5 +10,15 @@ namespace Privito.Communication.APhy
         APHY_PORT_2 = 2,
         APHY_PORT_3 = 3,
         APHY_PORT_MAX = 4,
+
+        // Other spellings used by Privito.Discovering.
+        Port0 = APHY_PORT_0,
+        Port1 = APHY_PORT_1,
+        Port2 = APHY_PORT_2,
+        Port3 = APHY_PORT_3,
+        EA_APHY_PORT = APHY_PORT_0,
+        EB_APHY_PORT = APHY_PORT_1,
+        WA_APHY_PORT = APHY_PORT_2,
+        WB_APHY_PORT = APHY_PORT_3,
     }
 }

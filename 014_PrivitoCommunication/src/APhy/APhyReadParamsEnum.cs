@@ -28,5 +28,9 @@ namespace Privito.Communication.APhy
         APHY_READ_PARAM_SHUTDOWN_STATE = 20,
         APHY_READ_PARAM_CABLE_RTD = 21,
         MAX_APHY_READ_PARAM = 22,
+
+        // Other spellings used by Privito.Discovering.
+        PHY_PARAM_FW_UP_ID = APHY_READ_PARAM_UPDATE_ID,
+        PHY_PARAM_CONGEAR = APHY_READ_PARAM_CURRENT_GEAR,
     }
 }

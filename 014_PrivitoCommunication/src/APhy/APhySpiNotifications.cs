@@ -22,6 +22,11 @@ namespace Privito.Communication.APhy
         /// Zero is discrete mode, so a default-initialized value selects it.
         /// </summary>
         SPI_CS_MODE_DISCRETE = 0,
-        SPI_CS_MODE_ENCODED = 1
+        SPI_CS_MODE_ENCODED = 1,
+
+        // cs-modes of the device tree, used by Privito.Discovering.
+        ALWAYS_DRIVEN = 2,
+        NEGATION_CONTROL = 3,
+        Software = 4,
     }
 }

@@ -197,7 +197,10 @@ namespace Privito.Communication.APhy
 		BLOCK_ID_SERDES = BLOCK_ID_APHY,
 		BLOCK_ID_MSIO = BLOCK_ID_MSIO_AL,
 		BLOCK_ID_BIST = BLOCK_ID_BIST_AL,
-		BLOCK_ID_RCLK = BLOCK_ID_RCLK_AL
+		BLOCK_ID_RCLK = BLOCK_ID_RCLK_AL,
+
+		// Other spellings used by Privito.Discovering.
+		APhyPort = BLOCK_ID_APHY,
 	}
 
 	[Flags]

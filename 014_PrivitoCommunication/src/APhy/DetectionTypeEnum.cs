@@ -10,5 +10,13 @@ public enum DetectionTypeEnum
     DETECT_TYPE_OPEN,
     DETECT_TYPE_SHORT,
     DETECT_TERM50,
-    DETECT_NA
+    DETECT_NA,
+
+    // Other spellings used by Privito.Discovering.
+    HighImpedance = DETECT_TYPE_HIGH_Z,
+    LowImpedance = DETECT_TYPE_LOW_Z,
+    OpenCircuit = DETECT_TYPE_OPEN,
+    ShortCircuit = DETECT_TYPE_SHORT,
+    PresentButInvalid = DETECT_TERM50,
+    Undefined = DETECT_NA,
 }

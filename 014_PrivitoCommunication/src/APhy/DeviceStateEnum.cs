@@ -10,5 +10,9 @@ public enum DeviceStateEnum : byte
     DEV_INIT_STATE,             /*!< Device is in INIT state */
     DEV_OPERATIONAL_STATE,      /*!< Device is in OPERATIONAL state */
     DEV_SLEEP_STATE,            /*!< Device is in SLEEP state */
-    DEV_ERROR_STATE             /*!< Device is in ERROR state */
+    DEV_ERROR_STATE,             /*!< Device is in ERROR state */
+
+    // Other spellings used by Privito.Discovering.
+    DsStopped = DEV_BOOT_STATE,
+    AppRun = DEV_SW_PROTOCOL_STATE,
 }

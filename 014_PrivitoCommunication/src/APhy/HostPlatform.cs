@@ -7,5 +7,9 @@ public enum HostPlatform
 {
     Unknown,
     Xavier,
-    RaspberryPi
+    RaspberryPi,
+
+    // Host platforms used by Privito.Discovering.
+    VS680 = 3,
+    MVEP = 4,
 }

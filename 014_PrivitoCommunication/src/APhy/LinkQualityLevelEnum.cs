@@ -11,5 +11,8 @@ public enum LinkQualityLevelEnum : byte
     LINK_QUALITY_MARGINAL_GOOD,
     LINK_QUALITY_GOOD,
     LINK_QUALITY_EXCELLENT,
-    LINK_QUALITY_MAX
+    LINK_QUALITY_MAX,
+
+    // Other spellings used by Privito.Discovering.
+    PhyLinkLossOfLock = LINK_QUALITY_NO,
 }

@@ -8,6 +8,11 @@ namespace Privito.Communication.APhy
     {
         SPI_OUTPUT_DIR_MSG_FIFO  = 0,
         SPI_OUTPUT_DIR_PERIPHERAL = 1,
+
+        // Other spellings used by Privito.Discovering.
+        ClockAndDataToFpga = SPI_OUTPUT_DIR_MSG_FIFO,
+        ClockAndDataFromFpga = SPI_OUTPUT_DIR_PERIPHERAL,
+        REMOTE_TO_MASTER = SPI_OUTPUT_DIR_PERIPHERAL,
     }
 
     /// <summary>Matches C-SDK SPI word size</summary>

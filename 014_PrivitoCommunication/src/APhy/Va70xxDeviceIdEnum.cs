@@ -10,5 +10,17 @@ public enum Va70xxDeviceIdEnum : byte
     VA7031_0,
     VA7031_1,
     VA7031_2,
-    VA7031_3
+    VA7031_3,
+
+    // Other spellings used by Privito.Discovering.
+    Va7044_Id = VA7044,
+    Va70xxDeviceIdVa7044 = VA7044,
+    Va7031_0_Id = VA7031_0,
+    Va7031_1_Id = VA7031_1,
+    Va7031_2_Id = VA7031_2,
+    Va7031_3_Id = VA7031_3,
+    Va7031_0 = VA7031_0,
+    Va7031_1 = VA7031_1,
+    Va7031_2 = VA7031_2,
+    Va7031_3 = VA7031_3,
 }

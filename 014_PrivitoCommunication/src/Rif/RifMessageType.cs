@@ -9,6 +9,9 @@ namespace Privito.Communication.Rif
         Vcp = 0xA2,
         MultipleLog = 0xA3,
         MultipleVcp = 0xA4,
-        LogWithTimestamp = 0xAF
+        LogWithTimestamp = 0xAF,
+
+        // Other spellings used by Privito.Discovering.
+        SIMPLEVCPMESSAGE = Vcp,
     }
 }

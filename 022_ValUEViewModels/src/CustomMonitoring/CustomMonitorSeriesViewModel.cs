@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using System.Windows.Threading;
 using ValUE.Business;
 using ValUE.Business.CustomMonitoring;
 using PubSubEvents = Privito.Common.PubSubEvents;
 using Tools.Mvvm;
-using Prism.Mvvm;
 
 namespace ValUE.ViewModels.CustomMonitoring {
     public class CustomMonitorSeriesViewModel : ViewModelBaseExtended, IComparable<CustomMonitorSeriesViewModel> {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Prism.Mvvm;
 using Tools.Mvvm;
 using ValUE.Business;
 using ValUE.Business.Communication;

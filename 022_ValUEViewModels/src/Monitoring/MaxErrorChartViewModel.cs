@@ -2,7 +2,6 @@ using ValUE.Business.Monitoring;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Prism.Mvvm;
 using Privito.Abstractions;
 
 namespace ValUE.ViewModels.Monitoring

@@ -1,5 +1,4 @@
 using ValUE.Business;
-using Prism.Mvvm;
 
 namespace ValUE.ViewModels.Monitoring
 {

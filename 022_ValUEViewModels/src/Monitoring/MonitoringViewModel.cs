@@ -1,7 +1,6 @@
 #region using
 
 using ValUE.Common.Settings;
-using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,8 +21,6 @@ using ValUE.Business.Mon;
 using ValUE.Business.Monitoring;
 using ValUE.Common;
 using ValUE.Common.Resources;
-using ValUE.ViewModels.DevKitExtensions;
-using ValUE.ViewModels.DeviceKit;
 using ValUE.ViewModels.Validators;
 
 #endregion

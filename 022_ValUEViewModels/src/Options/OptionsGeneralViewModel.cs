@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValUE.Common;
-using ValUE.Common.Dictionaries;
 using Privito.Abstractions;
 using Privito.Common;
-using ValUE.Common.Implementation;
-using ValUE.Common.Interfaces;
 using ValUE.Common.Settings;
 using ValUE.Common.Utilities;
-using ValUE.Common.ViewModel;
 using ValUE.ViewModels.Validators;
 using Privito.Common.Notifying;
 

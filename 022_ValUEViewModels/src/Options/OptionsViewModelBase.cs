@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ValUE.Common;
-using ValUE.Common.ViewModel;
 
 namespace ValUE.ViewModels.Options
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prism.Mvvm;
 using Tools.ViewModels;
 using ValUE.Common;
 using ValUE.Common.Settings;

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Privito.Abstractions;
+using Privito.Common.Bytes;
+using Privito.Communication;
+using Privito.Communication.APhy;
+using Privito.Communication.APhyApp;
+using Privito.Discovering;
+using Privito.Discovering.APhyApp;
+using Privito.Discovering.Regs;
+
+namespace Privito.Discovering.Tests;
+
+public class DiscoveringTests
+{
+    /// <summary>
+    /// Plays the aPhy app: records each request and its context, answers with the next reply.
+    /// </summary>
+    private class AppTransport : ITransport
+    {
+        public Queue<byte[]> Replies { get; } = new Queue<byte[]>();
+        public List<(byte[] Request, TransportContext Context)> Requests { get; } = new();
+
+        public ProtocolType Protocol => ProtocolType.APhyApp;
+        public string PortName => PortDefinition.ToString();
+        public PortName PortDefinition { get; } = new APhyAppSingleSocketPortName(CyletraProcIdEnum.PROC_VA7031_0, null, 50002);
+
+        public byte[] Exchange(byte[] request, TransportContext context)
+        {
+            Requests.Add((request, context));
+            return Replies.Dequeue();
+        }
+    }
+
+    private static byte[] Words(int first, int count) =>
+        Enumerable.Range(first, count).SelectMany(x => ByteConverter.GetBytes((uint)x)).ToArray();
+
+    [Fact]
+    public void APhyAppCommandBuildsItsPayloadAndParsesItsReply()
+    {
+        var transport = new AppTransport();
+        var api = new APhyAppApi(transport);
+        var chip = new ChipInfo { Address = APhyNetworkAddress.VA7031_0, Family = ChipFamily.Va7031 };
+
+        // The base reply: 12 counters; the three newer ones stay 0.
+        transport.Replies.Enqueue(Words(1, 12));
+        var counters = api.APhyReadRtsDiagCounters(chip, APhyPortEnum.APHY_PORT_2);
+
+        var (request, context) = transport.Requests.Single();
+        Assert.Equal(new byte[] { 2 }, request);
+        Assert.Equal((ushort)HostCmdEnum.HOST_APHY_READ_RTS_DIAG_CNTRS, context.Options.APhy.Command);
+        Assert.Equal(CyletraProcIdEnum.PROC_VA7031_0, context.Options.APhy.App.Value.Process);
+        Assert.Equal(APhyNetworkAddress.VA7031_0.Device, context.Options.APhy.Device);
+        Assert.Equal(1u, counters.good_delivered);
+        Assert.Equal(6u, counters.good_rst_received);
+        Assert.Equal(12u, counters.rts_pid_requested);
+        Assert.Equal(0u, counters.not_delivered);
+
+        // The long reply also carries the three newer counters.
+        transport.Replies.Enqueue(Words(1, 15));
+        counters = api.APhyReadRtsDiagCounters(chip, APhyPortEnum.APHY_PORT_2);
+        Assert.Equal(13u, counters.not_delivered);
+        Assert.Equal(15u, counters.miss_original_received);
+
+        // A reply longer than the command's size is refused.
+        transport.Replies.Enqueue(Words(1, 16));
+        Assert.Throws<Exception>(() => api.APhyReadRtsDiagCounters(chip, APhyPortEnum.APHY_PORT_2));
+    }
+
+    [Fact]
+    public void TypedRegisterFieldsAreReadFromItsValue()
+    {
+        // One definition per port: the case picks the address.
+        var port = RegDefs.CreateReg<PortConfigReg>(new ChipInfo { Family = ChipFamily.Va7031 }, (byte)2);
+        port.Value = 0x00004200;
+        Assert.Equal(40964u, port.Address);
+        Assert.Equal(2u, port.ConGearSelect);
+        Assert.Equal(1u, port.ConGl3P2Opt);
+
+        // Gen2 has a ProductCode field in bits 0..7; other families OR bytes 1 and 2.
+        var gen2 = RegDefs.CreateReg<EfuseReg>(ChipFamily.Gen2);
+        gen2.Value = 0x00000312;
+        Assert.Equal(0x80001000u, gen2.Address);
+        Assert.Equal((byte)0x12, gen2.ProductCode);
+        Assert.Equal((byte)0x03, gen2.Revision);
+        Assert.Equal(ProductCodes.ParseChip(0x12), gen2.ChipType);
+
+        var other = RegDefs.CreateReg<EfuseReg>(ChipFamily.Va7031);
+        other.Value = 0x00100200;
+        Assert.Equal(0x83000330u, other.Address);
+        Assert.Equal(ProductCodes.ParseChip(0x12), other.ChipType);
+    }
+}
