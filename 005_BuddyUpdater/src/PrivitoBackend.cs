@@ -24,14 +24,14 @@ public sealed class PrivitoBackend : IHdbt {
     static MultipleImage LoadValidated(string path) {
         ValidateHex(path);
         var image = Image.Load(path);
-        if(image.Family.ToString() != "VS6320" || !image.IsMultiple) throw new InvalidDataException("Choose a VS6320 four-bank HDBaseT HEX file.");
+        if(image.Family != ChipFamily.VS6320 || !image.IsMultiple) throw new InvalidDataException("Choose a VS6320 four-bank HDBaseT HEX file.");
         var multiple = (MultipleImage)image;
         if(multiple.Images.Count != 4 || multiple.Images.Select(x => x.BankNumber).Distinct().Count() != 4) throw new InvalidDataException("The HDBaseT HEX must contain all four distinct banks.");
         for(uint bank = 1; bank <= 4; bank++) {
             var layer = multiple.Images.SingleOrDefault(x => x.BankNumber == bank);
             // Odd banks must be Factory_Core and even banks User_Color, so banks 1 and 3 are core
             // and 2 and 4 are colour.
-            if(layer == null || layer.Family.ToString() != "VS6320" || layer.BankType != (bank % 2 == 1 ? Privito.Definitions.Flash_t.Factory_Core : Privito.Definitions.Flash_t.User_Color)) throw new InvalidDataException("The HDBaseT HEX has an unsupported bank layout.");
+            if(layer == null || layer.Family != ChipFamily.VS6320 || layer.BankType != (bank % 2 == 1 ? Privito.Definitions.Flash_t.Factory_Core : Privito.Definitions.Flash_t.User_Color)) throw new InvalidDataException("The HDBaseT HEX has an unsupported bank layout.");
             if(layer.Firmware == null || layer.Firmware.Version.IsEmpty) throw new InvalidDataException("The HDBaseT HEX has no readable firmware version.");
         }
         var expected = multiple.Images[0].Firmware.Version;
@@ -80,14 +80,14 @@ public sealed class PrivitoBackend : IHdbt {
         try {
             progress(0, "Finding the local HDBaseT chip");
             port.Discover();
-            var locals = port.Chips.Where(c => c.IsLocal && c.Family.ToString() == "VS6320").ToArray();
+            var locals = port.Chips.Where(c => c.IsLocal && c.Family == ChipFamily.VS6320).ToArray();
             // Zero or several local chips both stop before anything is erased.
             if(locals.Length != 1) throw new IOException("Exactly one local VS6320 chip is required. No remote device will be programmed.");
             var chip = locals[0];
             log("Local chip: " + chip.FullName + "; side=" + chip.Side + "; gender=" + chip.Gender + "; firmware=" + chip.Firmware);
-            // A side of "None" is accepted for any model; otherwise it must equal the model string
-            // exactly.
-            if(chip.Side.ToString() != "None" && chip.Side.ToString() != model) throw new IOException("The local HDBaseT role does not match the detected Buddy model.");
+            // A side of "None" is accepted for any model; otherwise it must be the side the model
+            // role (TX or RX) names.
+            if(chip.Side != ChipSide.None && chip.Side != (ChipSide)Enum.Parse(typeof(ChipSide), model)) throw new IOException("The local HDBaseT role does not match the detected Buddy model.");
             // Progress is split into fixed ranges: erase 0-10, write 10-75, verify 75-99, and 100
             // only once the restarted chip reports the target version.
             chip.EraseFull(new Reporter((p, s) => progress(p / 10, "Preparing HDBaseT memory")), System.Threading.CancellationToken.None);
@@ -97,7 +97,7 @@ public sealed class PrivitoBackend : IHdbt {
             // answering fails the version check below.
             chip.Reset(); Thread.Sleep(5000);
             port.Discover();
-            var restarted = port.Chips.SingleOrDefault(c => c.IsLocal && c.Family.ToString() == "VS6320");
+            var restarted = port.Chips.SingleOrDefault(c => c.IsLocal && c.Family == ChipFamily.VS6320);
             // Readback alone is not accepted as success; the running firmware must also report the
             // selected version.
             if(restarted == null || restarted.Firmware == null || restarted.Firmware.Version != target) throw new IOException("HDBaseT data was verified, but selected version " + target + " was not confirmed after restart.");

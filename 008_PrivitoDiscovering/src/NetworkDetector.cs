@@ -45,7 +45,8 @@ namespace Privito.Discovering
                 return new HdbtNetworkDetector(port, log, local);
             }
 
-            if (port.Interface.Type.IsAPhyApp())
+            // The aPhy app detector needs the app topology, which the caller loads.
+            if (port.Interface.Type.IsAPhyApp() && topology is not null)
             {
                 return new APhyAppNetworkDetector(port, local, dt, topology);
             }

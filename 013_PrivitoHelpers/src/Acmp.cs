@@ -12,12 +12,12 @@ namespace Privito.Helpers
     {
         public static uint ReadAcmdReg(uint bus, byte logical, byte physical, ushort reg)
         {
-            return AcmpApi.Create(new AcmpPortName(bus)).ReadAcmdReg(logical, physical, reg);
+            return AcmpApi.Create((PortName)new AcmpPortName(bus)).ReadAcmdReg(logical, physical, reg);
         }
 
         public static void WriteAcmdReg(uint bus, byte logical, byte physical, ushort reg, uint value)
         {
-            AcmpApi.Create(new AcmpPortName(bus)).WriteAcmdReg(logical, physical, reg, value);
+            AcmpApi.Create((PortName)new AcmpPortName(bus)).WriteAcmdReg(logical, physical, reg, value);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Privito.Helpers
         /// </summary>
         public static byte[] ReadAcmdRegsData(uint bus, byte logical, byte physical, ushort reg, uint length)
         {
-            return AcmpApi.Create(new AcmpPortName(bus)).ReadAcmdRegsData(logical, physical, reg, length);
+            return AcmpApi.Create((PortName)new AcmpPortName(bus)).ReadAcmdRegsData(logical, physical, reg, length);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Privito.Helpers
         /// </summary>
         public static void WriteAcmdRegsData(uint bus, byte logical, byte physical, ushort reg, byte[] data)
         {
-            AcmpApi.Create(new AcmpPortName(bus)).WriteAcmdRegsData(logical, physical, reg, data);
+            AcmpApi.Create((PortName)new AcmpPortName(bus)).WriteAcmdRegsData(logical, physical, reg, data);
         }
     }
 }

@@ -276,11 +276,9 @@ namespace Privito.Helpers
         /// address.
         /// </summary>
         public byte[] ReadFifo(uint address, uint length)
-            => (Address is AcmpNetworkAddress address1) switch
-            {
-                true => PortConnection.CreateAcmpApi().ReadFifo(address1, address, length),
-                _ => throw new Exception($"Address of type {nameof(AcmpNetworkAddress)} expected."),
-            };
+            => Address is AcmpNetworkAddress address1
+                ? PortConnection.CreateAcmpApi().ReadFifo(address1, address, length)
+                : throw new Exception($"Address of type {nameof(AcmpNetworkAddress)} expected.");
         
         public void WriteFifo(uint address, byte[] data)
         {

@@ -97,7 +97,7 @@ internal static class PortConnectionOperations
   internal static uint ReadReg(PortConnection port, string address, uint reg)
   {
     if (port.Protocol.SupportsVcp())
-      return port.CreateHifApi().ReadRegs(port.ResolveTarget(address), reg)[0].Value;
+      return port.CreateHifApi().ReadRegs(port.ResolveTarget(address), new[] { reg })[0].Value;
 
     throw new Exception($"Port.ReadReg. Unsupported ProtocolType: {port.Protocol}");
   }

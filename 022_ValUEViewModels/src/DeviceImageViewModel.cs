@@ -16,6 +16,8 @@ namespace ValUE.ViewModels
 
         public Bank Bank { get; }
 
+        public uint BankNumber => Bank.Number;
+
         public BankType BankType => Bank.Type;
 
         public bool IsEmpty => Bank.IsEmpty;

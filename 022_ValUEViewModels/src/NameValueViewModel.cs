@@ -42,3 +42,16 @@ namespace ValUE.ViewModels
         }
     }
 }
+
+namespace ValUE.ViewModels
+{
+    /// <summary>
+    /// A name with a text value, as the script form shows its members.
+    /// </summary>
+    public class NameValueViewModel : NameValueViewModel<string>
+    {
+        public NameValueViewModel(string name) : base(name) { }
+
+        public NameValueViewModel(string name, string value) : base(name, value) { }
+    }
+}

@@ -872,7 +872,7 @@ namespace ValUE.ViewModels
         /// </summary>
         private void UpdateImages()
         {
-            var (added, _, _) = Sync(_context.Images, Images, (image, vm) => image == vm.Image, image => new ProgrammingImageViewModel(this, image));
+            var (added, _) = Sync(_context.Images, Images, (image, vm) => image == vm.Image, image => new ProgrammingImageViewModel(this, image));
 
             foreach (var item in added)
             {

@@ -52,7 +52,7 @@ namespace ValUE.ViewModels
         {
             // Only events for this chip are handled, so each source view model reacts to its own
             // chip alone.
-            PubSubEvents.EventAggregator.Subscribe<ChipChangedEvent>(e => e.Chip == Chip, handleEvent: e => HandleChipChanged());
+            PubSubEvents.EventAggregator.Subscribe<ChipChangedEvent>(e => e.Chip == Chip, e => HandleChipChanged());
         }
 
         #region public properties

@@ -12,6 +12,7 @@ namespace ValUE.ViewModels
     public class TreeNodeViewModel : ViewModelBase
     {
         private string _name;
+        private bool _isSelected;
 
         public TreeNodeViewModel(Object entityObject, string name)
         {
@@ -39,6 +40,20 @@ namespace ValUE.ViewModels
         public virtual bool IsChip => false;
 
         public virtual string DiscoveryDetails => null;
+
+        /// <summary>
+        /// The tree view selects the node whose IsSelected is set.
+        /// </summary>
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set { SetProperty(ref _isSelected, value); }
+        }
+
+        public void NavigateTo()
+        {
+            IsSelected = true;
+        }
 
         public Object InfoContent { get; set; }
 

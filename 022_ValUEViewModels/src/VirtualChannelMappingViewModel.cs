@@ -1,5 +1,4 @@
 using ValUE.Business;
-using ValUE.Business.Csi;
 
 namespace ValUE.ViewModels
 {
@@ -23,7 +22,7 @@ namespace ValUE.ViewModels
 
         public VirtualChannelViewModel Source
         {
-            get => new VirtualChannelViewModel((VirtualChannel)_route.Src);
+            get => _route.Src is VirtualChannel source ? new VirtualChannelViewModel(source) : null;
             set
             {
                 _owner.ApplyMapping(value, Target);

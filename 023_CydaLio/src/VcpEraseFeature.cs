@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
 using Tools.Helpers;
+using Privito.Abstractions;
 using Privito.Common;
 using Privito.Communication;
 using Privito.Discovering;

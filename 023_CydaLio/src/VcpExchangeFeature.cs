@@ -20,7 +20,7 @@ namespace CydaLio {
 				throw new Exception($"Unsupported address type {Address.Type}");
 			}
 
-			IList<DeviceBarebone> devices = ResolveDeviceList();
+			List<DeviceBarebone> devices = ResolveDeviceList();
 			DeviceBarebone device = ValidateDevices(devices);
 
 			HifApi api = CreateHifApi(device.PortName);

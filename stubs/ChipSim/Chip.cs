@@ -294,7 +294,9 @@ namespace ChipSim
 
         IEnumerable<BankInfo> Banks() => Header()?.Banks ?? Enumerable.Empty<BankInfo>();
 
-        byte ActiveUpt() => (byte)(Banks().FirstOrDefault(x => x.Type == BankType.Upt || x.Type == BankType.OverlayBank)?.Number ?? 0);
+        byte ActiveUpt() => (byte)(Banks().FirstOrDefault(IsUpt)?.Number ?? 0);
+
+        static bool IsUpt(BankInfo bank) => bank.Type == BankType.Upt || bank.Type == BankType.OverlayBank;
 
         /// <summary>
         /// Bank 255 is the whole flash, bank 0 the flash header up to the first bank, banks from 1
@@ -324,6 +326,11 @@ namespace ChipSim
             try
             {
                 var storage = new ImageIhexStorage(new[] { new DataBlock(0, Slice(bank.StartAddress, bank.SizeB)) });
+                if (IsUpt(bank))
+                {
+                    return UptImage.TryCreate(storage, Family, out var upt) ? upt : null;
+                }
+
                 return FirmwareImage.TryCreate(storage, Family, out var image) ? image : null;
             }
             catch (Exception)
@@ -332,7 +339,7 @@ namespace ChipSim
             }
         }
 
-        FirmwareInfo BankFirmware(BankInfo bank) => BankImage(bank)?.Firmware;
+        FirmwareInfo BankFirmware(BankInfo bank) => IsUpt(bank) ? null : BankImage(bank)?.Firmware;
 
         /// <summary>
         /// Bank 0: the burned flash header (header size at offset 8); other banks: their first bytes.

@@ -36,7 +36,7 @@
 //   (011 FlashHeaderImage at flash address 0). A bank not in the header is CommandFailed.
 // - BankHeader (GetP, parameter = bank): bank 0 the burned flash header (its header size), other banks
 //   their first 255 bytes. BanksInfo: BanksInfoDynamicLeaf records (number, type code, firmware info,
-//   size, checksum) of the header's banks, the firmware read with 011 FirmwareImage from each bank.
+//   size, checksum) of the header's banks, read with 011 FirmwareImage (UptImage for UPT banks).
 //   ActiveBank/CurrentBank: the running bank. ActiveUptBank and CurrentUpt (Active): the first Upt/OverlayBank bank.
 //   SelectedImage (Set: BankType A..D = bank 1..4), SelectedImageVersion, SelectedImageSize.
 // - Reset (Set): reboot. The chip runs the firmware of the first ApplicationFw/Firmware bank holding

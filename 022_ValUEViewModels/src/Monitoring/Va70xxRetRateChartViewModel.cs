@@ -41,6 +41,14 @@ namespace ValUE.ViewModels.Monitoring
             get { return "Retransmission Rate"; }
         }
 
+        public override string ChATitle => this.GetAPhyChannelTitle(0);
+
+        public override string ChBTitle => this.GetAPhyChannelTitle(1);
+
+        public override string ChCTitle => this.GetAPhyChannelTitle(2);
+
+        public override string ChDTitle => this.GetAPhyChannelTitle(3);
+
         /// <summary>
         /// Gets a value indicating whether the model is visible for the chip
         /// </summary>
