@@ -240,7 +240,7 @@ namespace CydaLio
             }
             else
             {                
-                throw new Exception("Unknown CydaLio Command or Extension");
+                throw new CommandLineException("Unknown CydaLio Command or Extension");
             }
         }
 

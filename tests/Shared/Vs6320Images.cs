@@ -15,7 +15,7 @@ namespace Tests.Shared
     {
         public static readonly FirmwareVersion Version = new FirmwareVersion(7, 1, 15);
 
-        public static string TempFile(string name) => Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+        public static string TempFile(string name) => Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName, name);
 
         /// <summary>
         /// A Gen3 firmware bank: magic, header size 0x20, firmware info at 12, checksum in the last
@@ -43,18 +43,19 @@ namespace Tests.Shared
             return UptImage.Create(storage, ChipFamily.VS6320);
         }
 
-        public static string FourBankHex()
+        /// <summary>The four-bank HEX; evenBanks ApplicationFw puts firmware in banks 2 and 4 too.</summary>
+        public static string FourBankHex(BankType evenBanks = BankType.Upt)
         {
-            var banks = new[] { BankType.ApplicationFw, BankType.Upt, BankType.ApplicationFw, BankType.Upt }
+            var banks = new[] { BankType.ApplicationFw, evenBanks, BankType.ApplicationFw, evenBanks }
                 .Select((type, i) => new FlashHeaderBankInfo(ChipFamily.VS6320, type, 0, 0x1000u * (uint)(i + 1), 0x1000))
                 .ToArray();
             var header = FlashHeaderImage.Create(3, 0x200, banks, new ActiveHeader(1, new uint[] { 1, 2 }));
             var images = new Dictionary<uint, SingleImage>
             {
                 [1] = Firmware(1),
-                [2] = UptBank(new byte[] { 0, 1, 3, 0, 7, 0, 0, 0 }),
+                [2] = evenBanks == BankType.Upt ? UptBank(new byte[] { 0, 1, 3, 0, 7, 0, 0, 0 }) : Firmware(2),
                 [3] = Firmware(3),
-                [4] = UptBank(new byte[] { 0, 1, 3, 1, 9, 0, 0, 0 }),
+                [4] = evenBanks == BankType.Upt ? UptBank(new byte[] { 0, 1, 3, 1, 9, 0, 0, 0 }) : Firmware(4),
             };
             var path = TempFile("vs6320.hex");
             Gen3MultipleImage.Create(header, images, ChipFamily.VS6320).Storage.Save(path);

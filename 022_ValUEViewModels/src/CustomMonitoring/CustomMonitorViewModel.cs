@@ -626,7 +626,7 @@ namespace ValUE.ViewModels.CustomMonitoring
 			InvokeUI(() =>
 			{
 				// Passing a null path leaves the choice of file name to the chart.
-				Chart?.SaveChart(filepath: null);
+				Chart?.SaveChart(filePath: null);
 				UpdateControls(skipSeriesUpdate: true);
 			});
 		}
