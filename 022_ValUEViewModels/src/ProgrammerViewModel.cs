@@ -17,7 +17,6 @@ using Privito.Programming;
 using ValUE.Business.Programming;
 using Privito.Images;
 using Privito.Communication;
-using Privito.Discovering.FirmwareLoading;
 using Privito.Communication.Hif;
 using Privito.Discovering.Hif;
 using Privito.Common.Notifying;

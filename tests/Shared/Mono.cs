@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace Tests.Shared
 {
@@ -18,9 +19,9 @@ namespace Tests.Shared
 
         public static (int ExitCode, string Output) Run(string exe, params string[] args)
         {
-            var info = new ProcessStartInfo("mono") { RedirectStandardOutput = true, RedirectStandardError = true };
-            info.ArgumentList.Add(Path.Combine(Root, exe));
-            foreach (var a in args) info.ArgumentList.Add(a);
+            // Arguments as one quoted string, so this also builds for net48 (no ArgumentList there).
+            var quoted = new[] { Path.Combine(Root, exe) }.Concat(args).Select(a => "\"" + a + "\"");
+            var info = new ProcessStartInfo("mono", string.Join(" ", quoted)) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
             using var p = Process.Start(info);
             var output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
             p.WaitForExit();
