@@ -35,6 +35,7 @@ namespace ValUE.Business
         private bool _fiberEnabled;
         private bool _isFastBurnRunning;
         private bool _isReconfigured;
+        private bool _aphyControllerStatusLost;
         private GpioInfo _virtualUptGpio;
         private APhyChipDtNode _aphyDtNode;
         private Va70xxDeviceIdEnum _aphyDeviceType;
@@ -102,6 +103,10 @@ namespace ValUE.Business
         public bool IsUnknown => Family == ChipFamily.Unknown || Family == ChipFamily.None;
 
         public bool IsAPhy => Family.IsAPhy();
+
+        public bool IsVs3k => Family == ChipFamily.Vs3K;
+
+        public bool IsDanTx => Family == ChipFamily.Dan && IsTx;
 
         public bool IsVa70xxB0 => this.IsVa70xxBx();
 
@@ -299,6 +304,16 @@ namespace ValUE.Business
                     Version = this.IsVa7044() ? Port.APhyVa7044AppVersion : Port.APhyVa7031AppVersion
                 };
             }
+        }
+
+        /// <summary>
+        /// Set when the A-PHY application reports that the chip's controller was lost; cleared
+        /// when it reports it again.
+        /// </summary>
+        public bool APhyControllerStatusLost
+        {
+            get => _aphyControllerStatusLost;
+            set => Set(ref _aphyControllerStatusLost, value);
         }
 
         public bool IsAPhyApp() => Protocol.IsAPhyApp();

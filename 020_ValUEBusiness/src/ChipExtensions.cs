@@ -13,6 +13,8 @@ namespace ValUE.Business
             return chip.Family.SupportsSectorErase() && !chip.IsWaitState && !chip.IsWaitForHost && !chip.IsUnknown;
         }
 
+        public static bool IsVa7031B0(this IChip chip) => chip.IsVa7031() && chip.IsVa70xxB0();
+
         public static string CustomMonitoringPortName(this Chip chip, string sep = "-")
         {
             string chipName = chip.PortName ?? string.Empty;

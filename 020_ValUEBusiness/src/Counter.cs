@@ -15,7 +15,7 @@ namespace ValUE.Business
 
         public string Name { get; }
 
-        public double Value { get; set; }
+        public double? Value { get; set; }
 
         /// <summary>
         /// Clears the value; true when the counter was reset.

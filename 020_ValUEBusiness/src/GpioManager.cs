@@ -1,4 +1,5 @@
 using Privito.Communication.APhy;
+using Privito.Discovering;
 using Privito.Discovering.APhyApp;
 
 namespace ValUE.Business

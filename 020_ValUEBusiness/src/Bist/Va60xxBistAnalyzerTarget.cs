@@ -37,7 +37,7 @@ namespace ValUE.Business.Bist
             // Config is stored before writing, so it reflects the request even when the write
             // throws.
             Config = config;
-            Api.Set(Chip, new BistRxEnableLeaf(Config.IsEnabled));
+            Api.Set(Chip, new BistRxEnableLeaf(Config.IsEnabled, null));
         }
 
         public override BistAnalyzerSample GetSample()

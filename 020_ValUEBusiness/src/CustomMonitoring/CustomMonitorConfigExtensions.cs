@@ -26,7 +26,7 @@ namespace ValUE.Business.CustomMonitoring
                 target.Color = target.Color.Insert(patchIndexInHex, Convert.ToString(patchByte, 16).PadLeft(2, '0'));
             }
         }
-        public static T DeepCopy<T>(T obj)
+        public static T DeepCopy<T>(this T obj)
         {
             // The object graph must be marked serializable, or Serialize throws.
             T copy = default;

@@ -29,7 +29,7 @@ namespace ValUE.Business.Hif
         /// A null instance reads the unindexed leaf; a value reads the indexed copy of the same
         /// leaf through GetP.
         /// </summary>
-        public static uint GetBistTxPackets(this HifApi api, IChip target, byte? instance)
+        public static uint GetBistTxPackets(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -41,7 +41,7 @@ namespace ValUE.Business.Hif
             }
         }
 
-        public static uint GetBistRxPackets(this HifApi api, IChip target, byte? instance)
+        public static uint GetBistRxPackets(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -53,7 +53,7 @@ namespace ValUE.Business.Hif
             }
         }
 
-        public static uint GetRxLostPackets(this HifApi api, IChip target, byte? instance)
+        public static uint GetRxLostPackets(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -65,7 +65,7 @@ namespace ValUE.Business.Hif
             }
         }
 
-        public static uint GetTxResetCount(this HifApi api, IChip target, byte? instance)
+        public static uint GetTxResetCount(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -77,7 +77,7 @@ namespace ValUE.Business.Hif
             }
         }
 
-        public static uint GetRxResetCount(this HifApi api, IChip target, byte? instance)
+        public static uint GetRxResetCount(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -93,12 +93,12 @@ namespace ValUE.Business.Hif
         /// Writing zero to the reset-count leaf is what clears the transmit counters; the instance
         /// is passed on unchanged, so null addresses the unindexed leaf.
         /// </summary>
-        public static void ResetBistTxPackets(this HifApi api, IChip target, byte? instance)
+        public static void ResetBistTxPackets(this HifApi api, IChip target, byte? instance = null)
         {
             api.Set(target, new BistTxNumberOfResetLeaf(0, instance));
         }
 
-        public static void ResetBistRxPackets(this HifApi api, IChip target, byte? instance)
+        public static void ResetBistRxPackets(this HifApi api, IChip target, byte? instance = null)
         {
             api.Set(target, new BistRxNumberOfResetLeaf(0, instance));
         }
@@ -112,7 +112,7 @@ namespace ValUE.Business.Hif
             api.Set(target, new RxLostPacketCounterLeaf(0u));
         }
 
-        public static bool GetBistEnabled(this HifApi api, IChip target, byte? instance)
+        public static bool GetBistEnabled(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -128,7 +128,7 @@ namespace ValUE.Business.Hif
         /// On Va60xx and VA4x chips the R&amp;D permission leaf is set before the token type is
         /// read.
         /// </summary>
-        public static PamMode GetBistPam(this HifApi api, IChip target, byte? instance)
+        public static PamMode GetBistPam(this HifApi api, IChip target, byte? instance = null)
         {
             if (target.Family.IsVa60xx() || target.Family == ChipFamily.VA4x)
             {
@@ -159,7 +159,7 @@ namespace ValUE.Business.Hif
         /// The length is stored as a min/max pair; only the minimum is returned, which matches the
         /// setter writing the same value to both.
         /// </summary>
-        public static byte GetBistPacketLength(this HifApi api, IChip target, byte? instance)
+        public static byte GetBistPacketLength(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -171,7 +171,7 @@ namespace ValUE.Business.Hif
             }
         }
 
-        public static ushort GetBistPacketDelay(this HifApi api, IChip target, byte? instance)
+        public static ushort GetBistPacketDelay(this HifApi api, IChip target, byte? instance = null)
         {
             if (instance != null)
             {
@@ -213,7 +213,7 @@ namespace ValUE.Business.Hif
             }
         }
 
-        public static void SetBistEnabled(this HifApi api, IChip target, bool enable, byte? instance)
+        public static void SetBistEnabled(this HifApi api, IChip target, bool enable, byte? instance = null)
         {
             api.Set<BistTxEnableLeaf>(x => x.Init(enable, instance)).On(target).Execute();
         }
@@ -221,7 +221,7 @@ namespace ValUE.Business.Hif
         /// <summary>
         /// Unlike the getter, only Va60xx chips set the R&amp;D permission here, not VA4x.
         /// </summary>
-        public static void SetBistPam(this HifApi api, IChip target, PamMode mode, byte? instance)
+        public static void SetBistPam(this HifApi api, IChip target, PamMode mode, byte? instance = null)
         {
             if (target.Family.IsVa60xx())
             {
@@ -231,7 +231,7 @@ namespace ValUE.Business.Hif
             api.Set<BistTxTokenTypeLeaf>(x => x.Init(mode, instance)).On(target).Execute();
         }
 
-        public static void SetBistNumberOfPackets(this HifApi api, IChip target, uint number, byte? instance)
+        public static void SetBistNumberOfPackets(this HifApi api, IChip target, uint number, byte? instance = null)
         {
             var leaf = new BistTxModeLeaf(number, instance);
             api.Set(target, leaf);
@@ -240,7 +240,7 @@ namespace ValUE.Business.Hif
         /// <summary>
         /// Min and max length are both set to the given length, so every test packet has that size.
         /// </summary>
-        public static void SetBistPacketLength(this HifApi api, IChip target, byte length, byte? instance)
+        public static void SetBistPacketLength(this HifApi api, IChip target, byte length, byte? instance = null)
         {
             var leaf = new BistTxMinMaxPacketLengthLeaf(length, length, instance);
             api.Set(target, leaf);
@@ -249,7 +249,7 @@ namespace ValUE.Business.Hif
         /// <summary>
         /// Min and max delay are both set to the given delay, so the gap between packets is fixed.
         /// </summary>
-        public static void SetBistPacketDelay(this HifApi api, IChip target, ushort delay, byte? instance)
+        public static void SetBistPacketDelay(this HifApi api, IChip target, ushort delay, byte? instance = null)
         {
             var leaf = new BistTxMinMaxPacketDelayLeaf(delay, delay, instance);
             api.Set(target, leaf);

@@ -27,7 +27,7 @@ namespace ValUE.Business.Logger
 
         public Chip Chip { get; }
 
-        public bool IsSupported => Chip.Family.In(ChipFamily.Va7020, ChipFamily.Va7040, ChipFamily.Va7044, ChipFamily.Va7044Q, ChipFamily.Va7046, ChipFamily.Va7049) || Chip.IsVa7031B0();
+        public bool IsSupported => Chip.Family.In(ChipFamily.Va7020, ChipFamily.Va7040, ChipFamily.Va7044, ChipFamily.Va7044Q, ChipFamily.Va7046, ChipFamily.Va7049) || Chip.IsVa7031B0;
 
         public bool IsEnabled => IsSupported && Chip.Protocol.SupportsVcp();
 

@@ -1,26 +1,11 @@
 // TEMPORARY skeletons to enumerate member usage; each is replaced by its real file.
 namespace ValUE.Business
 {
-    public partial class Chip { }
-    public partial class Host { }
-    public partial class ChipPort { }
-    public partial class APhyPort : ChipPort { }
-    public partial class Counter { }
-    public partial class APhyBistMonitor { }
-    public partial class RifLogger { }
-    public partial class Gpio { }
-    public partial class GpioRoute { }
-    public partial class GpioManager { }
-    public partial class GpioRoutesManager { }
     public partial class RclkManager { }
     public partial class PwmBase { }
     public partial class APhyRemoteManager { }
     public partial class APackua { }
     public partial class AieConfigDiscoverer { }
-    public partial class Bank { }
-    public partial class DataMonitor { }
-    public partial class CsiCountersMonitor { }
-    public partial class CsiA2iCountersMonitor { }
     public partial class ChangesTracker { }
     public partial class SelectedObjectChangedEvent { }
     public partial class APhySyncFsmInput { }
@@ -34,32 +19,18 @@ namespace ValUE.Business.Leaves { public partial class UptFamilies { } }
 namespace ValUE.Business.Topology { public partial interface IGraphConnector { } public partial class TopologyConnector { } public partial class TopologyConnector<T> : TopologyConnector { } public partial class TopologyChipNode { } }
 namespace ValUE.Business.Programming
 {
-    public partial class ProgrammingOperation { }
-    public partial class ImageOperation : ProgrammingOperation { }
-    public partial class ResetOperation : ProgrammingOperation { }
     public partial class ProgrammingContext { }
     public partial class Gen3ProgrammingContext : ProgrammingContext { }
     public partial class AyalonProgrammingContext : ProgrammingContext { }
     public partial class ProgrammingOperationBuilder { }
     public partial class ImageDetailsFormatter { }
 }
-namespace ValUE.Business.Programming.Operations
-{
-    public partial class EraseBankOperation : ProgrammingOperation { }
-    public partial class RevertOperation : ProgrammingOperation { }
-    public partial class ResetWaitForHostOperation : ProgrammingOperation { }
-}
-namespace ValUE.Business.Upt { public partial class UptLeaf { } public partial interface IUptLeaf { } }
 namespace ValUE.Business.CustomMonitoring
 {
-    public partial class CustomMonitorTargetConfig { }
-    public partial class CustomMonitorScriptManager { }
-    public partial class CustomMonitorSession { }
     public partial class CustomMonitor { }
     public partial class CustomMonitorConfig { }
     public partial class CustomMonitorConfigManager { }
     public partial class CustomMonitorSeries { }
-    public partial class CustomMonitorUserComment { }
     public partial class CustomMonitorThresholdEventInfo { }
 }
 namespace ValUE.Business.Regs { public partial class RegDatabase { } public partial class RegInfoXml { } }

@@ -9,7 +9,7 @@ using Privito.Common.Threading;
 using Privito.Discovering;
 using Privito.Helpers;
 using ValUE.Common.Logging;
-using ValUE.Common.Services;
+using Privito.Communication;
 using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business.Programming {

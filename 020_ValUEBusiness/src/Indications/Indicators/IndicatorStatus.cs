@@ -8,6 +8,10 @@ namespace ValUE.Business.Indications.Indicators
     public enum IndicatorStatus
     {
         Disabled,
-        Enabled
+        Enabled,
+        Active,
+        Inactive,
+        Yes,
+        No
     }
 }

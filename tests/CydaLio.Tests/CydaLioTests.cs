@@ -1,0 +1,225 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using CydaLio;
+using Tests.Shared;
+using TordeNo.Config;
+using TordeNo.Core;
+using TordeNo.Tcp;
+
+namespace CydaLio.Tests
+{
+    /// <summary>
+    /// The stand-in chip (stubs/ChipSim) with the four-bank VS6320 flash, linked as a free
+    /// /dev/ttyUSB&lt;n&gt; so that CydaLio's port argument "ttyusb&lt;n&gt;" names it.
+    /// </summary>
+    public sealed class ChipSimFixture : IDisposable
+    {
+        private readonly Process _process;
+        private readonly string _link;
+
+        public ChipSimFixture()
+        {
+            var number = Enumerable.Range(60, 40).First(i => new FileInfo($"/dev/ttyUSB{i}") is var f && !f.Exists && f.LinkTarget == null);
+            var output = new DirectoryInfo(AppContext.BaseDirectory);
+            var dll = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "ChipSim", "bin", output.Parent.Name, output.Name, "ChipSim.dll");
+            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            foreach (var arg in new[] { dll, "--link", $"/dev/ttyUSB{number}", "--flash", Vs6320Images.FourBankHex() })
+            {
+                info.ArgumentList.Add(arg);
+            }
+
+            _process = Process.Start(info);
+            _ = _process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("ChipSim did not start.");
+            _link = $"/dev/ttyUSB{number}";
+            Port = $"ttyusb{number}";
+        }
+
+        public string Port { get; }
+
+        public void Dispose()
+        {
+            _process.Kill();
+            _process.WaitForExit();
+            _process.Dispose();
+            // Killed, the stand-in does not remove its link itself.
+            File.Delete(_link);
+        }
+    }
+
+    // One class: CydaLio keeps its settings and the console in process-wide state, so the runs go in turn.
+    public class CydaLioTests : IClassFixture<ChipSimFixture>
+    {
+        private readonly string _port;
+
+        public CydaLioTests(ChipSimFixture chip)
+        {
+            _port = chip.Port;
+        }
+
+        private static (int Code, string Output) Run(params string[] args)
+        {
+            var (output, error) = (Console.Out, Console.Error);
+            var text = new StringWriter();
+            Console.SetOut(text);
+            Console.SetError(text);
+            try
+            {
+                return (new CydaLioApp().Run(args), text.ToString());
+            }
+            finally
+            {
+                Console.SetOut(output);
+                Console.SetError(error);
+            }
+        }
+
+        private static string TempFile(string name, string content = null)
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+            if (content != null)
+            {
+                File.WriteAllText(path, content);
+            }
+
+            return path;
+        }
+
+        [Fact]
+        public void HelpIsPrintedForNoArgumentsHelpOptionAndWrongArgumentCount()
+        {
+            var none = Run();
+            Assert.Equal(CydaLioApp.RetCodeFailure, none.Code);
+            Assert.Contains("Usage: CydaLio", none.Output);
+
+            Assert.Contains("VCPGET", Run("--help").Output);
+
+            var wrongCount = Run("u1", "VCPGET", "00010300");
+            Assert.Equal(CydaLioApp.RetCodeFailure, wrongCount.Code);
+            Assert.Contains("Command line argument parsing error", wrongCount.Output);
+            Assert.Contains("Usage: CydaLio", wrongCount.Output);
+        }
+
+        [Fact]
+        public void VcpLeafSetThenGet()
+        {
+            var set = Run(_port, "VCPSET", "00000104", "C01DC0CAC01A");
+            Assert.Equal(0, set.Code);
+            // VCP code 00, "00", HIF code CommandReady, no payload
+            Assert.Contains("00000064" + Environment.NewLine, set.Output);
+
+            var get = Run(_port, "VCPGET", "000000000000", "0000", "0040", "00000104", "6");
+            Assert.Equal(0, get.Code);
+            Assert.Contains("00000064C01DC0CAC01A", get.Output);
+        }
+
+        [Fact]
+        public void BurnAndVerifyGoToTheBankGiven()
+        {
+            // A firmware image for bank 3; the bank given on the command line decides where it goes.
+            var hex = TempFile("fw.hex");
+            Vs6320Images.Firmware(3).Storage.Save(hex);
+
+            Assert.Equal(0, Run(_port, "VCPBURN", hex, "3").Code);
+            Assert.Equal(0, Run(_port, "VCPVERIFY", hex, "3").Code);
+
+            var other = Run(_port, "VCPVERIFY", hex, "1");
+            Assert.Equal(CydaLioApp.RetCodeFailure, other.Code);
+            Assert.Contains("Verify failed", other.Output);
+        }
+
+        [Fact]
+        public void DbgWriteThenRead()
+        {
+            Assert.Equal(0, Run(_port, "DBGWRITE", "80002004", "12345678").Code);
+
+            var read = Run(_port, "DBGREAD", "80002004");
+            Assert.Equal(0, read.Code);
+            Assert.Contains("0x12345678", read.Output);
+        }
+
+        [Fact]
+        public void AcmpWriteThenRead()
+        {
+            // The APhy SDK stand-in answers at 0x28 on /dev/i2c-1.
+            var write = Run("I2C-1", "ACMPWRITE", "28-28", "80000F28", "AABBCCDD");
+            Assert.Equal(0, write.Code);
+            Assert.Contains(AcmpExchangeFeature.RESULT_SUCCESS, write.Output);
+
+            var read = Run("I2C-1", "ACMPREAD", "28-28", "80000F28");
+            Assert.Equal(0, read.Code);
+            Assert.Contains("AABBCCDD", read.Output);
+
+            var absent = Run("I2C-1", "ACMPREAD", "2F-2F", "80000F28");
+            Assert.Equal(CydaLioApp.RetCodeFailure, absent.Code);
+            Assert.Contains(AcmpExchangeFeature.RESULT_FAIL, absent.Output);
+        }
+
+        [Fact]
+        public void RunReturnsTheScriptsValueAsExitCode()
+        {
+            var script = TempFile("Script.vcs", "public class S { public static int Main(string[] args) { return int.Parse(args[0]) + 1; } }");
+
+            Assert.Equal(42, Run("RUN", script, "--args", "41").Code);
+        }
+
+        private static string Leaf(string address, string name, int size) => $@"<Leaf>
+    <Branch>System</Branch><Category>Info</Category><LeafName>{name}</LeafName><Address>{address}</Address>
+    <Type>Integer</Type><Size>{size}</Size><DefValue>0</DefValue><Value><Min>0</Min><Max>100</Max></Value>
+    <BU>No</BU><LocalPermission>RW</LocalPermission><RemotePermission>RO</RemotePermission><Role>User</Role>
+    <Chip><VS6320>true</VS6320></Chip><Side><TX>true</TX><RX>true</RX></Side><FW><MinVer></MinVer><MaxVer></MaxVer></FW><Info>test</Info>
+  </Leaf>";
+
+        private static string Database(string version, params string[] leaves) =>
+            $"<PRIVITO version=\"{version}\" maxfwver=\"0.0.0\" name=\"VS6320\">{string.Concat(leaves)}</PRIVITO>";
+
+        [Fact]
+        public void XmlDiffWritesTxtReport()
+        {
+            var original = TempFile("VS6320.xml", Database("1.0.0", Leaf("0.1.3.0", "A", 4), Leaf("0.1.3.1", "B", 4)));
+            var changed = TempFile("VS6320.xml", Database("1.1.0", Leaf("0.1.3.0", "A", 8), Leaf("0.1.3.2", "C", 4)));
+            var report = TempFile("report.txt");
+
+            Assert.Equal(0, Run("XMLDIFF", "--original", original, "--changed", changed, "--output", report).Code);
+
+            var text = File.ReadAllText(report);
+            Assert.Contains("1.0.0 --> 1.1.0", text);
+            Assert.Contains("Leaf 0.1.3.1 System.Info.B", text);
+            Assert.Contains("Leaf 0.1.3.2 System.Info.C", text);
+            Assert.Contains("'Size' changed from '4' to '8'", text);
+        }
+
+        [Fact]
+        public void ServerCommandsReachTordeNo()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var address = $"tcp://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            listener.Stop();
+
+            TordeNo.Bootstrapper.Boot(new ConfigFrame { Address = address, MultiInstance = true });
+            var host = new Host(TordeNo.Bootstrapper.GetConfigProvider());
+            var server = new TcpServer(TordeNo.Bootstrapper.GetConfigProvider(), host);
+            Assert.True(server.TryStartListen());
+            server.Run();
+            try
+            {
+                Assert.Equal(0, Run("SERVER", address, "--command", "set-config", "--args", "device-response-timeout=900").Code);
+
+                var config = Run("SERVER", address, "--command", "get-config");
+                Assert.Equal(0, config.Code);
+                Assert.Contains($"\"address\": \"{address}\"", config.Output);
+                Assert.Contains("\"device-response-timeout\": \"900\"", config.Output);
+            }
+            finally
+            {
+                server.StopAndWaitForFinished();
+                host.ClosePorts();
+            }
+        }
+    }
+}
