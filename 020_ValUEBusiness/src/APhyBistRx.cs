@@ -5,12 +5,8 @@ using Privito.Abstractions;
 using Privito.Common.Bytes;
 using Privito.Communication.APhy;
 using Privito.Discovering.APhyApp;
-using ValUE.Business.Formatters;
 using ValUE.Business.Monitoring;
-using ValUE.Business.Notifications;
 using ValUE.Common.Logging;
-using ValUE.Common.Notifications;
-using ValUE.Business.Formatters.Chip;
 
 namespace ValUE.Business
 {    

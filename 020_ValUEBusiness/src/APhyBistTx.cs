@@ -5,11 +5,7 @@ using Privito.Abstractions;
 using Privito.Common.Bytes;
 using Privito.Communication.APhy;
 using Privito.Discovering.APhyApp;
-using ValUE.Business.Formatters;
-using ValUE.Business.Formatters.Chip;
-using ValUE.Business.Notifications;
 using ValUE.Common.Logging;
-using ValUE.Common.Notifications;
 
 namespace ValUE.Business
 {    

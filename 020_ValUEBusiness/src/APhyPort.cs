@@ -22,11 +22,6 @@ namespace ValUE.Business
         public APhyBistRx APhyBistRx { get; }
 
         /// <summary>
-        /// The port's node in the A-PHY device tree; null until the tree is bound.
-        /// </summary>
-        public APhyPortDtNode DtNode { get; set; }
-
-        /// <summary>
         /// The configured gear and cable type; null until LoadConfiguration has read them.
         /// </summary>
         public APhyLinkGearModeEnum? LinkGear { get; private set; }

@@ -8,7 +8,6 @@ using Privito.Common.Threading;
 using Privito.Communication;
 using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
-using Privito.DeviceTree.APhy;
 using Privito.Discovering;
 using Privito.Discovering.APhy;
 using Privito.Discovering.APhyApp;
@@ -140,7 +139,7 @@ namespace ValUE.Business
         // loop checking the token while no input arrives.
         Cancellation.Token.ThrowIfCancellationRequested();
 
-        if (Fsm.PopInput( out var input, timeout: 500, cancellationToken: Cancellation.Token ))
+        if (Fsm.PopInput( out var input, timeoutMs: 500, token: Cancellation.Token ))
         {
           Fsm.HandleInput( input );
         }

@@ -995,6 +995,40 @@ namespace ValUE.Business
             return false;
         }
 
+        private bool app_get_states(APhyNetworkAddress address, out HostStateEnum prevHostState, out HostStateEnum currHostState, out DeviceStateEnum deviceState)
+        {
+            try
+            {
+                (prevHostState, currHostState, deviceState) = Api.Run<GetStatesCommand>()
+                    .On(address)
+                    .Execute()
+                    .States;
+
+                return true;
+            }
+            catch (Exception exc)
+            {
+                Logs.Get(Port.Name).Error($"Failed to read states of {address}.", exc);
+            }
+
+            prevHostState = default;
+            currHostState = default;
+            deviceState = default;
+            return false;
+        }
+
+        /// <summary>
+        /// The link runs in mission mode; only the local states are logged.
+        /// </summary>
+        private void OnMnSteady()
+        {
+            if (app_get_states(Local, out var prevHostState, out var currHostState, out var deviceState))
+            {
+                Logs.Get(Port.Name).Info(
+                    $"States of '{Local.Process}' are '{prevHostState}', '{currHostState}' and '{deviceState}'.");
+            }
+        }
+
         private bool app_client_ready(APhyNetworkAddress address)
         {
             try

@@ -43,6 +43,11 @@ namespace ValUE.Business
         public bool IsAPhy => Type == LinkType.APhy;
 
         /// <summary>
+        /// The port's node in the A-PHY device tree; null until the tree is bound (A-PHY ports).
+        /// </summary>
+        public Privito.Discovering.APhy.APhyPortDtNode DtNode { get; set; }
+
+        /// <summary>
         /// The port number used in CSI virtual channel mappings.
         /// </summary>
         public byte VCMappingsPortId => (byte)Id;

@@ -7,6 +7,8 @@ namespace ValUE.Business
     {
         NotAvailable,
         Disabled,
-        Enabled
+        Enabled,
+        Locked,
+        Unlocked
     }
 }

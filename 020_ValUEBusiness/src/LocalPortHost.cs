@@ -105,7 +105,7 @@ namespace ValUE.Business
 						break;
 					case APhyAcmpBusSource.Custom:
 					{
-						System.Collections.Generic.IEnumerable<PortInfo> customPorts = System.Linq.Enumerable.Select(ValUESettings.APhyAcmpCustomBuses, (byte x) => new PortInfo(new AcmpPortName(x)));
+						System.Collections.Generic.IEnumerable<PortInfo> customPorts = System.Linq.Enumerable.Select(ValUESettings.APhyAcmpCustomBuses, (byte x) => new PortInfo((PortName)new AcmpPortName(x)));
 						list.AddRange(customPorts);
 						break;
 					}
@@ -130,7 +130,7 @@ namespace ValUE.Business
 						{
 							list.Remove(portInfo);
 						}
-						list.Add(new PortInfo(session));
+						list.Add(new PortInfo((PortName)session));
 					}
 				}
 			}

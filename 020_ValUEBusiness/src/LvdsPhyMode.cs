@@ -8,6 +8,9 @@ namespace ValUE.Business
         NotAvailable,
         Single,
         Dual,
-        Twin
+        Twin,
+        DPhy,
+        CphyCsi1,
+        CphyCsi2
     }
 }

@@ -22,7 +22,6 @@ using Privito.Discovering.Hif;
 using Privito.Helpers;
 using Privito.Regs;
 using ValUE.Business.Hif;
-using ValUE.Business.LowLevelDrivers;
 using ValUE.Common;
 using ValUE.Common.Logging;
 using ValUE.Common.Settings;
@@ -161,7 +160,7 @@ namespace ValUE.Business
         /// <summary>
         /// Only local UART ports whose number is in the excluded COM list count as disabled.
         /// </summary>
-        public bool IsDisabled => IsLocal && Interface.Definition is UartPortName uartDef && ValUESettings.ExcludedComPorts.Contains(uartDef.Number);
+        public bool IsDisabled => IsLocal && Interface.Definition is UartPortName uartDef && ValUESettings.ExcludedComPorts.Contains((uint)uartDef.Number);
         public bool IsAcmpOverTerminal => Interface.Definition is AcmpOverTerminalAPhyHostPortName;
         
         public ProtocolType Protocol
@@ -307,7 +306,7 @@ namespace ValUE.Business
             if (uRifId == null)
                 return null;
 
-            var mac = new MacAddress(uRifId.Value.Data);
+            var mac = new MacAddress(uRifId.Bytes);
             return devices.Ports.FirstOrDefault(x => x.LoggerBeaconMac == mac);
         }
 

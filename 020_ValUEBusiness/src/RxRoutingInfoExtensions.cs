@@ -2,7 +2,6 @@ namespace ValUE.Business
 {
     using System;
     using Privito.Communication.APhy;
-    using Privito.DeviceTree.Spi.Mimo;
 
     /// <summary>
     /// Contains extension methid related to <see cref="MsioRxRouting"/>.

@@ -7,7 +7,6 @@ using Privito.Abstractions;
 using Privito.Regs;
 using Privito.Communication;
 using Privito.Communication.Hif;
-using Privito.Communication.Tunnel;
 using Privito.DeviceTree;
 using Privito.Discovering;
 using Privito.Discovering.Hif;

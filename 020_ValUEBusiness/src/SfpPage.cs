@@ -6,6 +6,8 @@ namespace ValUE.Business
     public enum SfpPage : byte
     {
         A0 = 0,
-        A2 = 1
+        A2 = 1,
+        PAGE_A0h = A0,
+        PAGE_A2h = A2
     }
 }

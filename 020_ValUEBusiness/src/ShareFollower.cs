@@ -4,7 +4,6 @@ using Privito.Common;
 using Privito.Communication;
 using Privito.Discovering;
 using Privito.Communication.Sharing;
-using Privito.Discovering.Services;
 using ValUE.Common.Logging;
 using ValUE.Common.Settings;
 

@@ -1,7 +1,6 @@
 namespace ValUE.Business
 {
     using Privito.Communication.APhy;
-    using Privito.DeviceTree.Spi.Mimo;
 
     /// <summary>
     /// Contains extension methid related to <see cref="MsioTxRouting"/>.

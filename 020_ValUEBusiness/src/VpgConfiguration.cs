@@ -60,7 +60,7 @@ namespace ValUE.Business
 			// VC stays null unless the native channel number matches the Id of a known source on
 			// this port.
 			VC = (byte?)_port.VCRoutesManager.Sources.FirstOrDefault(x => x.Id == nativeCfg.vpg_vc_vcx)?.Id;
-			Pattern = nativeCfg.vpg_orientation.FromByte();
+			Pattern = VpgPatternExtension.FromByte(nativeCfg.vpg_orientation);
 			HLineTime = nativeCfg.vpg_hline_time;
 			VfpLines = nativeCfg.vpg_vfp_lines;
 			PacketSize = nativeCfg.vpg_pkt_size;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ValUE.Common.Helpers;
 using Privito.Discovering.APhyApp;
 using Privito.Communication.APhy;
 using Privito.Abstractions;
 using Privito.Discovering;
 using Privito.Discovering.APhy;
-using Privito.Discovering.Csi;
 using ValUE.Common.Logging;
 using Privito.Communication.APhyApp;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Privito.Leaves.Csi;
 using Privito.Communication.APhy;
 using ValUE.Business.Csi;
-using Privito.Discovering.Csi;
 
 namespace ValUE.Business.Csi
 {

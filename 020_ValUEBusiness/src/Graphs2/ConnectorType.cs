@@ -8,5 +8,7 @@ namespace ValUE.Business.Graphs2
         In,
         Out,
         InOut,
+        Input = In,
+        Output = Out,
     }
 }

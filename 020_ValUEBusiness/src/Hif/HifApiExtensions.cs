@@ -5,9 +5,7 @@ using Privito.Abstractions;
 using Privito.Communication.Hif;
 using Privito.Discovering;
 using Privito.Discovering.Hif;
-using Privito.Discovering.Source;
 using Privito.Leaves;
-using Privito.Programming.Commands;
 using ValUE.Business.Bist;
 using ValUE.Common.Logging;
 

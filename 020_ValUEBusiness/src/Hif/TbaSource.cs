@@ -11,5 +11,9 @@ namespace ValUE.Business.Hif
         VL_SOC = 0x3,
         Link = 0x4,
         Ethernet = 0x5,
+        TbaSourceDspRx = DSP_RX,
+        TbaSourceDspTx = DSP_TX,
+        TbaSourceAfe = AFE_IF,
+        VlSoc = VL_SOC,
     }
 }

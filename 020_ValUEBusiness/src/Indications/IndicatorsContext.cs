@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Privito.Abstractions;
 using Privito.Communication;
 using Privito.Discovering;
-using Privito.DeviceTree.Regs;
 using ValUE.Business.Indications.Indicators;
 using System;
 

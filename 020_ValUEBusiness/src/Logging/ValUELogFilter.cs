@@ -1,7 +1,6 @@
 using System;
 using Privito.Common.Logging;
 using Tools.Log4Net;
-using ValUE.Business.ReadWrite.Vcp;
 using Privito.Communication.Hif;
 using Privito.Communication.Vcp;
 using Privito.Discovering;

@@ -5,7 +5,6 @@ using System.Threading;
 using Privito.Abstractions;
 using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
-using Privito.Communication.Pico;
 using Privito.Discovering;
 using Privito.Discovering.APhyApp;
 using Privito.Discovering.Regs;
@@ -175,6 +174,16 @@ namespace ValUE.Business.Monitoring
         public LinkQualityLevelEnum GetLinkQualityLowest(APhyPortEnum portId)
         {
             return Api.GetLinkQualityLowest(Chip.Address, portId);
+        }
+
+        /// <summary>
+        /// Clears the six RX counter registers of the port.
+        /// </summary>
+        private void ResetCounters(byte portId)
+        {
+            var address = ResolveRxCountersAddress(portId);
+            for (ushort i = 0; i < 6; i++)
+                Api.WriteAcmdReg(Chip.Address, (ushort)(address + i), 0);
         }
 
         /// <summary>

@@ -16,5 +16,16 @@ namespace ValUE.Business.Monitoring
         Temperature = 8,
         LinkStatus = 9,
         LinkQuality = 10,
+        BIST_BER_1 = 11,
+        Overview = 12,
+        HDMI = 13,
+        CONFIG = 14,
+        AUTO_TUNE = 15,
+        AUTO_CABLE_LEN = 16,
+        CHANNEL = 17,
+        Zoomed = 18,
+        HPD_5V = Hpd,
+        TotalBER = Ber,
+        TEMPERATURE = Temperature,
     }
 }

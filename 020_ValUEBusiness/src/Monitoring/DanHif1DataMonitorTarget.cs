@@ -2,7 +2,6 @@ using System;
 using Privito.Abstractions;
 using Privito.Communication;
 using Privito.Discovering;
-using Privito.Discovering.Fields;
 using Privito.Discovering.Hif1;
 using Privito.Discovering.Regs;
 

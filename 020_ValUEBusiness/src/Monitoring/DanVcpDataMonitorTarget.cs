@@ -1,9 +1,7 @@
 using Privito.Abstractions;
 using Privito.Communication;
 using Privito.Discovering;
-using Privito.Discovering.Fields;
 using Privito.Discovering.Hif;
-using Privito.Discovering.VcpData;
 using Privito.Leaves;
 
 namespace ValUE.Business.Monitoring

@@ -3,7 +3,6 @@ using Privito.Abstractions;
 using Privito.Communication.Hif1;
 using Privito.Discovering;
 using Privito.Discovering.Hif1;
-using Channel = Privito.Abstractions.Channel;
 
 namespace ValUE.Business.Monitoring
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using Privito.DeviceTree;
-using ValUE.Business.Activation;
 using Privito.Regs;
 using Privito.Communication;
 using Privito.Communication.APhy;
@@ -12,7 +11,6 @@ using Privito.Discovering;
 using Privito.Helpers;
 using ValUE.Common.Resources;
 using Privito.Abstractions;
-using Tdc = Privito.DeviceTree.APhy.Tdc;
 
 namespace ValUE.Business.Monitoring
 {

@@ -6,6 +6,9 @@ namespace ValUE.Business.Monitoring {
       Ideal = 0,
       Pass = 1,
       Margin = 2,
-      Fail = 3
+      Fail = 3,
+      NA = 4,
+      NoSignal = 5,
+      Ok = Pass
    }
 }

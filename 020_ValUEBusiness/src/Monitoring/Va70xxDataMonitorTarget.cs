@@ -276,9 +276,9 @@ namespace ValUE.Business.Monitoring
                     try
                     {
                         var counters = APhy.GetAPhyRxCounters(port.Id);
-                        accumGoodNrmlValue[port.Id] = counters.nrmlAccumGoodDlvrdCnt;
-                        accumGoodOrgValue[port.Id] = counters.accumGoodOrigDeliveredCnt;
-                        totalDeliveredValue[port.Id] = counters.accumTotalDeliveredCnt;
+                        accumGoodNrmlValue[port.Id] = counters.ReceivedCount - counters.BadCrcCount - counters.MacDropCount;
+                        accumGoodOrgValue[port.Id] = counters.ReceivedCount - counters.BadCrcCount;
+                        totalDeliveredValue[port.Id] = counters.ReceivedCount;
                     }
                     catch (Exception ex)
                     {

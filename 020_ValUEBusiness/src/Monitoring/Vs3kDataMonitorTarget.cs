@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ValUE.Common.Monitoring;
 using Privito.Abstractions;
 using Privito.Programming;
 using Privito.Discovering;

@@ -15,7 +15,6 @@ using Tools.Scripting;
 using ValUE.Common.Logging;
 using ValUE.Common.Utilities;
 using System.IO.Ports;
-using ValUE.Common.Services;
 using Privito.Common.PubSubEvents;
 
 namespace ValUE.Business.Plugins {

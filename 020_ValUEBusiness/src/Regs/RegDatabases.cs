@@ -8,6 +8,7 @@ using Privito.Discovering;
 using Privito.Abstractions;
 using Privito.Regs;
 using Privito.Helpers;
+using RegDatabase = Privito.Regs.RegIniDatabase;
 
 namespace ValUE.Business.Regs
 {

@@ -19,7 +19,7 @@ namespace ValUE.Business.Upt
         public RnDPermissionLeaf() : base(new LeafDefinition(new LeafData
         {
             Type = Privito.Leaves.LeafType.Octet,
-            Address = (LeafAddress)Hif.LeafAddresses.RnDPermission,
+            Address = (LeafAddress)Privito.Discovering.Hif.LeafAddresses.RnDPermission,
             Size = 5,
             DefValue = null,
             Role = LeafRole.Service,

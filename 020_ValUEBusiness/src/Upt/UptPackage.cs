@@ -45,8 +45,8 @@ namespace ValUE.Business.Upt
         /// through ContainsRnDPermission instead.
         /// </summary>
         public IEnumerable<LeafAddress> UnsupportedAddresses =>
-            _orphanAddresses.Where(x => x != (LeafAddress)Hif.LeafAddresses.RnDPermission);
-        public bool ContainsRnDPermission => _orphanAddresses.Contains((LeafAddress)Hif.LeafAddresses.RnDPermission);
+            _orphanAddresses.Where(x => x != (LeafAddress)Privito.Discovering.Hif.LeafAddresses.RnDPermission);
+        public bool ContainsRnDPermission => _orphanAddresses.Contains((LeafAddress)Privito.Discovering.Hif.LeafAddresses.RnDPermission);
 
         /// <summary>
         /// True when a stored engineering access record was seen, or when any loaded leaf is
@@ -196,7 +196,7 @@ namespace ValUE.Business.Upt
                 var rndPerLeaf = new RnDPermissionLeaf()
                 {
                     Package = this,
-                    ValueByteArray = Hif.RnDPermissionLeaf.Password
+                    ValueByteArray = Privito.Discovering.Hif.RnDPermissionLeaf.Password
                 };
                 leaves.Add(rndPerLeaf);
             }

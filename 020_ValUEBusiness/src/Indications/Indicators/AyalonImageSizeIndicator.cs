@@ -4,7 +4,6 @@ using Privito.Communication;
 using Privito.Discovering;
 using Privito.Discovering.Regs;
 using ValUE.Business.Hif;
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

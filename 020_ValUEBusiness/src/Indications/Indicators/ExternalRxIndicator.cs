@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Privito.Abstractions;
 using Privito.Communication;
-using ValUE.Common.Localization;
 using Privito.Discovering;
 using Privito.Discovering.Regs;
 

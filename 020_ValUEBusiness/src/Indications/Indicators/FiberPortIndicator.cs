@@ -5,7 +5,6 @@ using Privito.Communication;
 using Privito.Discovering;
 using Privito.Discovering.Hif;
 using ValUE.Business.Hif;
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

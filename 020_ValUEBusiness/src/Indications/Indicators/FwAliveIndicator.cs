@@ -3,7 +3,6 @@ using Privito.Abstractions;
 using Privito.Communication;
 using Privito.Discovering;
 using Privito.Discovering.Regs;
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

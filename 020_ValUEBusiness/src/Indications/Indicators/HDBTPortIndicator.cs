@@ -4,7 +4,6 @@ using Privito.Communication.Hif;
 using Privito.Communication;
 using Privito.Discovering.Hif;
 using Privito.Discovering.Hif1;
-using ValUE.Common.Localization;
 using Privito.Discovering;
 
 namespace ValUE.Business.Indications.Indicators

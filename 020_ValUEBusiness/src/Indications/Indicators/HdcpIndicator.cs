@@ -3,7 +3,6 @@ using Privito.Abstractions;
 using Privito.Communication.Hif;
 using Privito.Communication;
 using Privito.Discovering.Hif;
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

@@ -4,7 +4,6 @@ using Privito.Communication;
 using Privito.Communication.Hif;
 using Privito.Discovering;
 using Privito.Discovering.Hif;
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

@@ -4,7 +4,6 @@ using Privito.Communication;
 using Privito.Discovering;
 using Privito.Discovering.Hif.Leaves;
 using Privito.Discovering.Hif1;
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

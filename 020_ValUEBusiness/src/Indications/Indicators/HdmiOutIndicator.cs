@@ -1,4 +1,3 @@
-using ValUE.Common.Localization;
 
 namespace ValUE.Business.Indications.Indicators
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ValUE.Business.Helpers;
 using Privito.Leaves;
 
 namespace ValUE.Business.Upt.ValidationRules

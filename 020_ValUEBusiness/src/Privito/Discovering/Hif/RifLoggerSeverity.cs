@@ -7,6 +7,7 @@ namespace Privito.Discovering.Hif {
       Error,
       Warning,
       Info,
-      Debug
+      Debug,
+      dlInfo = Info
    }
 }
