@@ -22,9 +22,18 @@ public class APhyI2cMappingInfo {
     Filter = filter;
 
     // Both parities are computed once here, because the addresses and filter cannot change
-    // afterwards.
+    // afterwards; a mapping read back from the chip keeps the chip's parities instead.
     LogicalAddressParity = CalculateLogicalAddressParity();
     PhysicalAddressAndFilterParity = CalculatePhysicalAddressAndFilterParity();
+  }
+
+  /// <summary>
+  /// A mapping as read back from the chip, parities included.
+  /// </summary>
+  public APhyI2cMappingInfo(byte logicalAddress, byte physicalAddress, bool filter, bool physicalAddressAndFilterParity, bool logicalAddressParity)
+    : this(logicalAddress, physicalAddress, filter) {
+    PhysicalAddressAndFilterParity = physicalAddressAndFilterParity;
+    LogicalAddressParity = logicalAddressParity;
   }
 
   public bool LogicalAddressParity { get; }

@@ -41,7 +41,10 @@ namespace Privito.Discovering {
 			GetOrCreateQueue(discoverable?.PortName)?.EnqueueFirst(discoverable);
 		}
 
-		public static void Pause(string portName, int period) {
+		/// <summary>
+		/// The period is in milliseconds, 5 s unless given.
+		/// </summary>
+		public static void Pause(string portName, int period = 5000) {
 			GetOrCreateQueue(portName)?.Pause(period);
 		}
 

@@ -36,6 +36,36 @@ namespace Privito.Regs
         public RegDefinition FindReg(RegUri uri) => FindReg(uri, false);
 
         public RegDefinition FindReg(RegUri uri, bool ignoreCase) => Regs.GetRegisterByName(uri.Register, ignoreCase);
+
+        /// <summary>
+        /// Gives the registers the info file names their descriptions; other registers keep
+        /// theirs.
+        /// </summary>
+        public void AttachInfoXml(RegInfoXml info)
+        {
+            foreach (var reg in Regs)
+            {
+                if (info.Descriptions.TryGetValue(reg.Name, out var description))
+                    reg.Description = description;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Register descriptions kept beside a register INI file: Reg elements, each with the register
+    /// name and the description as its text, e.g. &lt;Regs&gt;&lt;Reg name="CTRL"&gt;Control&lt;/Reg&gt;&lt;/Regs&gt;.
+    /// </summary>
+    public class RegInfoXml
+    {
+        public IDictionary<string, string> Descriptions { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public static RegInfoXml Load(string path)
+        {
+            var info = new RegInfoXml();
+            foreach (var reg in System.Xml.Linq.XDocument.Load(path).Descendants("Reg"))
+                info.Descriptions[(string)reg.Attribute("name")] = reg.Value.Trim();
+            return info;
+        }
     }
 
     /// <summary>

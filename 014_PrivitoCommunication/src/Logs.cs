@@ -20,23 +20,4 @@ namespace Privito.Communication
             return LogManager.GetLog(key);
         }
     }
-
-    /// <summary>
-    /// Logging through a format callback: the callback is only run when the level is on.
-    /// </summary>
-    internal static class LogFormatExtensions
-    {
-        internal static void Debug(this ILog log, System.Action<FormatMessageHandler> handler)
-        {
-            if (log.IsDebugEnabled)
-            {
-                handler((format, args) =>
-                {
-                    var text = string.Format(format, args);
-                    log.Debug(text);
-                    return text;
-                });
-            }
-        }
-    }
 }

@@ -47,5 +47,7 @@ namespace Privito.Communication
         public static bool IsAcmp(this InterfaceType @interface) => @interface == InterfaceType.Acmp;
 
         public static bool IsAPhyApp(this InterfaceType @interface) => @interface == InterfaceType.APhyApp;
+
+        public static bool IsAPhyAppOrAcmp(this InterfaceType @interface) => @interface.IsAPhyApp() || @interface.IsAcmp();
     }
 }

@@ -71,6 +71,26 @@ namespace Privito.Abstractions
         public static IEnumerable<ChipType> GetChipTypes(this ChipFamily family) =>
             ChipTypeExtensions.Families.Where(x => x.Value == family).Select(x => x.Key).ToArray();
 
+        /// <summary>
+        /// Audio insertion/extraction: the AIE leaves exist in Va7000 firmware.
+        /// </summary>
+        public static bool SupportsAie(this ChipFamily family) => family == ChipFamily.Va7000;
+
+        /// <summary>
+        /// The families with a BIST generator and analyzer.
+        /// </summary>
+        public static bool SupportsBist(this ChipFamily family) => family == ChipFamily.Vs3K || family == ChipFamily.VS6320 || family.IsVa60xx();
+
+        /// <summary>
+        /// Sector erase needs the banked flash of generation 3.
+        /// </summary>
+        public static bool SupportsSectorErase(this ChipFamily family) => family.IsHdbtGen3();
+
+        /// <summary>
+        /// As for links: HDBaseT and A-PHY chips run cable diagnostics.
+        /// </summary>
+        public static bool SupportsCableDiagnostics(this ChipFamily family) => family.IsHdbt() || family.IsAPhy();
+
         public static string GetOfficialName(this ChipFamily family) =>
             _officialNames.TryGetValue(family, out var name) ? name : family.ToString();
     }

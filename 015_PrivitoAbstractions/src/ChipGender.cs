@@ -25,6 +25,8 @@ namespace Privito.Abstractions
 
     public static class ChipGenderExtensions
     {
+        public static string GetDisplayName(this ChipGender gender) => gender.ToString();
+
         /// <summary>
         /// Tx and Master chips sit on the source side, Rx and Slave chips on the sink side; other
         /// genders have no side.

@@ -46,7 +46,6 @@ namespace Privito.Abstractions
         ForcedMute,
         Hex,
         HighCompression,
-        IsActive,
         LLPPF,
         LowCompression,
         LowCompressionAudio,
@@ -59,5 +58,30 @@ namespace Privito.Abstractions
         Triple,
         Unknown,
         Wit,
+    }
+
+    public static class OperationModeExtensions
+    {
+        static readonly OperationMode[] _active =
+        {
+            OperationMode.Active, OperationMode.Active250, OperationMode.Active500, OperationMode.Active1000,
+            OperationMode.SingleLaneActive1000, OperationMode.ActiveTransferCapPD, OperationMode.ActiveTransferDanCapPD,
+            OperationMode.ActiveTransferExternalDanOverlay, OperationMode.ActiveTransferInternalDanOverlay,
+        };
+
+        static readonly OperationMode[] _lppf = { OperationMode.LPPF1, OperationMode.LPPF2, OperationMode.LPPFSlow, OperationMode.LPPFFast, OperationMode.LLPPF };
+
+        /// <summary>
+        /// The modes that carry data over the link.
+        /// </summary>
+        public static bool IsActive(this OperationMode mode) => System.Array.IndexOf(_active, mode) >= 0;
+
+        public static bool IsLPPF(this OperationMode mode) => System.Array.IndexOf(_lppf, mode) >= 0;
+
+        /// <summary>
+        /// Modes that could not be read show "N/A"; the others their name.
+        /// </summary>
+        public static string GetDisplayValue(this OperationMode mode) =>
+            mode == OperationMode.None || mode == OperationMode.NotAvailable || mode == OperationMode.Unknown ? "N/A" : mode.ToString();
     }
 }

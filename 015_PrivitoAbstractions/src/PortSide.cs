@@ -14,10 +14,11 @@ namespace Privito.Abstractions
         Undefined = None,
         Rx = In,
         RxSide = In,
-        Sink = In,
+        // The CSI source block is driven as the Rx side and the sink ports as the Tx side.
+        Source = In,
         Tx = Out,
         TxSide = Out,
-        Source = Out,
+        Sink = Out,
         North = Northbound,
         Down = Southbound,
     }

@@ -3,6 +3,11 @@ namespace Privito.Abstractions
     public static class TAdaptorTypeExtensions
     {
         /// <summary>
+        /// Upper-cases the member name, as SessionType does.
+        /// </summary>
+        public static string GetDisplayingName(this TAdaptorType type) => type.ToString().ToUpper();
+
+        /// <summary>
         /// The adaptor at the other end of a session: Tx and Rx, master and slave swap; other
         /// types pair with themselves.
         /// </summary>

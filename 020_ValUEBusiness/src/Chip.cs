@@ -264,6 +264,11 @@ namespace ValUE.Business
             set => Set(ref _aphyDeviceType, value);
         }
 
+        /// <summary>
+        /// APhyDeviceType as its number: 1 the VA7044, 2 to 5 the VA7031s.
+        /// </summary>
+        public byte DeviceType => (byte)APhyDeviceType;
+
         public HostStateEnum APhyHostState
         {
             get => _aphyHostState;

@@ -679,6 +679,14 @@ namespace ValUE.Business
             }
             else if (Interface.Type.IsAcmp())
             {
+                // APhySettingsDeviceTree reads the custom addresses from DiscoveringOptions: the
+                // VA7044 first, then up to four VA7031s (a missing one is left out of the tree).
+                var addresses = ValUESettings.APhyAcmpCustomAddresses.Select(x => (byte?)x).Concat(new byte?[4]).ToArray();
+                DiscoveringOptions.AcmpAddressVa7044 = addresses[0].Value;
+                DiscoveringOptions.AcmpAddressVa7031_0 = addresses[1];
+                DiscoveringOptions.AcmpAddressVa7031_1 = addresses[2];
+                DiscoveringOptions.AcmpAddressVa7031_2 = addresses[3];
+                DiscoveringOptions.AcmpAddressVa7031_3 = addresses[4];
                 if (ValUEEnv.IsWin)
                 {
                     dt = new APhySettingsDeviceTree();

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.ComponentModel.DataAnnotations;
 using ValUE.Business.Programming;
-using Processor = ValUE.Business.Programming.Processor;
 using Microsoft.Win32;
 using Privito.Regs;
 using ValUE.Common;

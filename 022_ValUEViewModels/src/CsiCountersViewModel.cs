@@ -28,7 +28,7 @@ namespace ValUE.ViewModels {
             // One entry per CSI counters monitor of the chip; on VA7044 an extra input-port packet
             // entry is appended after them.
             Counters = _chip.CsiCountersMonitors.Select(x => new CsiPortCountersViewModel(x)).ToObservableCollection();
-            if (_chip.IsVa7044) {
+            if (_chip.IsVa7044()) {
                 Counters.Add(new CsiPortA2iCountersViewModel(_chip.CsiA2iCountersMonitor));
             }
             // Only toolbar updates whose entity is one of this screen's port entries refresh the

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Privito.Common.PubSubEvents;
 using ValUE.Business;
 using System.Linq;
-using ValUE.Business.Extensions;
 using ValUE.Business.Graphs2;
 using ValUE.Common;
 using System;

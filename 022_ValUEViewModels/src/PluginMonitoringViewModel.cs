@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Tools.Mvvm;
 using Privito.Common.Threading;
 using ValUE.Business.Plugins;
-using ValUE.Business.Plugins.PlotFactory;
 
 namespace ValUE.ViewModels
 {

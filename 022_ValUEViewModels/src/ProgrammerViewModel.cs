@@ -25,7 +25,6 @@ using ValUE.Business;
 using ValUE.Business.Programming.Operations;
 using System.IO;
 using System.Windows.Input;
-using ValUE.Business.Events;
 using System.Globalization;
 
 namespace ValUE.ViewModels

@@ -352,8 +352,8 @@ namespace ValUE.ViewModels
 
 			// With a beacon MAC, the source chip is searched on every port of the container, by
 			// VCP address or chip identity; otherwise the port's local chip is used.
-			var sourceChip = Port.LoggerBeaconMac.HasValue ?
-				Port.Container.Ports.SelectMany(x => x.Chips).FirstOrDefault(x => (x.Address is VcpNetworkAddress vcpAddress && vcpAddress.Mac == Port.LoggerBeaconMac) || x.UniqueChipId == new Privito.Abstractions.ChipIdentity(Port.LoggerBeaconMac.Value.Bytes)) :
+			var sourceChip = Port.LoggerBeaconMac != null ?
+				Port.Container.Ports.SelectMany(x => x.Chips).FirstOrDefault(x => (x.Address is VcpNetworkAddress vcpAddress && vcpAddress.Mac == Port.LoggerBeaconMac) || x.UniqueChipId == new Privito.Abstractions.ChipIdentity(Port.LoggerBeaconMac.Bytes)) :
 				Port.Chips.Local;
 			var path = ForwardToLogger ? RifLogger.PipePath : RifLogger.CombineFilePath(Port.Name, sourceChip, Port.LoggerBeaconMac);
 			// If the logger is already running, only the buttons are updated; the running capture

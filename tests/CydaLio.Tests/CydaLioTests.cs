@@ -5,6 +5,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using CydaLio;
+using Privito.Abstractions;
+using Privito.Common;
+using Privito.Images;
 using Tests.Shared;
 using TordeNo.Config;
 using TordeNo.Core;
@@ -190,6 +193,23 @@ namespace CydaLio.Tests
             Assert.Contains("Leaf 0.1.3.1 System.Info.B", text);
             Assert.Contains("Leaf 0.1.3.2 System.Info.C", text);
             Assert.Contains("'Size' changed from '4' to '8'", text);
+        }
+
+        [Fact]
+        public void UptCreateWritesTheLeavesGiven()
+        {
+            var database = TempFile("VS6320.xml", Database("7.1.5", Leaf("0.0.1.5", "A", 4)));
+            var upt = TempFile("new.upt");
+
+            var created = Run("UPTCREATE", "--product", "VS6320TX", "--fw-version", "7.1.5", "--leaves", "00000105 0000002A", "--output", upt, "--database", database);
+            Assert.Equal(0, created.Code);
+
+            var image = Assert.IsAssignableFrom<UptImage>(Image.Load(upt));
+            Assert.Equal(ChipType.VS6320, image.Chip);
+            Assert.Equal(ChipSide.TX, image.Side);
+            Assert.Equal(new FirmwareVersion(7, 1, 5), image.Version);
+            Assert.Equal(1u, image.Header.LeavesCount);
+            Assert.Contains("0000002A", HexString.ToHex(image.GetPayload(), ""));
         }
 
         [Fact]

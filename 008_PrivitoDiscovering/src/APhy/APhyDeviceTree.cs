@@ -35,6 +35,16 @@ namespace Privito.Discovering.APhy
             Init(dt, lazy);
         }
 
+        public APhyDeviceTree(IDeviceTree dt, byte? cluster, bool lazy)
+        {
+            Init(dt, cluster, lazy);
+        }
+
+        /// <summary>
+        /// The A-PHY cluster the tree was loaded for; null when not known.
+        /// </summary>
+        public byte? Cluster { get; private set; }
+
         /// <summary>
         /// Gets whether the device tree was loaded or not.
         /// </summary>
@@ -100,6 +110,25 @@ namespace Privito.Discovering.APhy
             {
                 Load();
             }
+        }
+
+        public void Init(IDeviceTree dt, byte? cluster, bool lazy = true)
+        {
+            Cluster = cluster;
+            Init(dt, lazy);
+        }
+
+        /// <summary>
+        /// Loads the tree for the cluster; a tree loaded for another cluster is parsed again.
+        /// </summary>
+        public void Load(byte? cluster)
+        {
+            if (cluster != Cluster)
+            {
+                Cluster = cluster;
+                _loaded = false;
+            }
+            Load();
         }
 
         /// <summary>

@@ -248,6 +248,8 @@ namespace Privito.Discovering.APhyApp
 				throw new Exception(string.Format("Command {0} is not valid: {1}.", command.Code, command.ValidationError));
 		}
 
+		public static byte[] RunCommand(this Communication.APhyApp.APhyAppApi api, NetworkAddress target, Privito.Communication.APhy.HostCmdEnum command) => api.RunCommand(target, command, new byte[0]);
+
 		public static byte[] RunCommand(this Communication.APhyApp.APhyAppApi api, NetworkAddress target, Privito.Communication.APhy.HostCmdEnum command, byte[] payload, Communication.APhyEventAwaiter awaiter = null)
 		{
 			try

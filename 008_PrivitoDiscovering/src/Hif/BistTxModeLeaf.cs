@@ -59,5 +59,7 @@ namespace Privito.Discovering.Hif
                 }
             }
         }
+
+        public UInt32 NumberOfMode => NumberOfPackets;
     }
 }

@@ -11,4 +11,12 @@ public enum DscWorkingMode : int
     MatrixWithControl,
     Force,
     Customer,
+
+    // The names ValUE shows them under.
+    Inactive = Disabled,
+    ExtenderOnly = ExtenderCrEnabled,
+    SwitchOnly = Matrix,
+    MixMode = MatrixWithControl,
+    FixedCompressionFactor = Force,
+    ControlledCompressionFactor = Customer,
 }

@@ -434,6 +434,26 @@ namespace Privito.Discovering.Hif
             api.WriteRegs(target, regs);
         }
 
+        /// <summary>
+        /// An Ayalon chip's registers, defined by its family and side, are read and written
+        /// through its HDBaseT partner.
+        /// </summary>
+        public static TReg ReadAyalonRegister<TReg>(this HifApi api, IChip ayalon, IChip partner) where TReg : Reg, new()
+        {
+            var reg = Regs.RegDefs.CreateReg<TReg>(ayalon);
+            reg.Value = api.ReadReg(partner, reg.Address);
+            return reg;
+        }
+
+        public static Reg[] ReadAyalonRegisters(this HifApi api, IChip ayalon, IChip partner, uint[] addresses) => api.ReadRegs(partner, addresses);
+
+        public static void WriteAyalonRegister2<TReg>(this HifApi api, IChip ayalon, IChip partner, uint value) where TReg : Reg, new()
+        {
+            var reg = Regs.RegDefs.CreateReg<TReg>(ayalon);
+            reg.Value = value;
+            api.WriteRegs(partner, new Reg[] { reg });
+        }
+
         private static IEnumerable<T[]> Blocks<T>(T[] items)
         {
             for (var i = 0; i < items.Length; i += RegistersLeaf.BLOCK_SIZE_REGS)

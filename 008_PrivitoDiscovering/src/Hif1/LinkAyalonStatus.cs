@@ -9,4 +9,5 @@ public enum LinkAyalonStatus : byte
     HDBaseTActive,
     LPPFActive,
     FallbackActive,
+    Locked = HDBaseTActive,
 }

@@ -29,7 +29,11 @@ namespace Privito.Discovering.Regs
         {
             ResetBadLink = 2,
             LatchNormalPerCounters = 3,
-            DspStatMonLatch = 12
+            DspStatMonLatch = 12,
+            // Newer names: the latched normal PER counters feed the AWGN/delivery statistics, the
+            // DSP statistics latch captures the equaliser (MSE).
+            AwgnUpdate = LatchNormalPerCounters,
+            CaptureEq = DspStatMonLatch
         }
         /// <summary>
         /// This two-bit field covers bits 0 and 1. Every offset below must match the bit table

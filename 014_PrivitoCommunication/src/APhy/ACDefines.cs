@@ -7,7 +7,9 @@ namespace Privito.Communication.APhy
     /// not a real state.
     /// </summary>
     public enum CsiStateEnum : byte
-    { CSI_STATE_RESET = 0, CSI_STATE_ENABLE = 1, CSI_STATE_DISABLE = 2, CSI_STATE_OUT_OF_RESET = 3, CSI_STATE_UNDEFINED = 4 }
+    { CSI_STATE_RESET = 0, CSI_STATE_ENABLE = 1, CSI_STATE_DISABLE = 2, CSI_STATE_OUT_OF_RESET = 3, CSI_STATE_UNDEFINED = 4,
+      // ValUE's names: a port is configured while disabled and runs while enabled.
+      Configuration = CSI_STATE_DISABLE, Running = CSI_STATE_ENABLE }
 
     /// <summary>
     /// This is a flags type whose members overlap across chip families, so ToString and HasFlag may
@@ -109,7 +111,13 @@ namespace Privito.Communication.APhy
         /// This is one past the last real notification, 16, so it can serve as a count or bound;
         /// any new notification has to go before it, with this value raised to match.
         /// </summary>
-        MAX_MNG_NOTIFICATION_ID = 17
+        MAX_MNG_NOTIFICATION_ID = 17,
+
+        // Spellings of ValUE's notification handling; a device that aborts has no id above, so it
+        // takes one past the bound.
+        MSG_DEVICE_BOOTED = FW_INIT_DONE_ID,
+        MSG_FW_ERROR = FW_ERROR_ID,
+        MSG_DEVICE_ABORTED = 18,
     }
 
     public enum CsiVcInputPortEnum : byte
@@ -165,7 +173,9 @@ namespace Privito.Communication.APhy
         MSIO_GPIO_SOURCE_INPUT = 0,
         MSIO_SW_REG_INPUT = 1,
         MSIO_PWM_SOURCE = 2,
-        MSIO_NONE_SOURCE_INPUT = 3
+        MSIO_NONE_SOURCE_INPUT = 3,
+        msio_rx_pin_master_cpu = 4,
+        msio_rx_pin_master_d2m = 5
     }
 
     /// <summary>
@@ -675,7 +685,9 @@ namespace Privito.Communication.APhy
     public enum GpioDirectionIdEnum : byte
     {
         GPIO_DIR_OUT = 0,
-        GPIO_DIR_IN = 1
+        GPIO_DIR_IN = 1,
+        output = GPIO_DIR_OUT,
+        input = GPIO_DIR_IN
     }
 
     public enum GpioSelPhySourceIdEnum : byte
@@ -683,13 +695,19 @@ namespace Privito.Communication.APhy
         VA70XX_GPIO_PHY_O_SRC = 0,
         VA70XX_GPIO_PHY_1_SRC = 1,
         VA70XX_GPIO_PHY_2_SRC = 2,
-        VA70XX_GPIO_PHY_3_SRC = 3
+        VA70XX_GPIO_PHY_3_SRC = 3,
+        phy0 = VA70XX_GPIO_PHY_O_SRC,
+        phy1 = VA70XX_GPIO_PHY_1_SRC,
+        phy2 = VA70XX_GPIO_PHY_2_SRC,
+        phy3 = VA70XX_GPIO_PHY_3_SRC
     }
 
     public enum GpioHizStateIdEnum : byte
     {
         VA70XX_GPIO_DRIVE_STATE = 0,
-        VA70XX_GPIO_HIZ_STATE = 1
+        VA70XX_GPIO_HIZ_STATE = 1,
+        off = VA70XX_GPIO_DRIVE_STATE,
+        on = VA70XX_GPIO_HIZ_STATE
     }
 
     public enum HostStateEnum : byte
@@ -698,7 +716,14 @@ namespace Privito.Communication.APhy
         HOST_FW_LOAD_STATE = 1, //should not be used in CLT
         HOST_INIT_STATE = 2,
         HOST_OPERATIONAL_STATE = 3,
-        HOST_RESET_STATE = 4
+        HOST_RESET_STATE = 4,
+        kHostState_Wait4Host = 5,
+
+        // Other spellings used by ValUE's sync state machine: the host reads the ports while it
+        // initialises and is operational once the VA7044 is initialised.
+        kHostState_ReadPorts = HOST_INIT_STATE,
+        kHostState_Init7044 = HOST_OPERATIONAL_STATE,
+        kHostState_Reset = HOST_RESET_STATE,
     }
 
     [System.FlagsAttribute]

@@ -17,6 +17,10 @@ namespace Privito.Communication.APhy
         /// Count sentinel, not a severity to report.
         /// </summary>
         MAX_APP_ERROR       = 3,
+
+        // Other spellings used by ValUE.
+        CYLETRA_ERR_MAJOR    = APP_ERROR_MAJOR,
+        CYLETRA_ERR_CRITICAL = APP_ERROR_FATAL,
     }
 
     /// <summary>
@@ -364,6 +368,12 @@ namespace Privito.Communication.APhy
         CyletraProcId_va7031App2 = PROC_VA7031_2,
         CyletraProcId_va7031App3 = PROC_VA7031_3,
         CyletraProcId_aphyFusa = PROC_FUSA,
+
+        // Other spellings used by ValUE: the host app runs on the VA7044.
+        Host = PROC_VA7044,
+        FuSa = PROC_FUSA,
+        Fusa = PROC_FUSA,
+        MlSoraFusaController = PROC_FUSA,
     }
 
     /// <summary>

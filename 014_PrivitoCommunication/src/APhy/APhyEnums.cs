@@ -89,5 +89,11 @@ namespace Privito.Communication.APhy
         VA70XX_EVENTS_DEVICE_IS_LOST = 0x0B,
         VA70XX_EVENTS_DOWNSTREAM_ERROR = 0x0C,
         VA70XX_EVENTS_FREQ_DEV_THRESHOLD_CROSSED = 0x0D,
+
+        // Spellings of ValUE's event handling: an app error carries its severity, and a
+        // controller that is unregistered was lost with its device's reset.
+        VA70xx_EVENT_EXCEPTION = VA70XX_EVENT_APP_ERROR,
+        VA70xx_EVENT_NOTIFICATION = VA70XX_EVENT_NOTIFICATION_RECV,
+        VA70xx_EVENT_RESET = VA70XX_EVENT_CTRL_UNREGISTERED,
     }
 }

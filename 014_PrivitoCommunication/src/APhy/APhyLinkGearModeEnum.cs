@@ -18,5 +18,12 @@ namespace Privito.Communication.APhy
         GEAR1_MODE = APHY_LINK_GEAR_G2_MODE,
         GEAR2_MODE = APHY_LINK_GEAR_G2U_MODE,
         GEAR3_MODE = APHY_LINK_GEAR_G3_MODE,
+
+        // ValUE's BIST calculator names them by line code: gears 1 and 2 are NRZ, gear 3 PAM.
+        GEAR_MODE_NRZ1 = APHY_LINK_GEAR_G1_MODE,
+        GEAR_MODE_NRZ2 = APHY_LINK_GEAR_G2_MODE,
+        GEAR_MODE_PAM3 = APHY_LINK_GEAR_G3_MODE,
+        GEAR_MODE_MR = 7,
+        GEAR_MODE_PAM2 = 8,
     }
 }

@@ -20,5 +20,9 @@ namespace Privito.Communication.APhy
         EB_APHY_PORT = APHY_PORT_1,
         WA_APHY_PORT = APHY_PORT_2,
         WB_APHY_PORT = APHY_PORT_3,
+        Port_0 = APHY_PORT_0,
+        Port_1 = APHY_PORT_1,
+        Port_2 = APHY_PORT_2,
+        Port_3 = APHY_PORT_3,
     }
 }

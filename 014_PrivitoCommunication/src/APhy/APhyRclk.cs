@@ -25,6 +25,8 @@ namespace Privito.Communication.APhy
         RCLK_BITMASK_PKT_PARSE_ERROR = 0x40,
         /// <summary> PLL lock fail </summary>
         RCLK_BITMASK_PLL_LOCK_FAIL  = 0x80,
+        /// <summary> The recovered clock lost its frequency lock (ValUE's name) </summary>
+        RCLK_FREQUENCY_UNLOCKED     = RCLK_BITMASK_PLL_LOCK_FAIL,
     }
 
     /// <summary>

@@ -32,5 +32,6 @@ namespace Privito.Communication.APhy
         // Other spellings used by Privito.Discovering.
         PHY_PARAM_FW_UP_ID = APHY_READ_PARAM_UPDATE_ID,
         PHY_PARAM_CONGEAR = APHY_READ_PARAM_CURRENT_GEAR,
+        kReadParams_InitLatency = APHY_READ_PARAM_CABLE_RTD,
     }
 }

@@ -25,6 +25,28 @@ namespace Privito.Communication.APhy
         SYNC_SIGNAL_MN_STEADY   =  0x06,
         SYNC_SIGNAL_IDLE        =  0x07,
         SYNC_SIGNAL_ERROR       =  0x08,
+        SYNC_SIGNAL_LINK_LOST   =  0x09,
+        SYNC_SIGNAL_CLOCK_LOST  =  0x0A,
+
+        // Other spellings used by ValUE's sync state machine and by the events that feed it: the
+        // app or the VA7044 booting starts the boot, a device that resets itself is reset, and a
+        // device that aborts or reports a firmware error is in error.
+        kSyncFsmSignal_Bring7044ToNvmOper = SYNC_SIGNAL_BOOT,
+        kSyncFsmSignal_Reset = SYNC_SIGNAL_RESET,
+        kSyncFsmSignal_Wait4Host = SYNC_SIGNAL_WAIT4HOST,
+        kSyncFsmSignal_Detect7044 = SYNC_SIGNAL_INIT_7044,
+        kSyncFsmSignal_Detect7031 = SYNC_SIGNAL_LINK_UP,
+        kSyncFsmSignal_MnSteady = SYNC_SIGNAL_MN_STEADY,
+        kSyncFsmSignal_Idle = SYNC_SIGNAL_IDLE,
+        kSyncFsmSignal_Error = SYNC_SIGNAL_ERROR,
+        NOP = SYNC_SIGNAL_NONE,
+        APP_BOOTED = SYNC_SIGNAL_BOOT,
+        DEVICE_BOOTED = SYNC_SIGNAL_BOOT,
+        DEVICE_RESETTING = SYNC_SIGNAL_RESET,
+        DEVICE_ABORTED = SYNC_SIGNAL_ERROR,
+        FW_ERROR_NOTIFICATION = SYNC_SIGNAL_ERROR,
+        LINK_LOST = SYNC_SIGNAL_LINK_LOST,
+        APHY_CLOCK_LOST = SYNC_SIGNAL_CLOCK_LOST,
     }
 
     /// <summary>
@@ -43,6 +65,18 @@ namespace Privito.Communication.APhy
         SYNC_STATE_MN_STEADY   =  0x05,
         SYNC_STATE_IDLE        =  0x06,
         SYNC_STATE_ERROR       =  0x07,
+
+        // Other spellings used by ValUE.
+        kSyncFsmState_Boot = SYNC_STATE_BOOT,
+        kSyncFsmState_Reset = SYNC_STATE_RESET,
+        kSyncFsmState_Wait4Host = SYNC_STATE_WAIT4HOST,
+        kSyncFsmState_Init7044 = SYNC_STATE_INIT_7044,
+        kSyncFsmState_LinkUP = SYNC_STATE_LINK_UP,
+        kSyncFsmState_MnSteady = SYNC_STATE_MN_STEADY,
+        kSyncFsmState_Idle = SYNC_STATE_IDLE,
+        kSyncFsmState_Error = SYNC_STATE_ERROR,
+        Idle = SYNC_STATE_IDLE,
+        Error = SYNC_STATE_ERROR,
     }
 
     public enum SyncStateEnum : byte

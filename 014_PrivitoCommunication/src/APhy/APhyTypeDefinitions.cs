@@ -46,7 +46,10 @@ namespace Privito.Communication.APhy
 		APHY_MISSING_PKT_ERROR = 0x00200000,
 		APHY_PATCH_TBL_RETURN_TO_DEFAULT = 0x00400000,
 		APHY_PARTNER_DETECT_ERROR = 0x00800000,
-		APHY_ACMD_CMND_BUFF_OVERFLOW = 0x01000000
+		APHY_ACMD_CMND_BUFF_OVERFLOW = 0x01000000,
+
+		// Interface event bit 3 of the A-PHY block: the link's clock dropped, the link is down.
+		APHY_IFACE_RCVD_EVENTS_3_CLOCK_DROP = APHY_LINK_DOWN,
 	}
 
 	/// <summary>
@@ -126,7 +129,8 @@ namespace Privito.Communication.APhy
 	public enum AppMsgTypeEnum : byte
 	{
 		APP_MSG_COMMAND = 0x00,
-		APP_MSG_EVENT = 0x01
+		APP_MSG_EVENT = 0x01,
+		VA70xx_APP_METHOD_TYPE_NOTIFICATION = APP_MSG_EVENT,
 	}
 
 	/// <summary>
@@ -201,6 +205,13 @@ namespace Privito.Communication.APhy
 
 		// Other spellings used by Privito.Discovering.
 		APhyPort = BLOCK_ID_APHY,
+
+		// Spellings of ValUE's notification handling: the management block carries the device
+		// notifications, the A-PHY block the link ones, and the RCLK block the recovered clock.
+		BLK_ID_CYLETRA_CTRL = BLOCK_ID_MNG,
+		BLK_ID_APHY_MNG = BLOCK_ID_APHY,
+		BLK_ID_ARM_CPU_RCLK_CTRL = BLOCK_ID_RCLK_AL,
+		kBLOCK_ID_RECOVERY_CLOCK = BLOCK_ID_RCLK_AL,
 	}
 
 	[Flags]

@@ -15,4 +15,5 @@ public enum DeviceStateEnum : byte
     // Other spellings used by Privito.Discovering.
     DsStopped = DEV_BOOT_STATE,
     AppRun = DEV_SW_PROTOCOL_STATE,
+    kDeviceState_Wait4Host = 6,
 }

@@ -15,4 +15,5 @@ public enum LinkQualityLevelEnum : byte
 
     // Other spellings used by Privito.Discovering.
     PhyLinkLossOfLock = LINK_QUALITY_NO,
+    LinkDown = LINK_QUALITY_NO,
 }

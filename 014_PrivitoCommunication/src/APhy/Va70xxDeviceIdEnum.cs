@@ -23,4 +23,9 @@ public enum Va70xxDeviceIdEnum : byte
     Va7031_1 = VA7031_1,
     Va7031_2 = VA7031_2,
     Va7031_3 = VA7031_3,
+    VA7044_Device = VA7044,
+    VA7031_0_Device = VA7031_0,
+    VA7031_1_Device = VA7031_1,
+    VA7031_2_Device = VA7031_2,
+    VA7031_3_Device = VA7031_3,
 }

@@ -13,5 +13,6 @@ namespace Privito.Communication.Rif
 
         // Other spellings used by Privito.Discovering.
         SIMPLEVCPMESSAGE = Vcp,
+        RemoteLog = Log,
     }
 }

@@ -99,7 +99,7 @@ namespace Privito.Common.Bytes
     /// Returns length bits of value starting at bit offset, shifted down to bit 0.
     /// </summary>
     public static uint ExtractField(uint value, int offset, int length) => ExtractField(value, (uint)offset, (uint)length);
-    public static uint ExtractField(uint value, uint offset, uint length) => ExtractField(value, Mask(offset, length));
+    public static uint ExtractField(this uint value, uint offset, uint length) => ExtractField(value, Mask(offset, length));
 
     /// <summary>
     /// Returns the bits of value selected by mask, shifted down to bit 0.
@@ -112,7 +112,7 @@ namespace Privito.Common.Bytes
     /// </summary>
     public static uint ApplyField(uint value, uint field, uint mask) => (value & ~mask) | ((field << Shift(mask)) & mask);
     public static byte ApplyField(byte value, byte field, byte mask) => (byte)ApplyField((uint)value, (uint)field, (uint)mask);
-    public static uint ApplyField(uint value, uint field, uint offset, uint length) => ApplyField(value, field, Mask(offset, length));
+    public static uint ApplyField(this uint value, uint field, uint offset, uint length) => ApplyField(value, field, Mask(offset, length));
 
     public static ushort ReverseBytes(ushort value) => (ushort)((value >> 8) | (value << 8));
 

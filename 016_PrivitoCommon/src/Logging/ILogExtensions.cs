@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -6,6 +7,41 @@ namespace Privito.Common.Logging
 {
     public static class ILogExtensions
     {
+        /// <summary>
+        /// Logging through a format callback: the callback runs only when the level is on, and the
+        /// handler it gets formats like string.Format and writes the text.
+        /// </summary>
+        public static void Debug(this ILog log, Action<FormatMessageHandler> handler)
+        {
+            if (log.IsDebugEnabled)
+                handler((format, args) => Write(format, args, text => log.Debug(text)));
+        }
+
+        public static void Info(this ILog log, Action<FormatMessageHandler> handler)
+        {
+            if (log.IsInfoEnabled)
+                handler((format, args) => Write(format, args, text => log.Info(text)));
+        }
+
+        public static void Warn(this ILog log, Action<FormatMessageHandler> handler, Exception exception)
+        {
+            if (log.IsWarnEnabled)
+                handler((format, args) => Write(format, args, text => log.Warn(text, exception)));
+        }
+
+        public static void Error(this ILog log, Action<FormatMessageHandler> handler, Exception exception)
+        {
+            if (log.IsErrorEnabled)
+                handler((format, args) => Write(format, args, text => log.Error(text, exception)));
+        }
+
+        private static string Write(string format, object[] args, Action<string> write)
+        {
+            var text = string.Format(format, args);
+            write(text);
+            return text;
+        }
+
         /// <summary>
         /// Log info message if condition is true
         /// Avoids logging unnecessary multiple times in cycles

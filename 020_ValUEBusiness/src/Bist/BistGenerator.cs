@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ValUE.Common;
 using Privito.Abstractions;
+using Privito.Common.Logging;
 using Privito.Communication;
 using Privito.Communication.Hif;
 using static System.FormattableString;

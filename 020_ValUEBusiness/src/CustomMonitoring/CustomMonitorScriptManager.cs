@@ -15,12 +15,12 @@ namespace ValUE.Business.CustomMonitoring
     {
         private readonly ScriptExecution _execution;
 
-        public CustomMonitorScriptManager(CustomMonitorScriptInfo script)
+        public CustomMonitorScriptManager(CustomMonitorScriptInfo script, ScriptCompilerBase compiler = null)
         {
             if (script != null && script.FileExists)
             {
                 var code = EncDec.ReadFile(script.Path);
-                _execution = new CSharpScriptCompiler().Compile(new[] { code }, new ScriptContext().WithMainFilePath(script.Path)).CreateExecution();
+                _execution = (compiler ?? new CSharpScriptCompiler()).Compile(new[] { code }, new ScriptContext().WithMainFilePath(script.Path)).CreateExecution();
             }
         }
 
@@ -34,6 +34,17 @@ namespace ValUE.Business.CustomMonitoring
         public double RunReader(CustomMonitorHandlerInfo reader)
         {
             return Run(reader, reader.Args.Select(x => x.Value).ToArray());
+        }
+
+        /// <summary>
+        /// Runs a session handler (start, end, sampling start or end), which takes no arguments.
+        /// </summary>
+        public void RunHandler(CustomMonitorHandlerInfo handler)
+        {
+            if (_execution == null)
+                throw new InvalidOperationException($"No script holds '{handler.Name}'.");
+
+            _execution.Invoke(handler.Name, handler.ArgsTypes.ToArray(), new object[0], null, false);
         }
 
         private double Run(CustomMonitorHandlerInfo handler, object[] args)

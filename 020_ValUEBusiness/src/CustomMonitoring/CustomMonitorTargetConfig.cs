@@ -15,6 +15,11 @@ namespace ValUE.Business.CustomMonitoring
     {
         public string Name { get; set; }
 
+        /// <summary>
+        /// Position in the configuration; orders the series.
+        /// </summary>
+        public int Index { get; set; }
+
         public CustomMonitorTargetType Type { get; set; }
 
         public uint? Leaf { get; set; }
@@ -65,6 +70,21 @@ namespace ValUE.Business.CustomMonitoring
         public string Color { get; set; }
 
         public double? Scale { get; set; }
+
+        public CustomMonitorLineStyle Style { get; set; }
+
+        /// <summary>
+        /// Series group shown after the chip's name.
+        /// </summary>
+        public string Group { get; set; }
+
+        /// <summary>
+        /// A value above it raises an alert; ThresholdKeepAlert: every such value, not only the
+        /// first.
+        /// </summary>
+        public double? Threshold { get; set; }
+
+        public bool ThresholdKeepAlert { get; set; }
 
         /// <summary>
         /// Averaging window in samples; null: no averaging.

@@ -138,7 +138,7 @@ namespace ValUE.Business.Monitoring
                 case ChipFamily.Vn7ss:
                     {
                         // The fiber and firmware check uses this chip, not the resolved one.
-                        if (chip.FiberEnabled && chip.Firmware.Version.IsObneNexDemo())
+                        if (chip.FiberEnabled && chip.Firmware.Version.IsAeMediaDemo())
                         {
                             return false;
                         }

@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Privito.Abstractions;
+using Privito.Communication.Hif;
+using Privito.Discovering.Hif;
 using ValUE.Business.Graphs;
+using ValUE.Common.Logging;
 
 namespace ValUE.Business.Topology
 {
@@ -53,6 +57,29 @@ namespace ValUE.Business.Topology
         public List<PinConnector> Pins { get; } = new List<PinConnector>();
 
         public IEnumerable<TopologyConnector> Connectors => Ports.Cast<TopologyConnector>().Concat(TAdaptors).Concat(Pins);
+
+        /// <summary>
+        /// Whether the chip's HDMI output is also monitored locally, as last read by
+        /// UpdateVs3kLocalMonitoring.
+        /// </summary>
+        public bool LocalMonitoringEnabled { get; private set; }
+
+        /// <summary>
+        /// Reads the HDMI-out local monitoring leaf; firmware without it counts as off, and a
+        /// failed read is logged and keeps the last state.
+        /// </summary>
+        public void UpdateVs3kLocalMonitoring()
+        {
+            try
+            {
+                LocalMonitoringEnabled = LeafAddressExtensions.Supports(Chip.Firmware, LeafAddresses.HdmiOutLocalMonitoring)
+                    && new HifApi(Chip.ActiveTransport).Get<HdmiOutLocalMonitoringLeaf>(Chip).Enabled;
+            }
+            catch (Exception ex)
+            {
+                Logs.Get(Chip.PortName).Warn($"Failed to read the local monitoring of {Chip.FullName}.", ex);
+            }
+        }
 
         public override string ToString() => Chip.ToString();
     }

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Privito.Common.Notifying;
 using ValUE.Business;
 using ValUE.Business.CustomMonitoring;
-using ValUE.Business.Settings;
 using Tools.Mvvm;
 using System.Collections.ObjectModel;
 using System.Globalization;

@@ -2,7 +2,6 @@ using System;
 using Privito.Common.PubSubEvents;
 using ValUE.Business;
 using ValUE.Business.Programming;
-using ValUE.Business.Settings;
 using Tools.Mvvm;
 using System.Windows.Input;
 

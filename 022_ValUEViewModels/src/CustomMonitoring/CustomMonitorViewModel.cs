@@ -9,7 +9,6 @@ using Privito.Common.PubSubEvents;
 using Tools.Mvvm;
 using Tools.Scripting;
 using ValUE.Business;
-using ValUE.Business.BackgroundServices;
 using ValUE.Business.CustomMonitoring;
 using ValUE.Common;
 using Logs = ValUE.Common.Logging.Logs;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using Tools.Mvvm;
 using ValUE.Business;
-using ValUE.Business.Communication;
 using ValUE.Business.Monitoring;
 using PubSubEvents = Privito.Common.PubSubEvents;
 using ValUE.Common;

@@ -840,7 +840,7 @@ namespace ValUE.ViewModels.Monitoring
             TMDSSpeed = sample.Tmds;
             TmdsInVs3k = sample.HdmiInTmds;
             TmdsOutVs3k = sample.HdmiOutTmds;
-            PamMode = sample.PAM;
+            PamMode = sample.PAM ?? PamMode.None;
             OperationMode = sample.OperationMode;
             AutoLppfMode = sample.AutoLppfMode;
             LinkStatus = sample.LinkStatus;

@@ -38,14 +38,14 @@ namespace ValUE.Business.Tests.Upt
         public void Validate_ParameterSizeIndexSize_IncorrectValues_ReturnsErrorMessage(byte parameterIndexSize, byte size, ushort parameterSize)
         {
             var test = new LeafParameterIsValidRule();
-            const string field = nameof(LeafDataDefinition.ParameterIndexSize);
+            const string field = nameof(LeafData.ParameterIndexSize);
             // The path only labels the test output; it plays no part in the assertion.
             var path = $"{field}/{nameof(IValidationRule<IUptLeaf>.Validate)}";
 
             _testOutputHelper.WriteLine(path);
 
             var result = test.Validate(
-                new LeafDefinition { Data = { ParameterIndexSize = parameterIndexSize, ParameterSize = parameterSize }, Fields = { new FieldDefinition { Size = size } } }).Single();
+                new LeafDefinition { Data = { ParameterIndexSize = parameterIndexSize, ParameterSize = (byte)parameterSize }, Fields = { new FieldDefinition { Size = size } } }).Single();
 
             Assert.Equal("Parameter Index Size should be qeual first field size in definition", result);
         }
@@ -64,14 +64,14 @@ namespace ValUE.Business.Tests.Upt
         public void Validate_ParameterIncorrectValue_ReturnsErrorMessage(byte fieldsSize, ushort parameterSize, byte parameterIndexSize)
         {
             var test = new LeafParameterIsValidRule();
-            const string field = nameof(LeafDataDefinition.ParameterSize);
+            const string field = nameof(LeafData.ParameterSize);
             var path = $"{field}/{nameof(IValidationRule<IUptLeaf>.Validate)}";
 
             _testOutputHelper.WriteLine(path);
             var result = test.Validate(
                 new LeafDefinition
                 {
-                    Data = { ParameterSize = parameterSize, ParameterIndexSize = parameterIndexSize },
+                    Data = { ParameterSize = (byte)parameterSize, ParameterIndexSize = parameterIndexSize },
                     Fields = { new FieldDefinition { Size = fieldsSize } }
                 }).Single();
 
@@ -89,14 +89,14 @@ namespace ValUE.Business.Tests.Upt
         public void Validate_CorrectValue_ReturnsEmptyList(ushort parameterSize, byte fieldsSize, byte parameterIndexSize)
         {
             var test = new LeafParameterIsValidRule();
-            const string field = nameof(LeafDataDefinition.ParameterIndexSize);
+            const string field = nameof(LeafData.ParameterIndexSize);
             var path = $"{field}/{nameof(IValidationRule<IUptLeaf>.Validate)}";
 
             _testOutputHelper.WriteLine(path);
             var result = test.Validate(
                 new LeafDefinition
                 {
-                    Data = { ParameterIndexSize = parameterIndexSize, ParameterSize = parameterSize }, Fields = { new FieldDefinition { Size = fieldsSize } }
+                    Data = { ParameterIndexSize = parameterIndexSize, ParameterSize = (byte)parameterSize }, Fields = { new FieldDefinition { Size = fieldsSize } }
                 });
 
             Assert.Empty(result);
