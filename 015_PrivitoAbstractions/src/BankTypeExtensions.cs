@@ -34,6 +34,11 @@ namespace Privito.Abstractions
             }
         }
 
+        /// <summary>
+        /// UPT banks (Upt, User) belong to the firmware bank their header entry names as parent.
+        /// </summary>
+        public static bool CanHaveParentBank(this BankType type) => type == BankType.Upt || type == BankType.User;
+
         public static string GetOfficialName(this BankType type)
         {
             switch (type)

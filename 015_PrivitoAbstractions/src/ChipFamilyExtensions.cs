@@ -50,6 +50,17 @@ namespace Privito.Abstractions
         public static bool IsVa70xx(this ChipFamily family) => InRange(family, 100, 110);
 
         /// <summary>
+        /// The VA6K group, which holds the ProAV chip (VA6KProAVI) too.
+        /// </summary>
+        public static bool IsVa6kOrProAv(this ChipFamily family) => family.IsVa60xx();
+
+        /// <summary>
+        /// The maker's own chips: HDBaseT, A-PHY and the TMon monitor; the other group holds
+        /// third-party chips and tools.
+        /// </summary>
+        public static bool IsPrivitoChip(this ChipFamily family) => InRange(family, 1, 149) || family == ChipFamily.TMon;
+
+        /// <summary>
         /// Two-sided HDBaseT chips; the VA60xx chips and all others have no sides.
         /// </summary>
         public static bool HasSides(this ChipFamily family) => family.IsHdbt() && !family.IsVa60xx();

@@ -3,6 +3,7 @@ using ValUE.Business.Resources;
 using ValUE.Business.Upt;
 using ValUE.Business.Upt.ValidationRules;
 using Privito.Leaves;
+using Privito.Leaves.Fields;
 using Xunit;
 using Xunit.Abstractions;
 

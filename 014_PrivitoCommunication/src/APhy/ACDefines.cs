@@ -9,7 +9,9 @@ namespace Privito.Communication.APhy
     public enum CsiStateEnum : byte
     { CSI_STATE_RESET = 0, CSI_STATE_ENABLE = 1, CSI_STATE_DISABLE = 2, CSI_STATE_OUT_OF_RESET = 3, CSI_STATE_UNDEFINED = 4,
       // ValUE's names: a port is configured while disabled and runs while enabled.
-      Configuration = CSI_STATE_DISABLE, Running = CSI_STATE_ENABLE }
+      Configuration = CSI_STATE_DISABLE, Running = CSI_STATE_ENABLE,
+      // A port whose state is not known shows as Unconfigured.
+      Enable = CSI_STATE_ENABLE, Unconfigured = CSI_STATE_UNDEFINED }
 
     /// <summary>
     /// This is a flags type whose members overlap across chip families, so ToString and HasFlag may

@@ -177,6 +177,16 @@ namespace Privito.Communication.APhy
             }
         }
 
+        public static string GetDisplayName(this APhyCableTypeEnum cable)
+        {
+            switch (cable)
+            {
+                case APhyCableTypeEnum.APHY_CABLE_SDP: return "SDP";
+                case APhyCableTypeEnum.APHY_CABLE_COAX: return "Coax";
+                default: return cable.ToString();
+            }
+        }
+
         public static string ToText(this LinkQualityLevelEnum level)
         {
             switch (level)

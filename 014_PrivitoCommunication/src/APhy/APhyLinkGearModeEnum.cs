@@ -19,6 +19,12 @@ namespace Privito.Communication.APhy
         GEAR2_MODE = APHY_LINK_GEAR_G2U_MODE,
         GEAR3_MODE = APHY_LINK_GEAR_G3_MODE,
 
+        // ValUE's strap override choices, in the same order.
+        Gear1 = GEAR0_MODE,
+        Gear2 = GEAR1_MODE,
+        Gear3 = GEAR2_MODE,
+        Gear4 = GEAR3_MODE,
+
         // ValUE's BIST calculator names them by line code: gears 1 and 2 are NRZ, gear 3 PAM.
         GEAR_MODE_NRZ1 = APHY_LINK_GEAR_G1_MODE,
         GEAR_MODE_NRZ2 = APHY_LINK_GEAR_G2_MODE,

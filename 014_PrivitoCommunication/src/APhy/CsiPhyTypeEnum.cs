@@ -6,5 +6,10 @@ namespace Privito.Communication.APhy;
 public enum CsiPhyTypeEnum : byte
 {
     CSI_TYPE_DPHY = 0,
-    CSI_TYPE_CPHY
+    CSI_TYPE_CPHY,
+
+    DPHY = CSI_TYPE_DPHY,
+    CPHY = CSI_TYPE_CPHY,
+    D_PHY = CSI_TYPE_DPHY,
+    C_PHY = CSI_TYPE_CPHY,
 }

@@ -15,5 +15,6 @@ public enum LinkQualityLevelEnum : byte
 
     // Other spellings used by Privito.Discovering.
     PhyLinkLossOfLock = LINK_QUALITY_NO,
+    Level0 = LINK_QUALITY_NO,
     LinkDown = LINK_QUALITY_NO,
 }

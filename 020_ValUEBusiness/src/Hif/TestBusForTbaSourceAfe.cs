@@ -12,5 +12,7 @@ namespace ValUE.Business.Hif
         Calibration_and_Config_sys_TBUS = 0x4,
         DATA_even_symb_trn_TBUS = 0x5,
         DATA_odd_symb_trn_TBUS = 0x6,
+        // The selection a new AFE_IF source starts on.
+        TbaSourceAfeDefault = PI_AGC_rcv_TBUS,
     }
 }

@@ -73,6 +73,8 @@ namespace ValUE.Business.Hif
         NBIC_AdpCntrl_3_TBUS = 0x3F,
         Rcv_NBIwDiff_Path_TBUS = 0x40,
         Jitter_Counter_TBUS = 0x41,        
-        AGCEMC_coeffs_TBUS = 0x42
+        AGCEMC_coeffs_TBUS = 0x42,
+        // The selection a new DSP_RX source starts on.
+        TbaSourceDspRxDefault = afe_if_test_bus_4__afe_if_test_bus_0
     }
 }

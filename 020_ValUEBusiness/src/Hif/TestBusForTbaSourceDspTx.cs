@@ -11,6 +11,8 @@ namespace ValUE.Business.Hif
         Tx_Inband_shaping = 0x3,
         Tx_link_tokens = 0x4,
         Tx_jitterCounter = 0x5,
-        Tx_PTI_TestBus = 0x7
+        Tx_PTI_TestBus = 0x7,
+        // The selection a new DSP_TX source starts on.
+        TbaSourceDspTxDefault = Tx_pcs_test_bus
     }
 }

@@ -17,5 +17,7 @@ namespace ValUE.Business.Hif
         rx_ts_tb = 0x9,
         rx_tb = 0xA,
         rx_pre_ram_tb = 0xB,
+        // The first selection, which a new Ethernet source starts on.
+        EthernetChannel1 = unpack_tb_0,
     }
 }

@@ -34,6 +34,10 @@ namespace ValUE.Business.Hif
         tmds_mn_filt_testbus_Tx2 = 0x24,
         tmds_fifo_loop_testbus_Tx2 = 0x25,
         tmds_fo_filt_testbus_Tx2 = 0x26,
-        eth_tx_tb_sync = 0x27
+        eth_tx_tb_sync = 0x27,
+        // Segment names are the codes: 11 is the first selection, 25 the PCS interface, which
+        // alone carries a PCS configuration (TbaCfgLeaf).
+        LinkSegment11 = snk_pcs_pak_buf_Mic0,
+        LinkSegment25 = src_pcs_if_mic,
     }
 }

@@ -5,6 +5,7 @@ namespace ValUE.Business.Hif
     /// </summary>
     public enum TestBusForTbaSourceVlSoc : byte
     {
-        Unused = 0x0
+        Unused = 0x0,
+        FlexRay = Unused,
     }
 }

@@ -99,7 +99,7 @@ namespace ValUE.Business.Monitoring
                 try
                 {
                     Channels<int?> mse = Vcp.Api.Get<MseLeaf>().On(Chip)
-                        .Execute(leaf => leaf.Mse.Convert(x => (int?)x), programOnly: false);
+                        .Execute(leaf => leaf.Mse.Convert(x => (int?)x));
 
                     Channels<int?> mseWindow = new Channels<int?>();
                     // Only the two-channel VA70000 family has an MSE window. The other families
@@ -107,7 +107,7 @@ namespace ValUE.Business.Monitoring
                     if (Chip.Family == ChipFamily.VA70000)
                     {
                         mseWindow = Vcp.Api.Get<MseWindowLeaf>().On(Chip)
-                            .Execute(leaf => leaf.MseWindow.Convert(x => (int?)x), programOnly: false);
+                            .Execute(leaf => leaf.MseWindow.Convert(x => (int?)x));
                     }
 
                     sample.Mse = mse;
@@ -149,7 +149,7 @@ namespace ValUE.Business.Monitoring
 
                 if (Chip.Family == ChipFamily.VA70000)
                 {
-                    TotalDeliveredPacketLeaf counter = Vcp.Api.Get<TotalDeliveredPacketLeaf>().On(Chip).Execute(programOnly: false);
+                    TotalDeliveredPacketLeaf counter = Vcp.Api.Get<TotalDeliveredPacketLeaf>().On(Chip).Execute();
                     // Each previous value is stored right after its delta is taken, so the next
                     // sample measures from this reading.
                     receivedPacketsCountDelta = GetDeltaWithOverflow(counter.ReceivedPacketsCount, _receivedPacketsCountPrev);
@@ -160,12 +160,12 @@ namespace ValUE.Business.Monitoring
                 else
                 {
                     // Read received packet counter
-                    RxPacketCounterLeaf rxCounter = Vcp.Api.Get<RxPacketCounterLeaf>().On(Chip).Execute(programOnly: false);
+                    RxPacketCounterLeaf rxCounter = Vcp.Api.Get<RxPacketCounterLeaf>().On(Chip).Execute();
 
                     // Read error counter
-                    RxErrorPacketCounterLeaf errorCounter = Vcp.Api.Get<RxErrorPacketCounterLeaf>().On(Chip).Execute(programOnly: false);
+                    RxErrorPacketCounterLeaf errorCounter = Vcp.Api.Get<RxErrorPacketCounterLeaf>().On(Chip).Execute();
                     // Clear counter
-                    Vcp.Api.Set<RxErrorPacketCounterLeaf>(leaf => leaf.Data = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }).On(Chip).Execute(programOnly: false);
+                    Vcp.Api.Set<RxErrorPacketCounterLeaf>(leaf => leaf.Data = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF }).On(Chip).Execute();
 
                     // GetPacketsCount is called twice. Both the delta and the stored previous
                     // value come from the same leaf read, so they agree.
@@ -215,9 +215,9 @@ namespace ValUE.Business.Monitoring
         {
             try
             {
-                BistRxPacketCountLeaf bistRxPacketCount = Vcp.Api.Get<BistRxPacketCountLeaf>().On(Chip).Execute(programOnly: false);
-                BistTxMinMaxPacketLengthLeaf packetLength = Vcp.Api.Get<BistTxMinMaxPacketLengthLeaf>().On(Chip).Execute(programOnly: false);
-                BistRxBitErrorCountLeaf bistRxBitErrorCount = Vcp.Api.Get<BistRxBitErrorCountLeaf>().On(Chip).Execute(programOnly: false);
+                BistRxPacketCountLeaf bistRxPacketCount = Vcp.Api.Get<BistRxPacketCountLeaf>().On(Chip).Execute();
+                BistTxMinMaxPacketLengthLeaf packetLength = Vcp.Api.Get<BistTxMinMaxPacketLengthLeaf>().On(Chip).Execute();
+                BistRxBitErrorCountLeaf bistRxBitErrorCount = Vcp.Api.Get<BistRxBitErrorCountLeaf>().On(Chip).Execute();
 
                 sample.BistRxPacketsCount = GetDeltaWithOverflow(bistRxPacketCount.PacketsCount, _bistRxPacketsCountPrev);
                 _bistRxPacketsCountPrev = bistRxPacketCount.PacketsCount;

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Privito.Abstractions;
+using Privito.Communication.Hif;
+using Privito.Discovering.Hif;
+using Privito.Images;
+using Privito.Leaves;
+using Tests.Shared;
+using Tools.Scripting;
+using ValUE.Business.CustomMonitoring;
+using ValUE.Business.Hif;
+using ValUE.Business.Indications;
+using ValUE.Business.Indications.Indicators;
+using ValUE.Business.Programming;
+using EventAggregator = Privito.Common.PubSubEvents.EventAggregator;
+
+namespace ValUE.Business.Tests
+{
+    /// <summary>
+    /// Jobs on the stand-in chip through ValUE's own classes.
+    /// </summary>
+    public class ChipTests : IClassFixture<StandInChip>
+    {
+        private readonly StandInChip _standIn;
+
+        public ChipTests(StandInChip standIn) => _standIn = standIn;
+
+        [Fact]
+        public void LocalPortHostFindsTheChip()
+        {
+            var chip = _standIn.Discover();
+
+            Assert.Equal(ChipFamily.VS6320, chip.Family);
+            Assert.True(chip.IsLocal);
+            Assert.Equal(_standIn.PortName, chip.PortName);
+        }
+
+        [Fact]
+        public void LeafIsWrittenAndReadBack()
+        {
+            var chip = _standIn.Discover();
+            var api = new HifApi(chip.ActiveTransport);
+
+            api.SetBistPacketLength(chip, 77);
+
+            Assert.Equal(77, api.GetBistPacketLength(chip));
+        }
+
+        [Fact]
+        public void IndicatorShowsTheLeafState()
+        {
+            var chip = _standIn.Discover();
+            new HifApi(chip.ActiveTransport).Set(chip, new EthernetEnabledLeaf().Address, new byte[] { 1 });
+            var context = new IndicatorsContext(chip);
+            var indicator = new EthernetIndicator();
+
+            indicator.Refresh(context);
+
+            Assert.Null(indicator.Error);
+            Assert.Equal(IndicatorStatus.Active, indicator.Value);
+            // The indicator is listed for other families only.
+            Assert.False(indicator.Supports(context));
+        }
+
+        [Fact]
+        public void CustomMonitoringSessionCollectsAndLogsSamples()
+        {
+            var chip = _standIn.Discover();
+            uint leaf = LeafAddress.Parse("0.1.9.9");
+            new HifApi(chip.ActiveTransport).Set(chip, leaf, new byte[] { 0, 0, 0, 21 });
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var configPath = Path.Combine(folder, "monitor.xml");
+            File.WriteAllText(configPath, $"<CustomMonitor><Scope name=\"Test\"><Target name=\"Value\" leaf=\"0x{leaf:X8}\" formula=\"x*2\"/></Scope></CustomMonitor>");
+            var config = new CustomMonitorConfigManager().LoadConfig(configPath);
+            var chipSession = new CustomMonitorAgentSession(chip);
+            chipSession.AddTargets(config.Targets);
+            var session = new CustomMonitorSession { IsSnapshot = true, ScriptInfo = config.Script, ChipSessions = { chipSession }, LogFile = Path.Combine(folder, "log.csv") };
+            var monitor = new CustomMonitor(new CSharpScriptCompiler());
+            var samples = new List<CustomMonitorSample>();
+            var finished = new ManualResetEventSlim();
+            monitor.SamplesReceived += x => samples.AddRange(x);
+            monitor.Finished += finished.Set;
+
+            monitor.Configure(session);
+            monitor.StartAsync(session);
+
+            Assert.True(finished.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(42, Assert.Single(samples).Fields["Value"].Value);
+            var logged = Assert.Single(Assert.Single(new CustomMonitorLogLoader().LoadLog(session.LogFile)).Series);
+            Assert.Equal(("Value", 42.0), (logged.Name, Assert.Single(logged).Value));
+        }
+
+        [Fact]
+        public void ProgrammerBurnsAnImageThatRunsAfterReset()
+        {
+            var chip = _standIn.Discover();
+            var image = Image.Load(Vs6320Images.FourBankHex());
+            var completed = new ManualResetEventSlim();
+            Exception error = null;
+            EventAggregator.Subscribe<ChipProgrammingCompletedEvent>(x => x.Chip == chip, x => { error = x.Error; completed.Set(); });
+
+            chip.Programmer.ExecuteAsync(new ProgrammingOperation[]
+            {
+                new EraseFullOperation(chip, ProgrammingConfig.Default),
+                new BurnOperation(chip, image, ProgrammingConfig.Default),
+                new VerifyOperation(chip, image, ProgrammingConfig.Default),
+                new ResetOperation(chip, delayed: false, waitForHost: false),
+            });
+
+            Assert.True(completed.Wait(TimeSpan.FromMinutes(2)));
+            Assert.Null(error);
+            Assert.Equal(Vs6320Images.Version, _standIn.Discover().FirmwareVersion);
+        }
+    }
+}
