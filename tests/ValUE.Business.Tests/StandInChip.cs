@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Privito.Common.PubSubEvents;
 using Privito.Communication;
 using Privito.Discovering;
 using Privito.Programming.Tests;
@@ -25,6 +26,8 @@ namespace ValUE.Business.Tests
             PortName = $"ttyUSB{number}";
             ValUESettings.I2cDiscoveryMode = I2cDiscoveryMode.Disabled;
             ValUESettings.EthernetDiscoveryEnabled = false;
+            // ValUE's events (e.g. programming completed) need a bus, as a ValUE program sets one.
+            EventAggregator.Configure(new DefaultEventAggregator());
         }
 
         public string PortName { get; }

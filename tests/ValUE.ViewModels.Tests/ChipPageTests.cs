@@ -33,6 +33,7 @@ namespace ValUE.ViewModels.Tests
             Assert.True(SpinWait.SpinUntil(() => programmer.Images.Count == 1 && programmer.CanAddImages, TimeSpan.FromSeconds(30)));
             Assert.True(programmer.CanExecuteProgramming);
             programmer.ExecuteProgrammingCommand.Execute(null);
+            System.Console.Error.WriteLine($"DIAG {programmer.TotalProgressState} {programmer.TotalProgressString} running={chip.Programmer.IsRunning}");
 
             Assert.True(completed.Wait(TimeSpan.FromMinutes(2)));
             Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);

@@ -59,7 +59,8 @@ namespace Privito.Common.Bytes
     public static byte[] GetBytes(ulong value) => GetBytes(value, 8);
 
     /// <summary>
-    /// Serialises a value of an integral, bool or enum type (enums by their underlying type).
+    /// Serialises a value of an integral, bool, IntPtr (a native handle, 8 bytes) or enum type (enums by their
+    /// underlying type).
     /// </summary>
     public static byte[] GetBytes(Type type, object value)
     {
@@ -68,6 +69,7 @@ namespace Privito.Common.Bytes
       var size = SizeOf(type);
       ulong raw = type == typeof(bool) ? ((bool)value ? 1UL : 0UL)
         : type == typeof(ulong) ? Convert.ToUInt64(value)
+        : type == typeof(IntPtr) ? unchecked((ulong)((IntPtr)value).ToInt64())
         : unchecked((ulong)Convert.ToInt64(value));
       return GetBytes(raw, size);
     }
@@ -77,7 +79,7 @@ namespace Privito.Common.Bytes
       if (type == typeof(byte) || type == typeof(sbyte) || type == typeof(bool)) return 1;
       if (type == typeof(short) || type == typeof(ushort)) return 2;
       if (type == typeof(int) || type == typeof(uint)) return 4;
-      if (type == typeof(long) || type == typeof(ulong)) return 8;
+      if (type == typeof(long) || type == typeof(ulong) || type == typeof(IntPtr)) return 8;
       throw new NotSupportedException($"Type {type} is not supported.");
     }
 

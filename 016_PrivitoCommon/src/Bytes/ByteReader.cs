@@ -72,6 +72,7 @@ namespace Privito.Common.Bytes
         : valueType == typeof(short) ? (short)raw
         : valueType == typeof(int) ? (int)raw
         : valueType == typeof(long) ? (long)raw
+        : valueType == typeof(IntPtr) ? new IntPtr((long)raw)
         : Convert.ChangeType(raw, valueType);
       return type.IsEnum ? Enum.ToObject(type, value) : value;
     }

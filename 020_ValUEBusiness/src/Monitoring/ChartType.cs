@@ -16,16 +16,18 @@ namespace ValUE.Business.Monitoring
         Temperature = 8,
         LinkStatus = 9,
         LinkQuality = 10,
-        BIST_BER_1 = 11,
-        Overview = 12,
         HDMI = 13,
         CONFIG = 14,
         AUTO_TUNE = 15,
         AUTO_CABLE_LEN = 16,
         CHANNEL = 17,
-        Zoomed = 18,
         HPD_5V = Hpd,
         TotalBER = Ber,
         TEMPERATURE = Temperature,
+        // Names the charts ask the threshold resolver with: the BIST BER chart (Va70xx), the
+        // max-error overview chart and the zoomed link status chart.
+        BIST_BER_1 = Ber,
+        Overview = MaxError,
+        Zoomed = LinkStatus,
     }
 }
