@@ -23,17 +23,15 @@ namespace ValUE.ViewModels.Tests
         [Fact]
         public void ProgrammerBurnsADroppedImage()
         {
-            ValUESettings.SetToDefault();
             var chip = _standIn.Discover();
             var programmer = new ProgrammerViewModel(chip);
             var completed = new ManualResetEventSlim();
-            EventAggregator.Subscribe<ChipProgrammingCompletedEvent>(x => x.Chip == chip, x => completed.Set());
+            EventAggregator.Subscribe<ChipProgrammingCompletedEvent>(x => x.Chip == chip, x => { System.Console.Error.WriteLine($"DIAG {x.Success} {x.Error}"); completed.Set(); });
 
             ((Tools.Mvvm.IDropable)programmer).Add(new[] { Vs6320Images.FourBankHex() });
             Assert.True(SpinWait.SpinUntil(() => programmer.Images.Count == 1 && programmer.CanAddImages, TimeSpan.FromSeconds(30)));
             Assert.True(programmer.CanExecuteProgramming);
             programmer.ExecuteProgrammingCommand.Execute(null);
-            System.Console.Error.WriteLine($"DIAG {programmer.TotalProgressState} {programmer.TotalProgressString} running={chip.Programmer.IsRunning}");
 
             Assert.True(completed.Wait(TimeSpan.FromMinutes(2)));
             Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);
@@ -44,7 +42,6 @@ namespace ValUE.ViewModels.Tests
         [Fact]
         public void MonitoringStartsAndStopsASession()
         {
-            ValUESettings.SetToDefault();
             ValUESettings.LogFilesDirectory = Directory.CreateTempSubdirectory().FullName;
             var chip = _standIn.Discover();
             var monitoring = new MonitoringViewModel(chip);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using Privito.Common.PubSubEvents;
 using ValUE.ViewModels;
 
 // The view models keep their state in statics (settings, GuiFramework), so tests run one at a time.
@@ -14,7 +15,8 @@ namespace ValUE.ViewModels.Tests
         public static readonly string ConfigHome = Path.Combine(Path.GetTempPath(), "ValUE.ViewModels.Tests." + Environment.ProcessId);
 
         /// <summary>
-        /// Settings go to a temporary folder, and the GUI seam runs UI calls in place.
+        /// Settings go to a temporary folder, and the GUI seam runs UI calls in place, and
+        /// events go through the bus a ValUE program sets up.
         /// </summary>
         [ModuleInitializer]
         internal static void Init()
@@ -24,6 +26,7 @@ namespace ValUE.ViewModels.Tests
             Environment.SetEnvironmentVariable("APPDATA", ConfigHome);
             AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(ConfigHome, true);
             GuiFramework.Configure(new InlineGuiFramework());
+            EventAggregator.Configure(new DefaultEventAggregator());
         }
 
         private class InlineGuiFramework : IGuiFramework
