@@ -7,7 +7,8 @@ make -s -C stubs/libvalens_aphy || exit 1
 dotnet build InBuild.slnf -nologo -v q || exit 1
 # The https stand-ins serve with the SDK's development certificate, trusted for this user.
 dotnet dev-certs https --trust >/dev/null 2>&1 || true
-dotnet test InBuild.slnf --no-build -nologo 2>&1 | tee "$log"
+# One test project at a time: several start a stand-in chip linked as /dev/ttyUSB<n>, and discovery lists them all.
+dotnet test InBuild.slnf --no-build -nologo -m:1 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
 # The net48 tests run under mono with the xunit console runner, within Xvfb: some start Buddy.App's
 # window modes (--ui-smoke-test, --ui-gallery).

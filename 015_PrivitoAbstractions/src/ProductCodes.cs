@@ -74,7 +74,8 @@ namespace Privito.Abstractions
         static readonly ChipType[] _gen1Chips = { ChipType.Ayalon, ChipType.AYLCTAPRD, ChipType.HD011, ChipType.VCN2K, ChipType.Va10430 };
 
         /// <summary>
-        /// Family codes of the bonding register (bits 16-23), one per HDBaseT generation.
+        /// Family codes of the bonding register (bits 16-23), one per HDBaseT generation; above
+        /// them the register holds a chip's product code (the A-PHY chips).
         /// </summary>
         static readonly ChipFamily[] _bndRegFamilies = { ChipFamily.Unknown, ChipFamily.Gen1, ChipFamily.Gen1Plus, ChipFamily.Gen2, ChipFamily.Gen3 };
 
@@ -97,7 +98,7 @@ namespace Privito.Abstractions
 
         public static ChipFamily ParseFamily(byte code) => ParseChip(code).GetFamily();
 
-        public static ChipFamily ParseFamilyBndReg(byte code) => code < _bndRegFamilies.Length ? _bndRegFamilies[code] : ChipFamily.Unknown;
+        public static ChipFamily ParseFamilyBndReg(byte code) => code < _bndRegFamilies.Length ? _bndRegFamilies[code] : ParseFamily(code);
 
         /// <summary>
         /// The product code of the family's default chip type; 0 when the family has none.

@@ -32,7 +32,9 @@
 #define CHIP_BUS_NAME "/dev/i2c-1"
 #define CHIP_BUS_ID 1
 #define CHIP_I2C_ADDR 0x28
-#define CHIP_ID_VA7044 0xA4 /* ChipIdEnum.CHIP_ID_VA7044 */
+#define PRODUCT_CODE_VA7044 0xC3 /* 015 ProductCodes: ChipType.Va7044 */
+#define FW_INFO_REG 0x80000F44u /* 008 RegAddresses.FIRMWARE_INFO_VA70XX */
+#define FW_INFO_EX_REG 0x9004002Cu /* 008 RegAddresses.FIRMWARE_INFO_EX_VA7044 */
 #define EEPROM_I2C_ADDR 0x50
 #define EEPROM_SIZE 0x20000
 #define EEPROM_PAGE 256

@@ -53,7 +53,6 @@
 #define APP_VERSION "2.1.0"
 #define MAX_PAYLOAD 4096
 #define DEVICE_STATE_REG 0x80000F0Cu
-#define FW_INFO_REG 0x80000F44u
 
 struct message {
     struct message *next;
@@ -127,9 +126,9 @@ static void enqueue(struct transport *t, uint8_t type, uint8_t device, uint8_t s
 
 static void version_string(uint8_t type, char *out, size_t size)
 {
-    uint32_t fw = chip_read(FW_INFO_REG);
+    uint32_t fw = chip_read(FW_INFO_REG), ex = chip_read(FW_INFO_EX_REG);
     char fw_text[16];
-    snprintf(fw_text, sizeof(fw_text), "%u.%u.%u", fw >> 24, (fw >> 16) & 0xFF, (fw >> 8) & 0xFF);
+    snprintf(fw_text, sizeof(fw_text), "%u.%u.%u", (fw >> 8) & 0xFF, fw & 0xFF, ex >> 24);
     /* ReadVersionCommand.VersionType: All 0, App 1, DriverLib 2, Driver 3, Fw 4 */
     if (type == 4)
         snprintf(out, size, "%s", fw_text);

@@ -9,7 +9,10 @@
  * The VCP requests the FIFO carries are answered by the chip's firmware, which this library does
  * not repeat: it hands each request, in a RIF frame, to the stand-in chip's serial link named by
  * VALENS_APHY_CHIP_TTY (stubs/ChipSim) and returns the VCP reply that comes back. So the VCP and
- * HIF layouts are known on one side only, the one built on the project's own declarations. */
+ * HIF layouts are known on one side only, the one built on the project's own declarations, and the
+ * flash that programming through the FIFO erases, burns and verifies (CydaLio APHYERASE/APHYBURN/
+ * APHYVERIFY, an image for the VA7044 taken as plain bytes) is that chip's flash, reached with its
+ * EPROM leaf; bank 255 is the whole flash. */
 #include "aphy.h"
 
 #include <errno.h>
@@ -39,16 +42,17 @@ struct chip_state {
     uint8_t eeprom[EEPROM_SIZE];
 };
 
-/* Reset values: the identity and state registers discovery reads. BndCfgReg holds the product
- * code in bits 16..23; EfuseReg, at 0x80001000 (Gen2/Gen3 layout), the product code in bits 0..7
- * and the revision in 8..15, at 0x83000330 (the other families) the product code in bits 16..23;
- * FirmwareInfoReg the firmware version as major, minor, patch bytes; 0x80000F0C is the device
- * state (DeviceStateEnum DEV_OPERATIONAL_STATE). */
+/* Reset values: the identity and state registers discovery reads (008 Regs, addresses as 008
+ * RegAddresses declares them for the VA70xx chips). BndCfgReg holds the product code (015
+ * ProductCodes) in bits 16..23; EfuseReg (EFUSE_VA70XX) the product code in bits 0..7 and the
+ * revision in 8..15; FirmwareInfoReg and FirmwareInfoExReg the two words of 015's FirmwareInfo
+ * layout (product code, flags with bit 1 full firmware, major, minor; patch, revision, bank, family
+ * flags); 0x80000F0C is the device state (DeviceStateEnum DEV_OPERATIONAL_STATE). */
 static const uint32_t reset_values[][2] = {
-    {0x80000000u, CHIP_ID_VA7044 << 16},
-    {0x80001000u, 0x0100u | CHIP_ID_VA7044},
-    {0x83000330u, CHIP_ID_VA7044 << 16},
-    {0x80000F44u, 0x01020300u},
+    {0x80000000u, PRODUCT_CODE_VA7044 << 16},
+    {0x80001000u, 0x0100u | PRODUCT_CODE_VA7044},
+    {FW_INFO_REG, (uint32_t)PRODUCT_CODE_VA7044 << 24 | 0x02u << 16 | 1u << 8 | 2u},
+    {FW_INFO_EX_REG, 3u << 24 | 1u << 8},
     {0x80000F0Cu, 3},
 };
 

@@ -1,18 +1,14 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Threading;
 using Tests.Shared;
-using ValUE.Business;
 using ValUE.Business.Tests;
-using ValUE.Common.Settings;
+using ValUE.Common.Resources;
 using ValUE.ViewModels.Monitoring;
-using EventAggregator = Privito.Common.PubSubEvents.EventAggregator;
 
 namespace ValUE.ViewModels.Tests
 {
     /// <summary>
-    /// The chip page's view models over ValUE.Business and the stand-in chip.
+    /// The chip page's view models over ValUE.Business and the stand-in chip (a VS6320).
     /// </summary>
     public class ChipPageTests : IClassFixture<StandInChip>
     {
@@ -25,38 +21,34 @@ namespace ValUE.ViewModels.Tests
         {
             var chip = _standIn.Discover();
             var programmer = new ProgrammerViewModel(chip);
-            var completed = new ManualResetEventSlim();
-            EventAggregator.Subscribe<ChipProgrammingCompletedEvent>(x => x.Chip == chip, x => { System.Console.Error.WriteLine($"DIAG {x.Success} {x.Error}"); completed.Set(); });
 
             ((Tools.Mvvm.IDropable)programmer).Add(new[] { Vs6320Images.FourBankHex() });
             Assert.True(SpinWait.SpinUntil(() => programmer.Images.Count == 1 && programmer.CanAddImages, TimeSpan.FromSeconds(30)));
+            // The default steps (erase, burn, verify) apply to the dropped image; the user adds a
+            // reset so the chip runs the new firmware afterwards.
+            Assert.True(programmer.EraseSelected && programmer.BurnSelected && programmer.VerifySelected);
+            programmer.ResetSelected = true;
             Assert.True(programmer.CanExecuteProgramming);
             programmer.ExecuteProgrammingCommand.Execute(null);
 
-            Assert.True(completed.Wait(TimeSpan.FromMinutes(2)));
+            // The page shows the end of the run when the programmer reports it completed.
+            Assert.True(SpinWait.SpinUntil(() => programmer.TotalProgressState != OperationProgressStates.Default, TimeSpan.FromMinutes(2)));
             Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);
             Assert.Equal(100, programmer.TotalProgress);
             Assert.Equal(Vs6320Images.Version, _standIn.Discover().FirmwareVersion);
         }
 
         [Fact]
-        public void MonitoringStartsAndStopsASession()
+        public void MonitoringPageIsBlockedForAChipWithoutDataMonitoring()
         {
-            ValUESettings.LogFilesDirectory = Directory.CreateTempSubdirectory().FullName;
             var chip = _standIn.Discover();
+
             var monitoring = new MonitoringViewModel(chip);
-            var finished = new ManualResetEventSlim();
-            EventAggregator.Subscribe<TaskFinishedEvent>(x => x.Task == chip.DataMonitor, x => finished.Set());
 
-            monitoring.StartDataMonitoringCommand.Execute(null);
-            Assert.True(chip.DataMonitor.IsRunning);
-            Assert.False(monitoring.CanStartDataMonitoring);
-            Assert.True(SpinWait.SpinUntil(() => monitoring.DataMonitoringLogBytesCaptured > 0, TimeSpan.FromSeconds(30)));
-
-            monitoring.StopDataMonitoringCommand.Execute(null);
-            Assert.True(finished.Wait(TimeSpan.FromSeconds(30)));
-            Assert.True(monitoring.CanStartDataMonitoring);
-            Assert.NotEmpty(File.ReadAllText(Directory.GetFiles(ValUESettings.MonitoringLogDirectory).Single()));
+            // ValUE's data monitoring covers A-PHY, VA60xx, Ayalon, Dan and VS3K chips only.
+            Assert.False(monitoring.IsEnabled);
+            Assert.Equal(CommonStrings.DisableGuiMessage_FeatureIsNotSupported, monitoring.BlockedMessage);
+            Assert.NotEmpty(monitoring.Charts);
         }
     }
 }

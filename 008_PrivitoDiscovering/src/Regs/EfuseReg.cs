@@ -5,19 +5,22 @@ using Privito.Regs;
 namespace Privito.Discovering.Regs
 {
     /// <summary>
-    /// The address without a family serves families other than Gen2 and Gen3.
+    /// The address without a family serves families other than Gen2, Gen3 and VA7044.
     /// </summary>
     [RegDefinition(0x83000330)]
     [RegDefinition(0x80001000, ChipFamily.Gen2)]
     [RegDefinition(0x80001000, ChipFamily.Gen3)]
+    [RegDefinition((uint)RegAddresses.EFUSE_VA70XX, ChipFamily.Va7044)]
     public class EfuseReg : Reg
     {
         [RegFieldDefinition(0, 8, ChipFamily.Gen2)]
         [RegFieldDefinition(0, 8, ChipFamily.Gen3)]
+        [RegFieldDefinition(0, 8, ChipFamily.Va7044)]
         public byte ProductCode => (byte)FieldValue("ProductCode");
 
         [RegFieldDefinition(8, 8, ChipFamily.Gen2)]
         [RegFieldDefinition(8, 8, ChipFamily.Gen3)]
+        [RegFieldDefinition(8, 8, ChipFamily.Va7044)]
         public byte Revision => (byte)FieldValue("Revision");
 
         /// <summary>

@@ -9,6 +9,7 @@ namespace Privito.Discovering.Regs
     [RegDefinition(0x80000294, ChipFamily.Gen1Plus, ChipSide.Right)]
     [RegDefinition(0x80000F44, ChipFamily.Gen2)]
     [RegDefinition(0x80000F44, ChipFamily.Gen3)]
+    [RegDefinition((uint)RegAddresses.FIRMWARE_INFO_VA70XX, ChipFamily.Va7044)]
     public class FirmwareInfoReg : Reg
     {
         /// <summary>

@@ -49,6 +49,9 @@ namespace Privito.Communication.APhyApp
       public byte[] Receive(TransportContext context)
       {
          LazyOpen();
+         // As APhyAppInterface does, the app is written back into a context that names none, so
+         // the caller can tell which app an unsolicited event came from.
+         context.Options.APhy.App ??= _app;
 
          var response = new byte[DATA_BUFFER_SIZE];
          var responseLength = 0u;

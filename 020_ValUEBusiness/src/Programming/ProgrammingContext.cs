@@ -110,6 +110,10 @@ namespace ValUE.Business.Programming
             Update();
         }
 
+        /// <summary>
+        /// The defaults stand even while burn and verify are disabled for want of images, so they
+        /// apply once images are added; Options leaves out disabled operations.
+        /// </summary>
         public void SetDefaultSelection(bool erase, bool burn, bool verify)
         {
             EraseSelected = erase;
@@ -117,7 +121,6 @@ namespace ValUE.Business.Programming
             VerifySelected = verify;
             LoadSelected = false;
             ResetSelected = false;
-            UpdateSelected();
         }
 
         /// <summary>
