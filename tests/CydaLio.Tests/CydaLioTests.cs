@@ -4,9 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using CydaLio;
 using Privito.Abstractions;
 using Privito.Common;
+using Privito.Common.Ihex;
+using Privito.Communication.APhyApp;
 using Privito.Images;
 using Tests.Shared;
 using TordeNo.Config;
@@ -19,18 +22,22 @@ namespace CydaLio.Tests
     /// The stand-in chip (stubs/ChipSim) with the four-bank VS6320 flash, linked as a free
     /// /dev/ttyUSB&lt;n&gt; so that CydaLio's port argument "ttyusb&lt;n&gt;" names it.
     /// </summary>
-    public sealed class ChipSimFixture : IDisposable
+    public class ChipSimFixture : IDisposable
     {
         private readonly Process _process;
         private readonly string _link;
 
-        public ChipSimFixture()
+        public ChipSimFixture() : this("--flash", Vs6320Images.FourBankHex())
+        {
+        }
+
+        protected ChipSimFixture(params string[] options)
         {
             var number = Enumerable.Range(60, 40).First(i => new FileInfo($"/dev/ttyUSB{i}") is var f && !f.Exists && f.LinkTarget == null);
             var output = new DirectoryInfo(AppContext.BaseDirectory);
             var dll = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "ChipSim", "bin", output.Parent.Name, output.Name, "ChipSim.dll");
             var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var arg in new[] { dll, "--link", $"/dev/ttyUSB{number}", "--flash", Vs6320Images.FourBankHex() })
+            foreach (var arg in new[] { dll, "--link", $"/dev/ttyUSB{number}" }.Concat(options))
             {
                 info.ArgumentList.Add(arg);
             }
@@ -43,6 +50,8 @@ namespace CydaLio.Tests
 
         public string Port { get; }
 
+        public string Link => _link;
+
         public void Dispose()
         {
             _process.Kill();
@@ -53,8 +62,23 @@ namespace CydaLio.Tests
         }
     }
 
+    /// <summary>
+    /// A second stand-in chip with an erased flash, which the APhy SDK stand-in hands the FIFO's
+    /// VCP requests to (VALENS_APHY_CHIP_TTY, read by the native library, so set natively).
+    /// </summary>
+    public sealed class APhyFifoChipFixture : ChipSimFixture
+    {
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        public APhyFifoChipFixture() : base(Array.Empty<string>())
+        {
+            setenv("VALENS_APHY_CHIP_TTY", Link, 1);
+        }
+    }
+
     // One class: CydaLio keeps its settings and the console in process-wide state, so the runs go in turn.
-    public class CydaLioTests : IClassFixture<ChipSimFixture>
+    public class CydaLioTests : IClassFixture<ChipSimFixture>, IClassFixture<APhyFifoChipFixture>
     {
         private readonly string _port;
 
@@ -159,6 +183,70 @@ namespace CydaLio.Tests
             var absent = Run("I2C-1", "ACMPREAD", "2F-2F", "80000F28");
             Assert.Equal(CydaLioApp.RetCodeFailure, absent.Code);
             Assert.Contains(AcmpExchangeFeature.RESULT_FAIL, absent.Output);
+        }
+
+        [Fact]
+        public void AcmpTestDiscoversTheChipThenWritesAndReadsBack()
+        {
+            var test = Run("I2C-1", "TEST", "--args", "2");
+            Assert.Equal(0, test.Code);
+            Assert.Contains("Iteration 2/2", test.Output);
+            Assert.Equal(2, test.Output.Split("SUCCESS").Length - 1);
+        }
+
+        [Fact]
+        public void AcmpVerifyComparesTheEeprom()
+        {
+            // The stand-in's EEPROM starts erased.
+            var erased = TempFile("erased.hex");
+            HexImage(i => 0xFF).Save(erased);
+            Assert.Equal(0, Run("I2C-1", "ACMPVERIFY", "28-28-50", erased).Code);
+
+            var other = TempFile("other.hex");
+            HexImage(i => (byte)i).Save(other);
+            var failed = Run("I2C-1", "ACMPVERIFY", "28-28-50", other);
+            Assert.Equal(CydaLioApp.RetCodeFailure, failed.Code);
+            Assert.Contains("Verify failed", failed.Output);
+        }
+
+        [Fact]
+        public void APhyBurnVerifyAndEraseGoThroughTheAppFifo()
+        {
+            // Read version, type Fw: the running firmware's version as text.
+            Assert.Contains(HexString.ToHex(System.Text.Encoding.ASCII.GetBytes("1.2.3\0"), ""), RunAPhy("aphy0", "APHY", "0002", "04").Output);
+
+            var hex = TempFile("va7044.hex");
+            HexImage(i => (byte)(0x3C ^ i)).Save(hex);
+            Assert.Equal(0, RunAPhy("aphy0", "APHYBURN", hex).Code);
+            Assert.Equal(0, RunAPhy("aphy0", "APHYVERIFY", hex).Code);
+
+            Assert.Equal(0, RunAPhy("aphy0", "APHYERASE").Code);
+            var erased = RunAPhy("aphy0", "APHYVERIFY", hex);
+            Assert.Equal(CydaLioApp.RetCodeFailure, erased.Code);
+            Assert.Contains("Verify failed", erased.Output);
+        }
+
+        /// <summary>
+        /// CydaLio runs one command per process; its app transports (one per port, static) would
+        /// outlive the port a run closes, so each run here ends them as the process end would.
+        /// </summary>
+        private static (int Code, string Output) RunAPhy(params string[] args)
+        {
+            try
+            {
+                return Run(args);
+            }
+            finally
+            {
+                APhyAppTransport.Clear();
+            }
+        }
+
+        private static ImageIhexStorage HexImage(Func<int, byte> value)
+        {
+            var storage = new ImageIhexStorage();
+            storage.SetData(0, Enumerable.Range(0, 600).Select(value).ToArray());
+            return storage;
         }
 
         [Fact]

@@ -116,6 +116,16 @@ namespace TordeNo.Tests
         }
 
         [Fact]
+        public void Acmp_ports_are_the_aphy_sdk_buses()
+        {
+            // The APhy SDK stand-in (libvalens_aphy beside this assembly) has one adapter, /dev/i2c-1.
+            using var server = new Server("127.0.0.1", "--acmp-enabled", "true", "--i2c-enabled", "false");
+            var ports = server.Ask("{\"command\":\"ports\",\"args\":{\"type\":\"acmp\"}}");
+            NoErrors(ports);
+            Assert.Equal("I2C-1", Assert.Single(ports.GetProperty("response").GetProperty("ports").EnumerateArray()).GetString());
+        }
+
+        [Fact]
         public void Pipe_gives_address_and_stops_server()
         {
             using var server = new Server("127.0.0.1");
