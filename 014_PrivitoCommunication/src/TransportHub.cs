@@ -140,19 +140,13 @@ namespace Privito.Communication
 
         public static ProtocolType GetVcpProtocol(InterfaceType type)
         {
-            switch (type)
+            var protocol = ServerUtils.ParseProtocol(type, ServerUtils.VCP);
+            if (protocol == ProtocolType.None)
             {
-                case InterfaceType.Uart:
-                    return ProtocolType.VcpOverRif;
-                case InterfaceType.I2c:
-                    return ProtocolType.VcpOverI2c;
-                case InterfaceType.Hid:
-                    return ProtocolType.VcpOverHid;
-                case InterfaceType.Ethernet:
-                    return ProtocolType.VcpOverEthernet;
-                default:
-                    throw new NotSupportedException($"VCP is not available on {type} ports.");
+                throw new NotSupportedException($"VCP is not available on {type} ports.");
             }
+
+            return protocol;
         }
 
         private ITransport GetRawTransport(ProtocolType protocol)

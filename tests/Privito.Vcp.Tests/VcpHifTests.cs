@@ -5,7 +5,6 @@ using Privito.Common;
 using Privito.Communication;
 using Privito.Communication.Hif;
 using Privito.Communication.Hif1;
-using Privito.Communication.Rif;
 using Privito.Communication.Serial;
 using Privito.Communication.Vcp;
 
@@ -24,14 +23,14 @@ namespace Privito.Vcp.Tests
             {
                 var api = TransportHub.GetOrCreate(port).CreateHifApi();
 
-                var chip = Answer(pty, request => HifPacket.Create(request.CommandType, request.LeafAddress, request.LeafSize,
+                var chip = PtyChip.Answer(pty, request => HifPacket.Create(request.CommandType, request.LeafAddress, request.LeafSize,
                     new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, HifReturnCode.CommandReady));
                 var value = api.Get(Local, 0x010300, 8);
                 // The request is the sample frame of the server's exchange command.
                 Assert.Equal("7E00000000000000000401C100FFFF000000000C0001030000080000", HexString.ToHex(Sent(chip), ""));
                 Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, value);
 
-                chip = Answer(pty, request => HifPacket.Create(request.CommandType, request.LeafAddress, request.LeafSize, null, HifReturnCode.CommandReady));
+                chip = PtyChip.Answer(pty, request => HifPacket.Create(request.CommandType, request.LeafAddress, request.LeafSize, null, HifReturnCode.CommandReady));
                 api.Set(Local, 0x010100, new byte[] { 0xA1, 0xB2, 0x1B, 0x04 });
                 // 0x1B is RIF's escape byte: doubled on the wire, single in the frame.
                 Assert.Equal("7E00000000000000000401C100FFFF00" + "0001" + "0010" + "00010100" + "0004" + "A1B21B04" + "0000", HexString.ToHex(Sent(chip), ""));
@@ -75,30 +74,6 @@ namespace Privito.Vcp.Tests
             Assert.Equal(new[] { "EC00001000", "ED" }, dbg.Requests.Select(x => HexString.ToHex(x, "")));
             Assert.Equal(new int?[] { 1, 4 }, dbg.ExpectedLengths);
             Assert.Equal(new byte[] { 0xDE, 0xAD, 0xBE, 0xEF }, data);
-        }
-
-        /// <summary>
-        /// Plays the chip for one request: reads the RIF message, answers its HIF packet with the
-        /// reply the function gives, and returns the frame bytes that were sent.
-        /// </summary>
-        private static Task<byte[]> Answer(Pty pty, Func<HifPacket, HifPacket> reply)
-        {
-            return Task.Run(() =>
-            {
-                var parser = new RifParser();
-                RifMessage message;
-                do
-                {
-                    parser.AppendBytes(pty.Read());
-                    message = parser.Parse().FirstOrDefault();
-                }
-                while (message == null);
-
-                var frame = new VcpFrame(message.Payload);
-                var response = new VcpFrame(frame.Header, reply(new HifPacket(frame.Payload.Bytes)));
-                pty.Write(RifSerializer.Serialize(RifMessageType.Vcp, response.Bytes));
-                return message.Payload;
-            });
         }
 
         private static byte[] Sent(Task<byte[]> chip)

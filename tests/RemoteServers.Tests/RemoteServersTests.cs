@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Builder;
 using Privito.Common;
 using Privito.Communication;
 using Privito.Communication.Hif;
-using Privito.Communication.Rif;
 using Privito.Communication.Server;
 using Privito.Communication.Server.Grpc;
 using Privito.Communication.Server.Tcp;
@@ -105,28 +104,13 @@ namespace RemoteServers.Tests
         }
 
         /// <summary>
-        /// Plays the chip for one request: reads the RIF message and answers its HIF get with the
-        /// value; gives the request it got.
+        /// Plays the chip for one request, answering its HIF get with the value; gives the request
+        /// it got.
         /// </summary>
-        private static Task<HifPacket> Answer(Pty pty, byte[] value)
+        private static async Task<HifPacket> Answer(Pty pty, byte[] value)
         {
-            return Task.Run(() =>
-            {
-                var parser = new RifParser();
-                RifMessage message;
-                do
-                {
-                    parser.AppendBytes(pty.Read());
-                    message = parser.Parse().FirstOrDefault();
-                }
-                while (message == null);
-
-                var frame = new VcpFrame(message.Payload);
-                var request = new HifPacket(frame.Payload.Bytes);
-                var reply = HifPacket.Create(request.CommandType, request.LeafAddress, request.LeafSize, value, HifReturnCode.CommandReady);
-                pty.Write(RifSerializer.Serialize(RifMessageType.Vcp, new VcpFrame(frame.Header, reply).Bytes));
-                return request;
-            });
+            var sent = await PtyChip.Answer(pty, request => HifPacket.Create(request.CommandType, request.LeafAddress, request.LeafSize, value, HifReturnCode.CommandReady));
+            return new HifPacket(new VcpFrame(sent).Payload.Bytes);
         }
 
         private static WebApplication Start(WebApplication app)
