@@ -11,7 +11,9 @@ using Privito.Communication.Hif;
 using Privito.Abstractions;
 using Privito.Common.Bytes;
 using Privito.Regs.Protocol.Avc;
+using Privito.Communication.APhyApp;
 using Privito.Discovering.Acmp;
+using Privito.Discovering.APhyApp;
 using Privito.Discovering.Hif;
 using Privito.Discovering.Hif1;
 
@@ -70,6 +72,8 @@ namespace Privito.Discovering.Regs
                     return hifApi.ReadReg(chip, address);
                 case AcmpApi acmpApi:
                     return acmpApi.ReadReg(chip, address);
+                case APhyAppApi aphyAppApi:
+                    return aphyAppApi.ReadReg(chip.Address, address);
                 default:
                     throw new Exception($"Protocol {api.Transport.Protocol} is not supported.");
             }
@@ -187,6 +191,9 @@ namespace Privito.Discovering.Regs
                 case AcmpApi acmpApi:
                     acmpApi.WriteReg(chip, address, value);
                     break;
+                case APhyAppApi aphyAppApi:
+                    aphyAppApi.WriteReg(chip.Address, address, value);
+                    break;
                 default:
                     throw new Exception($"Protocol {api.Transport.Protocol} is not supported.");
             }
@@ -278,6 +285,8 @@ namespace Privito.Discovering.Regs
             {
                 case AcmpApi acmpApi:
                     return acmpApi.ReadAcmdReg(chip, address);
+                case APhyAppApi aphyAppApi:
+                    return aphyAppApi.ReadAcmdReg(chip.Address, address);
                 default:
                     throw new Exception($"Protocol {api.Transport.Protocol} is not supported.");
             }
@@ -291,6 +300,9 @@ namespace Privito.Discovering.Regs
                 case AcmpApi acmpApi:
                     acmpApi.WriteAcmdReg(chip, address, value);
                     break;
+                case APhyAppApi aphyAppApi:
+                    aphyAppApi.WriteAcmdReg(chip.Address, address, value);
+                    break;
                 default:
                     throw new Exception($"Protocol {api.Transport.Protocol} is not supported.");
             }
@@ -298,7 +310,7 @@ namespace Privito.Discovering.Regs
 
         /// <summary>
         /// The order of these checks matters: debug access wins only for a local chip, then VCP,
-        /// HIF1, and finally an ACMP interface. A new API object is created on every call.
+        /// HIF1, then an ACMP interface, and finally an A-PHY app interface. A new API object is created on every call.
         /// </summary>
         private Api GetApi(IChip chip)
         {
@@ -323,6 +335,11 @@ namespace Privito.Discovering.Regs
             if (_connection.Interface.Type.IsAcmp())
             {
                 return _connection.CreateAcmpApi();
+            }
+
+            if (_connection.Interface.Type.IsAPhyApp())
+            {
+                return _connection.CreateAPhyApi();
             }
 
             throw new Exception($"Interface {_connection.Interface.Type} protocol {_connection.Protocol} is not supported.");

@@ -251,6 +251,9 @@ namespace Privito.Communication.APhy
         /// </summary>
         HOST_READ_REGISTER = 0x10, //end of ControlMsgCommand IDs, start of RegisterAccessMsgCommand IDs
         HOST_WRITE_REGISTER = 0x11,
+        // The RIF register commands' names for the two above.
+        RIF_REG_READ = HOST_READ_REGISTER,
+        RIF_REG_WRITE = HOST_WRITE_REGISTER,
 
         HOST_READ_FIFO = 0x12,
         HOST_WRITE_FIFO = 0x13,
@@ -495,11 +498,9 @@ namespace Privito.Communication.APhy
         // Codes the callers use that have no member above (chosen here, distinct from the rest).
         CmdGetRclkStatus = 0x1F6,
         READ_I2C_ADDR = 0x1F7,
-        RIF_REG_READ = 0x1F8,
-        RIF_REG_WRITE = 0x1F9,
 
         /// <summary>
-        /// Because this takes the next value after the last code, 0x1FA, it moves whenever a code
+        /// Because this takes the next value after the last code, 0x1F8, it moves whenever a code
         /// is added at the end; use it only as an upper bound, never as a fixed wire value.
         /// </summary>
         HOST_MAX_CMD,

@@ -21,6 +21,7 @@ namespace Privito.Communication.APhyApp
         private bool _stopRequested;
 
         private TransportExchange<APhyAppMessage> _current;
+        private readonly object _pendLock = new object();
         private TransportContext _defaultContext = TransportContext.Create(null);
 
         private LinkedList<APhyAppEventMessage> _events = new();
@@ -47,7 +48,7 @@ namespace Privito.Communication.APhyApp
 
         /// <summary>
         /// Sends one command and blocks until its response arrives. Only one exchange can run at a
-        /// time; a second concurrent call throws from PendRequest.
+        /// time; a concurrent call waits in PendRequest up to one response timeout, then throws.
         /// </summary>
         public byte[] Exchange(byte[] payload, TransportContext context)
         {
@@ -94,13 +95,19 @@ namespace Privito.Communication.APhyApp
 
         private TransportExchange<APhyAppMessage> PendRequest(APhyAppMessage request, TransportContext context)
         {
-            if (_current == null)
+            // Callers on other threads (discovery, the port's sync and event jobs) wait their turn,
+            // up to one response timeout.
+            lock (_pendLock)
             {
-                _current = new TransportExchange<APhyAppMessage>(request, CommunicationOptions.APhyAppResponseTimeout, context);
-                _current.RequestStopwatch.Start();
-                return _current;
+                SpinWait.SpinUntil(() => _current == null, CommunicationOptions.APhyAppResponseTimeout);
+                if (_current == null)
+                {
+                    _current = new TransportExchange<APhyAppMessage>(request, CommunicationOptions.APhyAppResponseTimeout, context);
+                    _current.RequestStopwatch.Start();
+                    return _current;
+                }
+                else throw new InvalidOperationException($"Could not send new request while previous is being processed.");
             }
-            else throw new InvalidOperationException($"Could not send new request while previous is being processed.");
         }
 
         /// <summary>

@@ -183,7 +183,7 @@ namespace ValUE.Business.Monitoring
         {
             var address = ResolveRxCountersAddress(portId);
             for (ushort i = 0; i < 6; i++)
-                Api.WriteAcmdReg(Chip.Address, (ushort)(address + i), 0);
+                Api.WriteAcmdReg(Chip.Address, (ushort)(address + 4 * i), 0);
         }
 
         /// <summary>
