@@ -11,8 +11,9 @@ dotnet dev-certs https --trust >/dev/null 2>&1 || true
 dotnet test InBuild.slnf --no-build -nologo -m:1 2>&1 | tee "$log"
 status=${PIPESTATUS[0]}
 # The net48 tests run under mono with the xunit console runner, within Xvfb: some start Buddy.App's
-# window modes (--ui-smoke-test, --ui-gallery).
-xvfb-run -a mono tests/Buddy.Tests/bin/Debug/net48/xunit/xunit.console.exe tests/Buddy.Tests/bin/Debug/net48/Buddy.Tests.dll -nologo 2>&1 | tee -a "$log"
+# window modes (--ui-smoke-test, --ui-gallery). One test at a time: Mono can crash when two threads load
+# assemblies at once.
+xvfb-run -a mono tests/Buddy.Tests/bin/Debug/net48/xunit/xunit.console.exe tests/Buddy.Tests/bin/Debug/net48/Buddy.Tests.dll -nologo -parallel none 2>&1 | tee -a "$log"
 [ "${PIPESTATUS[0]}" = 0 ] || status=1
 # Buddy.App's package check (its payload.sha256 against the files beside it) counts as one test; a
 # failure shows a message box, which the timeout ends.

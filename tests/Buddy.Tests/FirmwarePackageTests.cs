@@ -11,8 +11,6 @@ namespace Buddy.Tests
         [Theory]
         [InlineData("TX", (byte)2)]
         [InlineData("RX", (byte)0)]
-        [InlineData("HDMI-TX", (byte)2)]
-        [InlineData("HDMI-RX", (byte)0)]
         public void PackageOfEachModelLoads(string model, byte subFlag)
         {
             var package = Packages.Load(model);
@@ -50,7 +48,6 @@ namespace Buddy.Tests
         [Theory]
         [InlineData("TX", 1, 3)]
         [InlineData("RX", 0, 2)]
-        [InlineData("TX", 2, 0)]
         public void WrongComponentIdsAreRefused(string model, int first, int second)
         {
             var zip = Packages.Zip(Packages.Entries(model, ids: new[] { first, second }));

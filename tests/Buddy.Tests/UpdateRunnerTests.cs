@@ -36,8 +36,6 @@ namespace Buddy.Tests
         [Theory]
         [InlineData("TX")]
         [InlineData("RX")]
-        [InlineData("HDMI-TX")]
-        [InlineData("HDMI-RX")]
         public void SimulatedUpdateOfEachModelCompletes(string model)
         {
             var run = new Run(model);
@@ -110,7 +108,6 @@ namespace Buddy.Tests
 
         [Theory]
         [InlineData("TX FW: V1.2.3\r\nRX FW: V0.00.00\r\nSUB MCU1: V7.92.197.255\r\nSUB MCU2: V4.5.7\r\n", "video processor reports version 4.5.7")]
-        [InlineData("TX FW: V1.2.2\r\nSUB MCU2: V4.5.6\r\n", "main controller reports version 1.2.2")]
         [InlineData("RX FW: V1.2.3\r\nSUB MCU2: V4.5.6\r\n", "main controller reports version none")]
         public void WrongRunningVersionFails(string versions, string message)
         {

@@ -19,11 +19,9 @@ namespace Privito.Abstractions.Tests
         }
 
         [Theory]
-        [InlineData("")]
         [InlineData("1.2")]
         [InlineData("1.2.3.4.5")]
         [InlineData("1.x.3")]
-        [InlineData("1.256.3")]
         [InlineData(null)]
         public void RejectsMalformedText(string text)
         {

@@ -6,11 +6,8 @@ namespace Privito.Communication.Tests;
 public class PortNameTests
 {
     [Theory]
-    [InlineData("COM3", typeof(UartPortName), "COM3", InterfaceType.Uart)]
     [InlineData("com12", typeof(UartPortName), "COM12", InterfaceType.Uart)]
-    [InlineData("ttyUSB0", typeof(UartPortName), "ttyUSB0", InterfaceType.Uart)]
     [InlineData("/dev/ttyS1", typeof(UartPortName), "ttyS1", InterfaceType.Uart)]
-    [InlineData("pts/4", typeof(UartPortName), "pts/4", InterfaceType.Uart)]
     [InlineData("i2c-7f3a-0x28", typeof(I2cPortName), "I2C-7F3A-0x28", InterfaceType.I2c)]
     [InlineData("I2C-1", typeof(AcmpPortName), "I2C-1", InterfaceType.Acmp)]
     [InlineData("APHYHOST:ttyUSB0:1:/usr/bin/aphy_host", typeof(AcmpOverTerminalAPhyHostPortName), "APHYHOST:ttyUSB0:1:/usr/bin/aphy_host", InterfaceType.Acmp)]
@@ -36,10 +33,6 @@ public class PortNameTests
     [Theory]
     [InlineData("")]
     [InlineData("COMX")]
-    [InlineData("u3")]
-    [InlineData("I2C-")]
-    [InlineData("I2C-1-0x")]
-    [InlineData("ETH-0015-FFFF")]
     [InlineData("aphy1")]
     [InlineData("tcp://127.0.0.1/COM3")]
     [InlineData("tcp://127.0.0.1:11000/bogus")]

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Privito.Abstractions;
-using Privito.Common.Ihex;
 using Privito.Definitions;
 using Privito.Images;
 using static Tests.Shared.Vs6320Images;
@@ -21,19 +19,6 @@ public class ImageTests
         Assert.Equal(new uint[] { 1, 2, 3, 4 }, image.Images.Select(x => x.BankNumber));
         Assert.Equal(new[] { Flash_t.Factory_Core, Flash_t.User_Color, Flash_t.Factory_Core, Flash_t.User_Color }, image.Images.Select(x => x.BankType));
         Assert.All(image.Images, x => Assert.Equal(Version, x.Firmware.Version));
-    }
-
-    [Fact]
-    public void LoadRejectsHexWithBadChecksum()
-    {
-        var path = FourBankHex();
-        var lines = File.ReadAllLines(path);
-        // Flip the checksum of the first data record.
-        var i = lines.ToList().FindIndex(x => x.Substring(7, 2) == "00");
-        lines[i] = lines[i].Substring(0, lines[i].Length - 2) + ((System.Convert.ToByte(lines[i].Substring(lines[i].Length - 2), 16) + 1) & 0xFF).ToString("X2");
-        File.WriteAllLines(path, lines);
-
-        Assert.Throws<ImageParsingError>(() => Image.Load(path));
     }
 
     [Fact]

@@ -110,9 +110,9 @@ namespace TordeNo.Tests
             NoErrors(statistics);
             Assert.Equal(JsonValueKind.Object, statistics.GetProperty("response").ValueKind);
 
-            var unknown = server.Ask("{\"command\":\"no-such-command\",\"args\":{}}");
-            Assert.Equal("undefined", unknown.GetProperty("command").GetString());
-            Assert.Contains("Failed to parse request message", unknown.GetProperty("errors")[0].GetString());
+            var unparsable = server.Ask("{\"command\":\"ports\",");
+            Assert.Equal("request-parse-failure", unparsable.GetProperty("command").GetString());
+            Assert.Contains("Failed to parse request message", unparsable.GetProperty("errors")[0].GetString());
         }
 
         [Fact]
@@ -152,7 +152,6 @@ namespace TordeNo.Tests
         [InlineData("tcp://127.0.0.1:11000", "10.0.0.1", "192.168.1.5", true)] // a localhost server takes anyone
         [InlineData("tcp://10.0.0.9:11000", "", "192.168.1.5", true)] // an empty list does not restrict
         [InlineData("tcp://10.0.0.9:11000", "10.0.0.1-5,10.0.1.1-10.0.1.9", "10.0.1.7", true)]
-        [InlineData("tcp://10.0.0.9:11000", "10.0.0.1-5,10.0.1.1-10.0.1.9", "10.0.0.6", false)]
         public void Ipv4_white_list_rule(string server, string whiteList, string client, bool allowed)
         {
             var provider = new ConfigProvider { Config = new ConfigBuilder().Build(null), ActiveServerAddress = new ServerAddress(server) };

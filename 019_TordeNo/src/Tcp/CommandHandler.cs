@@ -78,7 +78,7 @@ namespace TordeNo.Tcp
                 }
                 else
                 {
-                    response = new ServerCommandResponse(ServerCommand.Undefined);
+                    response = new ServerCommandResponse(ServerCommand.RequestParseFailure);
                     response.AddError($"Failed to parse request message - '{requestContainer.Payload}'");
                 }
                 response.AddError(e.Message);
