@@ -662,7 +662,7 @@ namespace BuddyUpdater
                 "Update=" + update.Bounds + "; footnote=" + footnote.Bounds);
             // DrawToBitmap captures the whole form, including off-screen parts the window cannot
             // show.
-            using (Bitmap image = new Bitmap(Width, Height)) { DrawToBitmap(image, new Rectangle(Point.Empty, Size)); image.Save(path); }
+            using (Bitmap image = new Bitmap(Width, Height)) { Snapshot.Draw(this, image, new Rectangle(Point.Empty, Size)); image.Save(path); }
         }
 
         /// <summary>Exercises this native window against the simulated hardware and saves evidence.</summary>

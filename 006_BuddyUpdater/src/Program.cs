@@ -75,7 +75,7 @@ namespace BuddyUpdater {
                 using (var w = new MainWindow(root, true, "TX")) {
                     // DoEvents lets the shown window lay out and paint before it is captured.
                     w.Show(); Application.DoEvents();
-                    using (var image = new Bitmap(w.ClientSize.Width, w.ClientSize.Height)) { w.DrawToBitmap(image, new Rectangle(Point.Empty, w.ClientSize)); image.Save(args[1]); }
+                    using (var image = new Bitmap(w.ClientSize.Width, w.ClientSize.Height)) { Snapshot.Draw(w, image, new Rectangle(Point.Empty, w.ClientSize)); image.Save(args[1]); }
                     w.Close();
                 }
                 return 0;

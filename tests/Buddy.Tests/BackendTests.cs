@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using BuddyUpdater;
@@ -51,6 +52,10 @@ namespace Buddy.Tests
             var (code, text) = Mono.Run("006_BuddyUpdater/bin/Debug/net48/Buddy.App.exe", mode, output, package, Vs6320Images.FourBankHex());
             Assert.True(code == 0, text + (File.Exists(Path.Combine(output, "error.txt")) ? File.ReadAllText(Path.Combine(output, "error.txt")) : ""));
             Assert.Contains("passed", File.ReadAllText(Path.Combine(output, "result.txt")));
+            // Each image shows the window's controls, not one flat colour.
+            foreach (var png in Directory.GetFiles(output, "*.png"))
+                using (var image = new Bitmap(png))
+                    Assert.True(Enumerable.Range(0, image.Width * image.Height).Select(i => image.GetPixel(i % image.Width, i / image.Width)).Distinct().Skip(1).Any(), png + " is blank.");
         }
     }
 }
