@@ -166,7 +166,7 @@ namespace Privito.Discovering
         /// Merges the bank list read from the flash header with the types and firmware already
         /// known from GetFlashInfo; header banks unknown to that list get empty firmware.
         /// </summary>
-        FlashInfo BuildGen3FlashInfo(HifApi api, IChip chip)
+        public static FlashInfo BuildGen3FlashInfo(HifApi api, IChip chip)
         {
             if (chip.Firmware.IsWaitState)
             {

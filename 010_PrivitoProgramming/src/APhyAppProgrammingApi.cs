@@ -100,22 +100,22 @@ namespace Privito.Programming
         }
 
         /// <summary>
-        /// Loads a multi-bank image into IRAM at the start address its flash header gives, then
-        /// runs it. Each block is padded to a multiple of 8 bytes.
+        /// Loads the image into IRAM and runs it: init, the blocks, then activate, as
+        /// VcpProgrammingApi.Load does. Bank stays 0 unless the image is a SingleImage.
         /// </summary>
         public void Load(IChip target, Image image, Progress progress, CancellationToken cancel)
         {
-            var header = ((Gen3MultipleImage)image).FlashHeaderImage.Header;
+            var bank = (byte)((image as SingleImage)?.BankNumber ?? 0);
             progress.Report(0, "IRAM initialized");
             Api.FifoInitI2c(target);
-            Api.FifoVcpSet<IramAPhyLeaf>(x => x.InitIramInit(header.IramStartAddress)).On(target).Execute();
+            Api.FifoVcpSet<IramLeaf>(x => x.InitIramInit()).On(target).Execute();
             progress.Report(100, "IRAM initialized");
 
             ForEachBlock(image, progress, cancel, block =>
-                Api.FifoVcpSet<IramAPhyLeaf>(x => x.InitIramWrite(block.Address, AcmpProgrammingApi.GetVa7031B0IramLoadData(block))).On(target).Execute());
+                Api.FifoVcpSet<IramLeaf>(x => x.InitIramWrite(bank, block.Address, block.Data)).On(target).Execute());
 
             progress.Report(0, "IRAM activated");
-            Api.FifoVcpSet<IramAPhyLeaf>(x => x.InitIramActivate()).On(target).Execute();
+            Api.FifoVcpSet<IramLeaf>(x => x.InitIramActivate()).On(target).Execute();
             Destroy(target);
             progress.Report(100, "IRAM activated");
         }

@@ -302,7 +302,7 @@ namespace Privito.Programming
 
         public void DumpFull(IChip target, ImageStorage storage, Progress progress, CancellationToken cancel = default)
         {
-            Dump(target, storage, FullFlashBank, target.Flash.FullSize, DumpMode.Relative, progress, cancel);
+            Dump(target, storage, FullFlashBank, GetFlash(target).FullSize, DumpMode.Relative, progress, cancel);
         }
 
         public ImageIhexStorage DumpBank(IChip target, uint bank, DumpMode mode, Progress progress, CancellationToken cancel)
@@ -314,7 +314,21 @@ namespace Privito.Programming
 
         public void DumpBank(IChip target, ImageStorage storage, uint bank, DumpMode mode, Progress progress, CancellationToken cancel = default)
         {
-            Dump(target, storage, (byte)bank, target.Flash.GetBankSize(bank), mode, progress, cancel);
+            Dump(target, storage, (byte)bank, GetFlash(target).GetBankSize(bank), mode, progress, cancel);
+        }
+
+        /// <summary>
+        /// The target's flash layout; when it has no banks, the layout the chip reports over HIF,
+        /// read as discovery reads it (Gen3 chips with the bank sizes of their flash header).
+        /// </summary>
+        private IFlash GetFlash(IChip target)
+        {
+            if (target.Flash.Banks.Any())
+            {
+                return target.Flash;
+            }
+
+            return target.Family.IsHdbtGen3() ? ChipDiscoverer.BuildGen3FlashInfo(HifApi, target) : HifApi.GetFlashInfo(target);
         }
 
         /// <summary>

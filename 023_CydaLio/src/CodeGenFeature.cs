@@ -50,8 +50,7 @@ namespace CydaLio
                 new ScriptContext().WithHostPortChipForm(null, null, null, null).WithMainFilePath(GeneratorPath);
 			var script = compiler.Compile(sources.ToArray(), context);
 
-            var candidates = new List<MethodInfo>();
-            var parameters = new List<object>();
+            var candidates = new List<(MethodInfo Method, List<object> Values)>();
             foreach (var method in script.Type.GetMethods(BindingFlags.Static | BindingFlags.Public))
             {
                 if (method.Name != "Main")
@@ -60,9 +59,8 @@ namespace CydaLio
                 }
 
                 var mainParameters = method.GetParameters();
-                // The list is rebuilt for each Main overload, so after the loop it holds the
-                // values built for the last overload examined, not necessarily for the chosen one.
-                parameters.Clear();
+                // Each Main overload gets its own values, kept with it as a candidate.
+                var parameters = new List<object>();
                 foreach (var parameter in mainParameters)
                 {
                     if(args.ContainsKey(parameter.Name))
@@ -84,13 +82,13 @@ namespace CydaLio
                 // every parameter must have been filled by an arg, a default or the credential.
                 if ((args.Count == 0 && mainParameters.Length == 0) || (args.Count > 0 && mainParameters.Length != 0 && mainParameters.Length == parameters.Count))
                 {
-                    candidates.Add(method);
+                    candidates.Add((method, parameters));
                 }
             }
 
             // When several overloads qualify, the one with the most parameters wins.
-            var mainMethod = candidates.OrderByDescending(x => x.GetParameters().Count()).FirstOrDefault();
-            if (mainMethod == null)
+            var mainMethod = candidates.OrderByDescending(x => x.Method.GetParameters().Count()).FirstOrDefault();
+            if (mainMethod.Method == null)
             {
                 throw new Exception("Could not find public static Main method matching provided --args option.");
             }
@@ -99,8 +97,8 @@ namespace CydaLio
             {
                 script.InvokeAction(
                     "Main", 
-                    parameters.Select(x => x.GetType()).ToArray(), 
-                    parameters.ToArray(),
+                    mainMethod.Method.GetParameters().Select(x => x.ParameterType).ToArray(),
+                    mainMethod.Values.ToArray(),
                     true);
             }
             catch (TargetInvocationException e) when (e.InnerException != null)
@@ -112,8 +110,8 @@ namespace CydaLio
         }
 
         /// <summary>
-        /// Splits each "name=value" on the first '=', so the value may itself contain '='. Only the
-        /// value is trimmed, and a repeated name keeps its last value.
+        /// Splits each "name=value" on the first '=', so the value may itself contain '='. Name and
+        /// value are trimmed, and a repeated name keeps its last value.
         /// </summary>
         private Dictionary<string,string> GetArgs()
         {
@@ -126,7 +124,7 @@ namespace CydaLio
                     throw new Exception($"Invalid argument \"{arg}\". Expected format: \"name=value\".");
                 }
 
-                var name = arg.Substring(0, nameValueSeparatorIndex);
+                var name = arg.Substring(0, nameValueSeparatorIndex).Trim();
                 var value = arg.Substring(nameValueSeparatorIndex + 1, arg.Length - nameValueSeparatorIndex - 1).Trim();
 
                 args[name] = value;

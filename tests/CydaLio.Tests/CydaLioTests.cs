@@ -10,6 +10,7 @@ using Privito.Abstractions;
 using Privito.Common;
 using Privito.Common.Ihex;
 using Privito.Communication.APhyApp;
+using Privito.Communication.Server;
 using Privito.Images;
 using Tests.Shared;
 using TordeNo.Config;
@@ -81,10 +82,12 @@ namespace CydaLio.Tests
     public class CydaLioTests : IClassFixture<ChipSimFixture>, IClassFixture<APhyFifoChipFixture>
     {
         private readonly string _port;
+        private readonly string _fifoPort;
 
-        public CydaLioTests(ChipSimFixture chip)
+        public CydaLioTests(ChipSimFixture chip, APhyFifoChipFixture fifoChip)
         {
             _port = chip.Port;
+            _fifoPort = fifoChip.Port;
         }
 
         private static (int Code, string Output) Run(params string[] args)
@@ -159,6 +162,23 @@ namespace CydaLio.Tests
         }
 
         [Fact]
+        public void DumpWithoutBankSizeTakesTheSizeTheChipReports()
+        {
+            var dump = TempFile("out.hex");
+
+            Assert.Equal(0, Run(_port, "VCPDUMP", dump, "3").Code);
+
+            // Written big-endian: read back through the same byte order, the bank's 0x1000 bytes.
+            var storage = new ImageStorageAdapter(ImageIhexStorage.Load(dump), 0xFFFF, ImageStorageByteOrder.BigEndian);
+            foreach (var block in Vs6320Images.Firmware(3).Storage.GetBlocks())
+            {
+                Assert.Equal(block.Data, storage.GetData(block.Address, (uint)block.Data.Length));
+            }
+
+            Assert.Equal(0x1000, storage.GetBlocks().Sum(x => x.Data.Length));
+        }
+
+        [Fact]
         public void DbgWriteThenRead()
         {
             Assert.Equal(0, Run(_port, "DBGWRITE", "80002004", "12345678").Code);
@@ -226,6 +246,18 @@ namespace CydaLio.Tests
             Assert.Contains("Verify failed", erased.Output);
         }
 
+        [Fact]
+        public void APhyLoadWritesTheImageToIramThenRunsIt()
+        {
+            var hex = TempFile("va7044.hex");
+            HexImage(i => (byte)i).Save(hex);
+
+            Assert.Equal(0, RunAPhy("aphy0", "APHYLOAD", hex).Code);
+
+            // The chip behind the FIFO keeps the IRAM leaf's last request: activate (opcode 2).
+            Assert.Contains("0000006402", Run(_fifoPort, "VCPGET", "000000000000", "0000", "0040", "00010E00", "1").Output);
+        }
+
         /// <summary>
         /// CydaLio runs one command per process; its app transports (one per port, static) would
         /// outlive the port a run closes, so each run here ends them as the process end would.
@@ -255,6 +287,19 @@ namespace CydaLio.Tests
             var script = TempFile("Script.vcs", "public class S { public static int Main(string[] args) { return int.Parse(args[0]) + 1; } }");
 
             Assert.Equal(42, Run("RUN", script, "--args", "41").Code);
+        }
+
+        [Fact]
+        public void CodeGenMatchesTrimmedNamesToTheMainOverloadThatTakesThem()
+        {
+            var script = TempFile("Gen6.vcs", @"public class Gen6 {
+    public static void Main(string output, string suffix = ""!"") { System.IO.File.WriteAllText(output, ""generated"" + suffix); }
+    public static void Main(string output, int times) { }
+}");
+            var output = TempFile("va7031.h");
+
+            Assert.Equal(0, Run("CODEGEN", script, "--args", "output = " + output).Code);
+            Assert.Equal("generated!", File.ReadAllText(output));
         }
 
         private static string Leaf(string address, string name, int size) => $@"<Leaf>
@@ -327,6 +372,32 @@ namespace CydaLio.Tests
             {
                 server.StopAndWaitForFinished();
                 host.ClosePorts();
+            }
+        }
+
+        [Fact]
+        public void FirstCommandOnALocalServerPortStartsTordeNoAndGoesThrough()
+        {
+            // CydaLio starts ./TordeNo from the current folder: here TordeNo's build output, as README says.
+            var output = new DirectoryInfo(AppContext.BaseDirectory);
+            var tordeNo = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "019_TordeNo", "bin", output.Parent.Name, output.Name);
+            // Its configuration and its pipe (a socket in the temp folder) private here, so no other TordeNo answers.
+            var home = Directory.CreateTempSubdirectory().FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
+            Environment.SetEnvironmentVariable("TMPDIR", home);
+            var folder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(tordeNo);
+            using var chip = new ChipSimFixture();
+            try
+            {
+                var first = Run($"tcp://127.0.0.1:11000/{Path.GetFileName(chip.Link)}", "VCPGET", "000000000000", "0000", "0040", "00010300", "8");
+                Assert.Equal(0, first.Code);
+                Assert.Contains("00000064", first.Output);
+            }
+            finally
+            {
+                ServerUtils.TryStopLocal();
+                Directory.SetCurrentDirectory(folder);
             }
         }
     }

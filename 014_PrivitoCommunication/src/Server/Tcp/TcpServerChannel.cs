@@ -119,38 +119,48 @@ namespace Privito.Communication.Server.Tcp
 
                     // Started async and polled below because Connect has no timeout on this
                     // framework.
-                    _socket.ConnectAsync(args);
+                    var completed = false;
+                    args.Completed += (sender, e) => completed = true;
+                    if (!_socket.ConnectAsync(args))
+                    {
+                        completed = true;
+                    }
 
                     var timeout = TimeSpan.FromSeconds(3);
                     var task = Task.Run(() =>
                     {
                         // Polls every 500 ms for 3 s, so an attempt takes at most about 3 s; a
-                        // refused connection is also reported here as a timeout.
+                        // connect that completes with an error ends it with that error.
                         for (int elapsed = 0; elapsed < timeout.TotalMilliseconds; elapsed += 500)
                         {
                             if (_socket.Connected)
                             {
-                                return true;
+                                return SocketError.Success;
+                            }
+
+                            if (completed && args.SocketError != SocketError.Success)
+                            {
+                                return args.SocketError;
                             }
 
                             Thread.Sleep(500);
                         }
 
-                        return false;
+                        return SocketError.TimedOut;
                     });
 
                     var result = task.Result;
 
-                    if (!result)
+                    if (result != SocketError.Success)
                     {
-                        throw new SocketException((int)SocketError.TimedOut);
+                        throw new SocketException((int)result);
                     }
                 }
                 catch (SocketException exception)
                 {
                     // Refused attempts wait 500 ms and retry; the third failure and any other
                     // socket error are rethrown.
-                    if (exception.ErrorCode == (int)SocketError.ConnectionRefused)
+                    if (exception.SocketErrorCode == SocketError.ConnectionRefused)
                     {
                         Logs.Default.Warn($"Attempt {i} of {tries} to connect to '{Address}' failed", exception);
                         Thread.Sleep(500);
