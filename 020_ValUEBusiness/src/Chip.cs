@@ -380,6 +380,9 @@ namespace ValUE.Business
 
             if (removed > 0 || added > 0)
             {
+                // Each CSI port's routes take their sources from the ports now set.
+                foreach (var csiPort in CsiPorts)
+                    csiPort.VCRoutesManager.InitMappings();
                 PubSubEvents.EventAggregator.Publish(new ChipPortsUpdatedEvent(this, removed, added));
                 OnPropertyChanged(nameof(Ports));
                 if (CsiPorts.Any())

@@ -1005,14 +1005,14 @@ namespace ValUE.ViewModels
         {
             get
             {
-                if (!VerifyEnabled)
+                if (!_context.CanVerify)
                     return false;
 
                 if (_chip.Programmer.IsRunning)
                     return false;
 
-                // A dump needs exactly one non-empty bank and is offered only when verify is
-                // available.
+                // A dump needs exactly one non-empty bank and is offered only when the chip can be
+                // verified; no image is needed.
                 return SelectedDeviceImages.Count == 1 && SelectedDeviceImages.FirstOrDefault().IsEmpty == false;
             }
         }
@@ -1058,7 +1058,7 @@ namespace ValUE.ViewModels
         {
             get
             {
-                if (!VerifyEnabled)
+                if (!_context.CanVerify)
                     return false;
 
                 if (_chip.Programmer.IsRunning)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Privito.Common.PubSubEvents;
 
 // ValUE keeps its state in statics (settings registry, admin mode), so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,6 +23,8 @@ namespace ValUE.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
             Environment.SetEnvironmentVariable("APPDATA", ConfigHome);
             AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(ConfigHome, true);
+            // ValUE's events (e.g. programming completed) need a bus, as ValUE's start sets one.
+            EventAggregator.Configure(new DefaultEventAggregator());
         }
     }
 }

@@ -1,14 +1,22 @@
 using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using Privito.Abstractions;
+using Privito.Communication.APhy;
 using Tests.Shared;
+using ValUE.Business;
 using ValUE.Business.Tests;
 using ValUE.Common.Resources;
+using ValUE.Common.Settings;
 using ValUE.ViewModels.Monitoring;
 
 namespace ValUE.ViewModels.Tests
 {
     /// <summary>
-    /// The chip page's view models over ValUE.Business and the stand-in chip (a VS6320).
+    /// The device tree and the chip page's view models over the stand-in chip (a VS6320), as the
+    /// discovery of ValUE's start finds it.
     /// </summary>
     public class ChipPageTests : IClassFixture<StandInChip>
     {
@@ -19,7 +27,7 @@ namespace ValUE.ViewModels.Tests
         [Fact]
         public void ProgrammerBurnsADroppedImage()
         {
-            var chip = _standIn.Discover();
+            var chip = _standIn.Found();
             var programmer = new ProgrammerViewModel(chip);
 
             ((Tools.Mvvm.IDropable)programmer).Add(new[] { Vs6320Images.FourBankHex() });
@@ -35,13 +43,53 @@ namespace ValUE.ViewModels.Tests
             Assert.True(SpinWait.SpinUntil(() => programmer.TotalProgressState != OperationProgressStates.Default, TimeSpan.FromMinutes(2)));
             Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);
             Assert.Equal(100, programmer.TotalProgress);
-            Assert.Equal(Vs6320Images.Version, _standIn.Discover().FirmwareVersion);
+            // The next discovery cycle reads the new firmware.
+            _standIn.Found(x => x.FirmwareVersion == Vs6320Images.Version);
+        }
+
+        [Fact]
+        public void TreeShowsThePortAndChipTheStartDiscovers()
+        {
+            var chip = _standIn.Found();
+
+            var tree = new TreeViewModel();
+
+            var port = tree.FindNodeByEntity(_standIn.Port);
+            Assert.Equal(_standIn.PortName, port.Name);
+            Assert.Same(chip, port.Children.SelectMany(x => x.Children).OfType<ChipNodeViewModel>().Single().Chip);
+        }
+
+        [Fact]
+        public void VpgListOpensForTheVa7044CsiPorts()
+        {
+            var (mode, source) = (ValUESettings.I2cDiscoveryMode, ValUESettings.APhyAcmpAddressSource);
+            // As the start does where the SDK runs (Windows, Linux ARM); its discovery then finds the
+            // stand-in SDK's VA7044 (0x28 from the settings) on the ACMP bus.
+            APhySdk.Init();
+            ValUESettings.I2cDiscoveryMode = I2cDiscoveryMode.Acmp;
+            ValUESettings.APhyAcmpBusSource = APhyAcmpBusSource.Auto;
+            ValUESettings.APhyAcmpAddressSource = APhyAcmpAddressSource.Custom;
+            try
+            {
+                Chip chip = null;
+                Assert.True(SpinWait.SpinUntil(() => (chip = Host.Instance.Chips.FirstOrDefault(x => x.Family == ChipFamily.Va7044)) != null, TimeSpan.FromSeconds(30)));
+
+                var vpg = new VPGListViewModel(chip);
+
+                // Two sinks and one source, each with the 16 virtual channels of its routes.
+                Assert.Equal(3, vpg.VpgItems.Count());
+                Assert.All(vpg.VpgItems, x => Assert.Equal(16, x.VirtualChannels.Count));
+            }
+            finally
+            {
+                (ValUESettings.I2cDiscoveryMode, ValUESettings.APhyAcmpAddressSource) = (mode, source);
+            }
         }
 
         [Fact]
         public void MonitoringPageIsBlockedForAChipWithoutDataMonitoring()
         {
-            var chip = _standIn.Discover();
+            var chip = _standIn.Found();
 
             var monitoring = new MonitoringViewModel(chip);
 
@@ -49,6 +97,42 @@ namespace ValUE.ViewModels.Tests
             Assert.False(monitoring.IsEnabled);
             Assert.Equal(CommonStrings.DisableGuiMessage_FeatureIsNotSupported, monitoring.BlockedMessage);
             Assert.NotEmpty(monitoring.Charts);
+        }
+    }
+
+    /// <summary>
+    /// The stand-in chip booted from a flashed image: in its ROM (wait state, banks empty) there is
+    /// nothing to dump.
+    /// </summary>
+    public sealed class FlashedStandInChip : StandInChip
+    {
+        public FlashedStandInChip() : base("--flash", Vs6320Images.FourBankHex())
+        {
+        }
+    }
+
+    public class DumpTests : IClassFixture<FlashedStandInChip>
+    {
+        private readonly StandInChip _standIn;
+
+        public DumpTests(FlashedStandInChip standIn) => _standIn = standIn;
+
+        [Fact]
+        public void DumpsRunWithNoImageOnThePage()
+        {
+            var programmer = new ProgrammerViewModel(_standIn.Found());
+
+            // Verify needs an image; a dump of a device bank or of the whole flash does not.
+            Assert.Empty(programmer.Images);
+            Assert.False(programmer.VerifyEnabled);
+            Assert.True(programmer.CanExecuteFullDumpCommand);
+            programmer.SelectedDeviceImages = new ObservableCollection<DeviceImageViewModel> { programmer.DeviceImages.First(x => !x.IsEmpty) };
+            Assert.True(programmer.CanExecuteDumpCommand);
+            programmer.ExecuteDumpCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => programmer.TotalProgressState != OperationProgressStates.Default, TimeSpan.FromMinutes(1)));
+            Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);
+            Assert.True(new FileInfo(Directory.GetFiles(TestSetup.ConfigHome, "*.Bank*Image.*").Single()).Length > 0);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Xml.Linq;
 using ValUE.Common.Settings;
 using ValUE.ViewModels.Options;
 
@@ -35,6 +36,20 @@ namespace ValUE.ViewModels.Tests
             options.ApplySettingsCommand.Execute(null);
             Assert.Equal(10000, ValUESettings.DiscoveryInterval);
             Assert.Equal(ExcludedComPortsSetting.DefaultList, ValUESettings.ExcludedComPorts);
+        }
+
+        [Fact]
+        public void AppliedOptionIsSavedOnExitAndLoadedByTheNextStart()
+        {
+            var options = new OptionsMainViewModel { AcceptAction = () => { } };
+            options.Groups.OfType<OptionsGeneralViewModel>().Single().DiscoveryInterval = 2;
+            options.ApplySettingsCommand.Execute(null);
+
+            Bootstrapper.Exit();
+            Assert.Equal("2000", XDocument.Load(ValUESettings.SettingsStorageFile).Root.Element("DiscoveryInterval").Value);
+            ValUESettings.SetToDefault();
+            TestSetup.Start();
+            Assert.Equal(2000, ValUESettings.DiscoveryInterval);
         }
 
         [Fact]

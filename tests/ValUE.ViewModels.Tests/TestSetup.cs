@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Privito.Common.PubSubEvents;
+using Privito.Common.Notifying;
+using ValUE.Common.Settings;
 using ValUE.ViewModels;
 
 // The view models keep their state in statics (settings, GuiFramework), so tests run one at a time.
@@ -15,8 +17,8 @@ namespace ValUE.ViewModels.Tests
         public static readonly string ConfigHome = Path.Combine(Path.GetTempPath(), "ValUE.ViewModels.Tests." + Environment.ProcessId);
 
         /// <summary>
-        /// Settings go to a temporary folder, and the GUI seam runs UI calls in place, and
-        /// events go through the bus a ValUE program sets up.
+        /// Settings go to a temporary folder; then ValUE starts as its App starts it, with a GUI
+        /// seam that runs UI calls in place and dialogs that save to the temporary folder.
         /// </summary>
         [ModuleInitializer]
         internal static void Init()
@@ -25,9 +27,15 @@ namespace ValUE.ViewModels.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
             Environment.SetEnvironmentVariable("APPDATA", ConfigHome);
             AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(ConfigHome, true);
-            GuiFramework.Configure(new InlineGuiFramework());
-            EventAggregator.Configure(new DefaultEventAggregator());
+            // The settings the start loads: a discovery cycle every second, which leaves every serial
+            // port alone (other test runs' stand-in chips) until a StandInChip includes its own.
+            ValUESettings.DiscoveryInterval = 1000;
+            ValUESettings.ExcludedComPorts = Enumerable.Range(0, 256).Select(x => (uint)x).ToArray();
+            ValUESettings.Save();
+            Start();
         }
+
+        internal static void Start() => Bootstrapper.Init(new InlineGuiFramework(), new TempFolderDialogBox());
 
         private class InlineGuiFramework : IGuiFramework
         {
@@ -41,6 +49,17 @@ namespace ValUE.ViewModels.Tests
             public Task InvokeUIAsync(int priority, Action action) => InvokeUIAsync(action);
             public void PlaySuccessSound() { }
             public void PlayFailureSound() { }
+        }
+
+        private class TempFolderDialogBox : IDialogBox
+        {
+            public DialogResult Show(DialogBoxArgs args, out object value)
+            {
+                value = Path.Combine(ConfigHome, Path.GetFileName(args.DefaultValue?.ToString() ?? ""));
+                return DialogResult.OK;
+            }
+
+            public Task<(DialogResult, object)> ShowFromContextMenuAsync(DialogBoxArgs args) => throw new NotSupportedException();
         }
     }
 }

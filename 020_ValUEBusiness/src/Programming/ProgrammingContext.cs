@@ -124,7 +124,7 @@ namespace ValUE.Business.Programming
         }
 
         /// <summary>
-        /// Runs the image checks again and clears the selection of disabled operations.
+        /// Runs the image checks again and clears the selection of operations the chip can't do.
         /// </summary>
         public void Update()
         {
@@ -147,12 +147,16 @@ namespace ValUE.Business.Programming
             validators.Add(ValidateFamily);
         }
 
+        /// <summary>
+        /// Burn, verify and load that wait only for images keep their selection (the defaults
+        /// among them), as a chip change runs this before any image is added.
+        /// </summary>
         protected virtual void UpdateSelected()
         {
             EraseSelected &= EraseEnabled;
-            BurnSelected &= BurnEnabled;
-            VerifySelected &= VerifyEnabled;
-            LoadSelected &= LoadEnabled;
+            BurnSelected &= CanBurn;
+            VerifySelected &= CanVerify;
+            LoadSelected &= LoadVisible && CanLoad;
             ResetSelected &= ResetEnabled;
         }
 
