@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -12,6 +11,7 @@ using Privito.Common.Ihex;
 using Privito.Communication.APhyApp;
 using Privito.Communication.Server;
 using Privito.Images;
+using Privito.Programming.Tests;
 using Tests.Shared;
 using TordeNo.Config;
 using TordeNo.Core;
@@ -25,7 +25,7 @@ namespace CydaLio.Tests
     /// </summary>
     public class ChipSimFixture : IDisposable
     {
-        private readonly Process _process;
+        private readonly ChipSimProcess _sim;
         private readonly string _link;
 
         public ChipSimFixture() : this("--flash", Vs6320Images.FourBankHex())
@@ -34,18 +34,10 @@ namespace CydaLio.Tests
 
         protected ChipSimFixture(params string[] options)
         {
+            _sim = new ChipSimProcess(options);
             var number = Enumerable.Range(60, 40).First(i => new FileInfo($"/dev/ttyUSB{i}") is var f && !f.Exists && f.LinkTarget == null);
-            var output = new DirectoryInfo(AppContext.BaseDirectory);
-            var dll = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "ChipSim", "bin", output.Parent.Name, output.Name, "ChipSim.dll");
-            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var arg in new[] { dll, "--link", $"/dev/ttyUSB{number}" }.Concat(options))
-            {
-                info.ArgumentList.Add(arg);
-            }
-
-            _process = Process.Start(info);
-            _ = _process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("ChipSim did not start.");
             _link = $"/dev/ttyUSB{number}";
+            File.CreateSymbolicLink(_link, "/dev/" + _sim.PortName);
             Port = $"ttyusb{number}";
         }
 
@@ -55,11 +47,8 @@ namespace CydaLio.Tests
 
         public void Dispose()
         {
-            _process.Kill();
-            _process.WaitForExit();
-            _process.Dispose();
-            // Killed, the stand-in does not remove its link itself.
             File.Delete(_link);
+            _sim.Dispose();
         }
     }
 
