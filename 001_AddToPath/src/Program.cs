@@ -10,7 +10,7 @@ namespace AddToPath
             // A missing variable is treated as empty, so the new value becomes the whole variable
             // with no leading separator.
             var envValue = Environment.GetEnvironmentVariable(variable, target) ?? string.Empty;
-            if (envValue.Contains(newValue))
+            if (Array.IndexOf(envValue.Split(';'), newValue) >= 0)
                 return;
            
             var builder = new System.Text.StringBuilder(envValue);
@@ -49,9 +49,9 @@ namespace AddToPath
 
             var envValue = Environment.GetEnvironmentVariable("PATH", target) ?? string.Empty;
             Console.WriteLine("Old path:\n" + envValue);
-            // This check is case-sensitive and by substring, unlike the removal below, so a folder
-            // that differs only in case, or is part of a longer entry, counts as new.
-            if (envValue.Contains(newFolder))
+            // This check is case-sensitive and by whole entry, unlike the removal below, so a folder
+            // that differs only in case counts as new.
+            if (Array.IndexOf(envValue.Split(';'), newFolder) >= 0)
             {
                 Console.WriteLine("New folder: {0} already exist in path.", newFolder);
                 return;
