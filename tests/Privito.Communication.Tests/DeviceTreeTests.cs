@@ -35,6 +35,10 @@ public class DeviceTreeTests
         Assert.Equal("\"ns16550a\"", uart.GetProperty("compatible").GetValue());
         Assert.Equal("[00 15 5d 01 02 03]", uart.GetProperty("mac").GetValue());
         Assert.Throws<Exception>(() => doc.GetNode("/soc/spi@2000"));
+
+        // A node with a label is found by its plain path.
+        var labelled = DtsParser.Parse(Dts.Replace("uart@1000 {", "serial0: uart@1000 {"));
+        Assert.Equal("serial0:uart@1000", labelled.GetNode("/soc/uart@1000").Name);
     }
 
     [Fact]

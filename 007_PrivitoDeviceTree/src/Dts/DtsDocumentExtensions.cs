@@ -28,9 +28,9 @@ namespace Privito.DeviceTree.Dts
             var node = dts.Root;
             foreach (var p in parts)
             {
-                // Each segment must match exactly one child's full name, labels included; a
+                // Each segment must match exactly one child's name, with or without its labels; a
                 // missing segment throws, and duplicates throw from SingleOrDefault.
-                node = node.Nodes.SingleOrDefault(n => n.Name == p)
+                node = node.Nodes.SingleOrDefault(n => n.Name == p || UnlabeledName(n.Name) == p)
                     ?? throw new Exception($"Could not find a node by specified path '{path}'.");
                 
             }
@@ -70,6 +70,8 @@ namespace Privito.DeviceTree.Dts
         }
 
         private static string Tabs(uint n) => new string('\t', (int)n);
+
+        private static string UnlabeledName(string name) => name.Substring(name.LastIndexOf(':') + 1).Trim();
 
         /// <summary>
         /// Converts DtsDocument to dts content as text
