@@ -39,6 +39,8 @@ public class DeviceTreeTests
         // A node with a label is found by its plain path.
         var labelled = DtsParser.Parse(Dts.Replace("uart@1000 {", "serial0: uart@1000 {"));
         Assert.Equal("serial0:uart@1000", labelled.GetNode("/soc/uart@1000").Name);
+        // A value that is neither string, bytes nor cells fails the parse.
+        Assert.False(DtsParser.TryParse(Dts.Replace("<0x1000 0x100>", "&uart0"), out _, out _));
     }
 
     [Fact]

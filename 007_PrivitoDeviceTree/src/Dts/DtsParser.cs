@@ -80,6 +80,7 @@ namespace Privito.DeviceTree.Dts
         
         private static TokenListParser<DtsToken, DtsValue> DtsCellDataOneOrMany =>
             from cells in DtsCellData.ManyDelimitedBy(Token.EqualTo(DtsToken.Colon))
+            where cells.Length > 0
             select JoinCellData(cells);
 
         private static DtsValue JoinCellData(IEnumerable<DtsValue> cells)
@@ -100,8 +101,8 @@ namespace Privito.DeviceTree.Dts
             }
             else
             {
-                // This is reached only if ManyDelimitedBy yields no groups. The error surfaces as
-                // an exception rather than a parse failure.
+                // This is not reached, because DtsCellDataOneOrMany rejects an empty group list
+                // as a parse failure.
                 throw new Exception("Unexpected zero length cell sequence");
             }
         }
