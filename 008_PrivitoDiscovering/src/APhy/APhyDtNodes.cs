@@ -24,6 +24,7 @@ namespace Privito.Discovering.APhy
 
         protected override void Parse(IDtNode node)
         {
+            base.Parse(node);
             // With no "reg" property the id is 0, which matches a real node with reg 0.
             Id = node.Property("reg")?.ValueAsUShort ?? 0;
             Mode = ParsePwmMode(node.Property("mode")?.ValueAsString);
