@@ -58,9 +58,8 @@ namespace Privito.Discovering.Hif
             {
                 CheckIsValid();
 
-                // Gated on 3.4.33, unlike the 4.0.28 size rule, so between them null can return on
-                // a one-byte record or byte 1 can be read from one.
-                if (Firmware.Family != ChipFamily.Vs2000 || !(Firmware.Version >= FirmwareVersion.FW_3_4_33))
+                // Gated on the same 4.0.28 rule as the size, so byte 1 is read only from a two-byte record.
+                if (Firmware.Family != ChipFamily.Vs2000 || !(Firmware.Version > FirmwareVersion.FW_4_0_28))
                     return null;
 
                 return Data[1];
