@@ -47,7 +47,7 @@ namespace Privito.Discovering.Hif
 		/// Only the first registration of an address is stored. A later Get with the same address
 		/// returns that first LeafInfo, and the versions passed to it are dropped. For example,
 		/// TbaCfg returns the object created for ConfigHdcpEngineInitialization, so the Va41000
-		/// range given for TbaCfg is never recorded.
+		/// range for that address is recorded through the ConfigHdcpEngineInitialization entry.
 		/// </summary>
 		static LeafInfo Get(LeafAddress address, FirmwareVersionSet versions)
 		{
@@ -338,10 +338,10 @@ namespace Privito.Discovering.Hif
 		public static readonly LeafInfo AieInInsertionFrom = Get("0.2.16.8", (ChipFamily.Va7000, "*"));
 		public static readonly LeafInfo AieOutInsertionFrom = Get("0.2.16.9", (ChipFamily.Va7000, "*"));
 
-		public static readonly LeafInfo ConfigHdcpEngineInitialization = Get("0.1.20.0", (ChipFamily.Va7000, "*"));
-		public static readonly LeafInfo HdcpEngineStatus = Get("0.1.20.1", (ChipFamily.Va7000, "*"));
-		public static readonly LeafInfo ConfigHdcpEngine = Get("0.1.20.2", (ChipFamily.Va7000, "*"));
-		public static readonly LeafInfo HdmiInTriggerHdcpEncryption = Get("0.1.20.3", (ChipFamily.Va7000, "*"));
+		public static readonly LeafInfo ConfigHdcpEngineInitialization = Get("0.1.20.0", (ChipFamily.Va7000, "*"), (ChipFamily.Va41000, "*"));
+		public static readonly LeafInfo HdcpEngineStatus = Get("0.1.20.1", (ChipFamily.Va7000, "*"), (ChipFamily.Va41000, "*"));
+		public static readonly LeafInfo ConfigHdcpEngine = Get("0.1.20.2", (ChipFamily.Va7000, "*"), (ChipFamily.Va41000, "*"));
+		public static readonly LeafInfo HdmiInTriggerHdcpEncryption = Get("0.1.20.3", (ChipFamily.Va7000, "*"), (ChipFamily.Va41000, "*"));
 		/// <summary>
 		/// These addresses in the 0.1.5.x range are declared with the HDCP group, apart from the
 		/// other 0.1.5.x HDMI entries. Field placement does not affect the lookup.
