@@ -8,6 +8,7 @@ using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
 using Privito.Discovering;
 using Privito.Discovering.APhyApp;
+using Privito.Discovering.Hif;
 using Privito.Discovering.Regs;
 
 namespace Privito.Discovering.Tests;
@@ -90,5 +91,16 @@ public class DiscoveringTests
         other.Value = 0x00100200;
         Assert.Equal(0x83000330u, other.Address);
         Assert.Equal(ProductCodes.ParseChip(0x12), other.ChipType);
+    }
+
+    [Fact]
+    public void MacChainDevicesAreReadAfterTheVersionByte()
+    {
+        // Version 2: a count, then per device 6 MAC bytes and a 2-byte subsystem ID.
+        var leaf = new MacChainLeaf { Data = new byte[] { 2, 1, 0x00, 0x15, 0x5D, 0x01, 0x02, 0x03, 0x01, 0x01 } };
+
+        var device = Assert.Single(leaf.GetDevices());
+        Assert.Equal(new MacAddress(new byte[] { 0x00, 0x15, 0x5D, 0x01, 0x02, 0x03 }), device.Mac);
+        Assert.Equal((ushort)0x0101, device.SubsystemId);
     }
 }

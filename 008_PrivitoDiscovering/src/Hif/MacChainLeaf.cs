@@ -46,8 +46,8 @@ namespace Privito.Discovering.Hif
         {
             CheckIsValid();
             var reader = new ByteReader(Data);
-            // Consumes byte 0, so each ParseVn starts at byte 1.
-            var responseVersion = reader.ReadByte();
+            // Reads byte 0 without consuming it, so each ParseVn starts at byte 0.
+            var responseVersion = Data[0];
             switch (responseVersion)
             {
                 case 1:
