@@ -132,9 +132,9 @@ namespace Privito.Discovering.Hif1
             {
                 uint fwSize = BitConverter.ToUInt32(readEepromFunc(target, BANK_FWSIZE, 4).Reverse().ToArray(), 0);
                 readEepromFunc(target, 0, 8);
-                // The header is read at the fixed bank-0 address 0x1FFF0 whichever bank is
-                // requested.
-                UInt64 uintSbHeader = BitConverter.ToUInt64(readEepromFunc(target, 0x1FFF0, 8).Reverse().ToArray(), 0);
+                // The header is read just before the requested bank's checksum, at 0x1FFF0 for
+                // bank 0.
+                UInt64 uintSbHeader = BitConverter.ToUInt64(readEepromFunc(target, BANK_CHECKSUMM - 4, 8).Reverse().ToArray(), 0);
                 // The header counts as configured only if it is nonzero and its low 32 bits are
                 // not all 0xFF, the erased-flash pattern.
                 bool isSbHeaderInit = (uintSbHeader != 0 && (uintSbHeader & 0xFFFFFFFF) != 0xFFFFFFFF);
