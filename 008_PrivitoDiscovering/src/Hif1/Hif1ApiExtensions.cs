@@ -504,7 +504,11 @@ namespace Privito.Discovering.Hif1
             uint formatDescriptor = buff.ToUInt32();
             // Safe burn bank 1
             if (formatDescriptor == 0x08000009)
+            {
                 startOfRecordsAddress = 0x40000;
+                api.ReadEpromBlock(target, startOfRecordsAddress, ref buff);
+                formatDescriptor = buff.ToUInt32();
+            }
             
             const uint headerLenAddressOffset = 2 * 4; // Header length address offset
             const uint safeBurnEnableFlagOffset = 4; // SafeBurn flag offset
