@@ -91,6 +91,11 @@ public class DiscoveringTests
         other.Value = 0x00100200;
         Assert.Equal(0x83000330u, other.Address);
         Assert.Equal(ProductCodes.ParseChip(0x12), other.ChipType);
+
+        // The two-bit EEPROM size field sits in bits 6..7; 1 means 64 KB.
+        var configBus = RegDefs.CreateReg<ConfigBusReg>(null);
+        configBus.Value = 0x40;
+        Assert.Equal(64u * 1024, configBus.EpromSize);
     }
 
     [Fact]

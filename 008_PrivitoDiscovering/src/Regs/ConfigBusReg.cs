@@ -29,7 +29,7 @@ namespace Privito.Discovering.Regs
         {
             get
             {
-                switch (FieldValue("EpromSize") >> 6)
+                switch (FieldValue("EpromSize"))
                 {
                     case 1: return 64 * 1024;
                     case 2: return 128 * 1024;
