@@ -25,11 +25,11 @@ namespace Privito.Discovering
                 var unit2 = units[i + 1];
                 var childrenPeer = unit1.Chips.Where(x => x.Side == infiniDisplayPortTerrace2ChipSideTmp && x.Parent == null);
                 // With several matching top-level chips the HDBT-enabled one is chosen, which may
-                // be none. With one or none, Single is used, so zero matches throws instead of
-                // giving null.
-                var p1 = childrenPeer.Count() > 1 ? childrenPeer.FirstOrDefault(x => x.HdbtEnabled) : childrenPeer.Single();
+                // be none. With one or none, SingleOrDefault is used, so zero matches gives
+                // null.
+                var p1 = childrenPeer.Count() > 1 ? childrenPeer.FirstOrDefault(x => x.HdbtEnabled) : childrenPeer.SingleOrDefault();
                 var childrenPeer2 = unit2.Chips.Where(x => x.Side.IsCompatible(infiniDisplayPortTerrace2ChipSideTmp) && x.Parent == null);
-                var p2 = childrenPeer2.Count() > 1 ? childrenPeer2.FirstOrDefault(x => x.HdbtEnabled) : childrenPeer2.Single();
+                var p2 = childrenPeer2.Count() > 1 ? childrenPeer2.FirstOrDefault(x => x.HdbtEnabled) : childrenPeer2.SingleOrDefault();
                 // The side is updated before the null check, so a pair without usable chips still
                 // moves the side on for the next pair.
                 var childParent = unit2.Chips.FirstOrDefault(x => x != p2);
