@@ -122,7 +122,7 @@ namespace Privito.Regs
             }
 
             // last line check
-            if (!stream.EndOfStream)
+            if (!stream.EndOfStream || searchState == SearchState.Fail)
             {
                 Privito.Regs.Logging.Logs.Default.Error("Ini file parsing wasn't finished succesfully. Reg Database cannot be created. Last processed line: '" + line + "'");
                 return new RegIniDatabase(path);
@@ -138,7 +138,7 @@ namespace Privito.Regs
                     database.AddRegister(register);
                 }   
             }
-            else if(_actionState == ActionState.RegFieldAdded)
+            else if(_actionState == ActionState.RegFieldAdded || (_actionState == ActionState.RegNodeCreated && searchState == SearchState.RegField))
             {
                 if (register != null)
                 {
