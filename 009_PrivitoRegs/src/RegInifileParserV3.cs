@@ -306,7 +306,17 @@ namespace Privito.Regs
                 return false;
             }
 
-            var iniParseResult = Ini.TryParse(iniTokens.Value);
+            var iniParseResult = default(TokenListParserResult<RegIniToken, IniContext>);
+            try
+            {
+                iniParseResult = Ini.TryParse(iniTokens.Value);
+            }
+            catch (Exception ex)
+            {
+                regDb = default(RegIniDatabase);
+                error = new ParserError(ex.Message, Position.Empty);
+                return false;
+            }
             if (!iniParseResult.HasValue)
             {
                 regDb = default(RegIniDatabase);

@@ -56,6 +56,8 @@ public class RegIniTests
     {
         Assert.False(RegInifileParserV3.TryParse("bad.ini", "; REGISTER X\nnot a register line", out _, out var error));
         Assert.Contains("unexpected", error.Message);
+        // A predefined-value count that does not match its pairs is an error, not an exception.
+        Assert.False(RegInifileParserV3.TryParse("bad.ini", Ini.Replace("= 2,h0", "= 3,h0"), out _, out _));
         Assert.Throws<System.InvalidOperationException>(() => RegIniDatabase.Parse("t", Ini).GetReg(RegUri.Parse("NOPE")));
     }
 
