@@ -249,9 +249,9 @@ public class DbgAyalonProgrammingApi : IProgrammingApi
             // Only the low 16 bits of the validity address are kept, giving an offset within the
             // bank.
             uint address = (AyalonSBHeaderParams.FW_VALIDITY_BYTES_ADDRESS & 0xFFFF);
-            // In absolute mode the flash size is added instead of the bank offset used for the
-            // sector addresses.
-            uint offset = (uint)(mode == DumpMode.Absolute ? flashSize : 0);
+            // In absolute mode the bank offset is added, the same base used for the sector
+            // addresses.
+            uint offset = (uint)(mode == DumpMode.Absolute ? bankOffset : 0);
             image.SetData(address + offset, new byte[] { 0xff, 0xff, 0xff, 0xff });
         }
 

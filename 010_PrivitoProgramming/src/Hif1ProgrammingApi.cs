@@ -325,9 +325,9 @@ namespace Privito.Programming
                 // setting the last 4 bytes to 0Xff - concern the extra 4 bytes added when writing the FW.
                 // In order for the dump file to have these as well, we add them manually to the dump file
                 uint fwValitityBytesStart = AyalonSBHeaderParams.FW_VALIDITY_BYTES_ADDRESS & 0xFFFF;
-                // In absolute mode the base here is the bank size, not the bank offset used for
-                // the data above, so the two match only when those values are equal.
-                uint epromAddress = (uint)(mode == DumpMode.Absolute ? size : 0) + fwValitityBytesStart;
+                // In absolute mode the base here is the bank offset, the same base used for the
+                // data above.
+                uint epromAddress = (uint)(mode == DumpMode.Absolute ? address : 0) + fwValitityBytesStart;
                 // Writes 0xFF into these four bytes so that a safe-burn dump matches the padded
                 // image that was burned.
                 image.SetData(epromAddress, new byte[4] { 255, 255, 255, 255 });
