@@ -165,9 +165,9 @@ namespace Privito.Programming
         public ImageBinaryStorage DumpFullToBinary(IChip target, Progress progress, CancellationToken cancellationToken)
         {
             var flashSize = target.Flash.FullSize;
-            // Builds FullSize / 128 + 1 start addresses, one block more than an exact multiple
-            // needs, so the binary can be up to 128 bytes longer than the flash.
-            var addressRanges = Enumerable.Range(0, (int)flashSize / SpiderBlockSize + 1).Select(x => (uint)(x * SpiderBlockSize)).ToArray();
+            // Builds FullSize / 128 start addresses, rounded up, so when the size is not an exact
+            // multiple the last block reaches past the flash end.
+            var addressRanges = Enumerable.Range(0, ((int)flashSize + SpiderBlockSize - 1) / SpiderBlockSize).Select(x => (uint)(x * SpiderBlockSize)).ToArray();
             var spiderAddress = target.GetSpiderAddress();
 
             Api.Set<DscControlLeaf>(l => l.FlashInit(spiderAddress)).On(target).Execute();
