@@ -178,7 +178,7 @@ namespace Privito.Images
         }
 
         /// <summary>
-        /// Tries the base position; if that read throws, falls back to the full-image position. Any
+        /// Tries the base position; if that read fails or throws, falls back to the full-image position. Any
         /// other failure returns false.
         /// </summary>
         public static bool CheckExisting(ImageStorage storage)
@@ -188,15 +188,15 @@ namespace Privito.Images
                 byte[] bytes = null;
                 try
                 {
-                    if (!storage.TryGetData(MagicNumberBasePosition, 4, out bytes))
-                        return false;
+                    if (storage.TryGetData(MagicNumberBasePosition, 4, out bytes))
+                    {
+                        // When the base position does not match, the whole image is scanned for the
+                        // version marker.
+                        if (CheckMagicNumber(bytes))
+                            return true;
 
-                    // When the base position does not match, the whole image is scanned for the
-                    // version marker.
-                    if (CheckMagicNumber(bytes))
-                        return true;
-
-                    return IsExistAyalonMagickNumber(storage);
+                        return IsExistAyalonMagickNumber(storage);
+                    }
                 }
                 catch
                 {
