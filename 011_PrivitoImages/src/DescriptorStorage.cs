@@ -36,6 +36,7 @@ namespace Privito.Images {
 			{ ChipFamily.VA6K, true },
 			{ ChipFamily.VA6003, true },
 			{ ChipFamily.VA7031, true },
+			{ ChipFamily.VA7044, true },
 		};
 
 		/// <summary>
@@ -46,20 +47,20 @@ namespace Privito.Images {
 		public static List<FlashStructureDescriptor> GetDescriptors(string edition) {
 			// A null field is the only signal that the cache has not been built yet.
 			if (_descriptors == null) {
-				_descriptors = new List<FlashStructureDescriptor>();
+				var descriptors = new List<FlashStructureDescriptor>();
 				// The whole embedded XML is parsed on this first build. Any malformed or
-				// unsupported group throws from here, and _descriptors is then left as an empty,
-				// non-null list. Later calls therefore return that empty list without trying to
-				// load again.
+				// unsupported group throws from here, and _descriptors then stays null, so a
+				// later call tries to load again.
 				foreach (var descriptor in LoadConfigurationXml(ConfigurationXml)) {
 					// A descriptor that lists no editions is kept for every edition. Otherwise the
 					// edition must match one of its entries exactly, as Contains does an ordinal,
 					// case-sensitive comparison here. A null or unknown edition keeps only the
 					// descriptors with no editions.
 					if (!descriptor.Editions.Any() || descriptor.Editions.Contains(edition)) {
-						_descriptors.Add(descriptor);
+						descriptors.Add(descriptor);
 					}
 				}
+				_descriptors = descriptors;
 			}
 			// The list keeps the order of the groups in the XML, so callers that pick the first
 			// match per family get the one listed earliest.

@@ -39,4 +39,10 @@ public class ImageTests
         Assert.Equal(leaves.SelectMany(x => x), read.GetPayload());
         Assert.Equal(UptHeader.CalculateChecksum(leaves.SelectMany(x => x).ToArray()), read.Header.Checksum);
     }
+
+    [Fact]
+    public void BuiltInFlashLayoutsLoad()
+    {
+        Assert.Contains(DescriptorStorage.GetDescriptors("APhy"), x => x.HeaderFamily == ChipFamily.VA7044);
+    }
 }
