@@ -32,9 +32,9 @@ namespace Privito.Images
 
         public static readonly uint FourthBankOffset = BankType.Gen2ApplicationFw.GetGen2Offset();
         /// <summary>
-        /// Set from the offset rather than the size.
+        /// Set from the size of the application bank.
         /// </summary>
-        public static readonly uint FourthBankSize = BankType.Gen2ApplicationFw.GetGen2Offset();
+        public static readonly uint FourthBankSize = BankType.Gen2ApplicationFw.GetGen2Size();
 
         /// <summary>
         /// Magic words are stored big-endian. A missing range or a failed read gives false.
