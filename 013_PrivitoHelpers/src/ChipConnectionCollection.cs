@@ -109,7 +109,7 @@ namespace Privito.Helpers {
     }
     /// <summary>
     /// Rebuilds the list in owner order. Chips whose owner is already known keep their instance,
-    /// and chips whose owner is gone are dropped. Aliases are not refreshed.
+    /// and chips whose owner is gone are dropped. Address aliases are added for new chips.
     /// </summary>
     public void Sync(PortConnection port, IEnumerable<IChip> owners) {
       List<ChipConnection> newChips = new List<ChipConnection>();
@@ -120,6 +120,7 @@ namespace Privito.Helpers {
         newChips.Add(chip);
       }
       _chips = newChips;
+      AddDefaultAliases();
     }
 
     IEnumerator<ChipConnection> IEnumerable<ChipConnection>.GetEnumerator() { return _chips.GetEnumerator(); }
