@@ -80,8 +80,12 @@ AcmpModeEnum mode);
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
     public static extern NativeStatusEnum acmp_update_product_id(IntPtr pAcmp);
 
-    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
-    public static extern string product_id2str(UInt32 productId);
+    [DllImport(LIB, EntryPoint = "product_id2str", CallingConvention = CallingConvention.Cdecl)]
+    private static extern IntPtr product_id2str_native(UInt32 productId);
+
+    public static string product_id2str(UInt32 productId) {
+        return Marshal.PtrToStringAnsi(product_id2str_native(productId));
+    }
 
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
     public static extern bool product_id_is_des(UInt32 productId);
@@ -251,8 +255,12 @@ ref Byte pResultSize);
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)] 
     public static extern void logging_set_filename_ptr(string filename);
 
-    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)] 
-    public static extern string logging_get_filename();
+    [DllImport(LIB, EntryPoint = "logging_get_filename", CallingConvention = CallingConvention.Cdecl)] 
+    private static extern IntPtr logging_get_filename_native();
+
+    public static string logging_get_filename() {
+        return Marshal.PtrToStringAnsi(logging_get_filename_native());
+    }
 
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)] 
     public static extern void logging_add_message(LogSeverityEnum severity, string file, Int32 line, string fmt);
@@ -457,8 +465,12 @@ Byte address, ref CyletraReturnEnum status, UInt32 timeout);
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
     public static extern void stopWrite(IntPtr pSelf, ref CyletraReturnEnum status);
 
-    [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
-    public static extern string trace_cyletra_status(CyletraReturnEnum status);
+    [DllImport(LIB, EntryPoint = "trace_cyletra_status", CallingConvention = CallingConvention.Cdecl)]
+    private static extern IntPtr trace_cyletra_status_native(CyletraReturnEnum status);
+
+    public static string trace_cyletra_status(CyletraReturnEnum status) {
+        return Marshal.PtrToStringAnsi(trace_cyletra_status_native(status));
+    }
 
     [DllImport(LIB, CallingConvention = CallingConvention.Cdecl)]
     public static extern bool privito_aphy_init(bool nonBlockingAppTransportMode);
