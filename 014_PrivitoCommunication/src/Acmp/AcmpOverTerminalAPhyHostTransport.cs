@@ -57,14 +57,19 @@ namespace Privito.Communication.Acmp
             {
                 // Each register is read with its own terminal command, so the cost grows linearly
                 // with the array length.
+                var overallStatus = NativeStatusEnum.NATIVE_SUCCESS;
                 for (int i = 0; i < multiRead.pRegsArray.Length; i++)
                 {
                     var address = multiRead.pRegsArray[i].address;
-                    // Per-register status is discarded and the overall return is always
-                    // NATIVE_SUCCESS; a transport failure still throws and aborts the whole batch.
-                    multiRead.pRegsArray[i].value = ReadReg(_port, context, multiRead.logical, multiRead.physical, address, out var __);
+                    // The first non-success register status becomes the overall return; a
+                    // transport failure still throws and aborts the whole batch.
+                    multiRead.pRegsArray[i].value = ReadReg(_port, context, multiRead.logical, multiRead.physical, address, out var regStatus);
+                    if (overallStatus == NativeStatusEnum.NATIVE_SUCCESS && regStatus != NativeStatusEnum.NATIVE_SUCCESS)
+                    {
+                        overallStatus = regStatus;
+                    }
                 }
-                multiRead.@return = NativeStatusEnum.NATIVE_SUCCESS;
+                multiRead.@return = overallStatus;
             }
             else if (message is acmp_write_rif_reg singleWrite)
             {
@@ -88,7 +93,15 @@ namespace Privito.Communication.Acmp
             ThrowOnTransportError(consoleInfo, "Read register failed");
             // TransportSuccess, checked just above, guarantees Status has a value here.
             status = consoleInfo.Status!.Value;
-            return ByteConverter.ToUInt32(consoleInfo.RegValue!, 0);
+            if (consoleInfo.RegValue == null)
+            {
+                if (status == NativeStatusEnum.NATIVE_SUCCESS)
+                {
+                    throw new TransportFailedException("Read register failed: " + string.Join("\n", consoleInfo.Errors));
+                }
+                return 0;
+            }
+            return ByteConverter.ToUInt32(consoleInfo.RegValue, 0);
         }
 
         /// <summary>
