@@ -68,9 +68,9 @@ namespace Privito.Communication.Ethernet.Native
 
             List<AdapterInfo> adaptors = new List<AdapterInfo>();
 
-            // The first table field is the entry count, but only its low byte is read here, and
+            // The first table field is the entry count, read as a 32-bit value, and
             // indexes start at 1.
-            for (int i = 1; i < computerInfo[0]; i++)
+            for (int i = 1; i <= BitConverter.ToInt32(computerInfo, 0); i++)
             {
                 MibIfRow mibRow = new MibIfRow();
                 mibRow.Index = (uint)i;
