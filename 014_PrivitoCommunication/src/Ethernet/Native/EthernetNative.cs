@@ -97,21 +97,26 @@ namespace Privito.Communication.Ethernet.Native
                     throw new Exception(string.Format("Failed create handle {0} - {1}", Name, sb));
                 }
 
+                this._close = PcapLinuxWrapper.pcap_close;
+
                 // Linux takes options through create, set and activate; the setters only succeed
                 // before activation, so this order is required.
                 if (PcapLinuxWrapper.pcap_set_immediate_mode(_handle, 1) != 0)
                 {
+                    Close();
                     throw new Exception("Failed to run 'pcap_set_immediate_mode' on the adapter");
                 }
 
                 // A 1 ms timeout keeps Read from blocking for long when no packet arrives.
                 if (PcapLinuxWrapper.pcap_set_timeout(_handle, 1) != 0)
                 {
+                    Close();
                     throw new Exception("Failed to run 'pcap_set_timeout' on the adapter");
                 }
 
                 if (PcapLinuxWrapper.pcap_set_promisc(_handle, 1) != 0)
                 {
+                    Close();
                     throw new Exception("Failed to run 'pcap_set_promisc' on the adapter");
                 }
 
@@ -120,12 +125,12 @@ namespace Privito.Communication.Ethernet.Native
                 // negative codes fail.
                 if (rcode < 0)
                 {
+                    Close();
                     throw new Exception("Failed activate adapter. RetCode = " + rcode.ToString());
                 }
 
                 this._read = PcapLinuxWrapper.pcap_next_ex;
                 this._write = PcapLinuxWrapper.pcap_sendpacket;
-                this._close = PcapLinuxWrapper.pcap_close;
             }
 
             // Must follow the platform branch so every open handle also has a header parser.
@@ -178,6 +183,11 @@ namespace Privito.Communication.Ethernet.Native
             IntPtr headerPtr = new IntPtr();
             IntPtr dataPtr = new IntPtr();
             int ok = _read(_handle, ref headerPtr, ref dataPtr);
+
+            if (ok < 0)
+            {
+                throw new Exception("Failed to read ethernet data. RetCode = " + ok.ToString());
+            }
 
             // timeout
             if (ok == 0)
