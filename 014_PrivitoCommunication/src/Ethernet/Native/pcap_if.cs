@@ -12,10 +12,10 @@ public struct pcap_if
     public IntPtr next;  // Pointer to the next device
     public string name;  // Name of the device
     public string description; // Description of the device
+    private IntPtr addressesPtr; // Pointer to the list of addresses
     /// <summary>
-    /// addresses is declared inline here, whereas the native field is a pointer, so fields after it
-    /// are offset.
+    /// The native field is a pointer; addresses reads the first node it points to.
     /// </summary>
-    public pcap_addr addresses; // List of addresses
+    public pcap_addr addresses => addressesPtr == IntPtr.Zero ? default : Marshal.PtrToStructure<pcap_addr>(addressesPtr); // List of addresses
     public int flags;    // Flags
 }
