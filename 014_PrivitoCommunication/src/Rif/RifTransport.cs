@@ -118,17 +118,14 @@ namespace Privito.Communication.Rif
 
         private TransportExchange<RifMessage> PendRequest(RifMessage request, TransportContext context)
         {
-            if (_current == null)
-            {
-                _current = new TransportExchange<RifMessage>(request, CommunicationOptions.DeviceResponseTimeout, context);
-                _current.RequestStopwatch.Start();
-            }
-            else
+            var exchange = new TransportExchange<RifMessage>(request, CommunicationOptions.DeviceResponseTimeout, context);
+            exchange.RequestStopwatch.Start();
+            if (Interlocked.CompareExchange(ref _current, exchange, null) != null)
             {
                 throw new InvalidOperationException("Could not send new request while previous is being processed.");
             }
 
-            return _current;
+            return exchange;
         }
 
         private void FinishCurrent(Exception error)
