@@ -65,6 +65,22 @@ public class RifOverUartTests
         }
     }
 
+    [Fact]
+    public void CountedReadBeforeDataArrivesGivesNothing()
+    {
+        using var pty = new PseudoTerminal();
+        var serial = new SerialPortLinux(pty.SlaveName);
+        serial.Open();
+        try
+        {
+            Assert.Empty(serial.Receive(4));
+        }
+        finally
+        {
+            serial.Close();
+        }
+    }
+
     /// <summary>
     /// A pty pair from libc; the master is kept here, the slave's name is relative to /dev.
     /// </summary>

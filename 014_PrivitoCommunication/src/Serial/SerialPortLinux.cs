@@ -23,6 +23,9 @@ namespace Privito.Communication.Serial
         private const int O_NOCTTY = 0x100;
         private const int O_NONBLOCK = 0x800;
 
+        // errno value returned by read when no data is waiting on a non-blocking handle
+        private const int EAGAIN = 11;
+
         // termios input flags
         private const int IGNBRK = 0x1;
         private const int BRKINT = 0x2;
@@ -148,6 +151,12 @@ namespace Privito.Communication.Serial
                         var readResult = LinuxApiWrapper.read(_handle, pBuffer, bytesToRead);
                         if (readResult < 0)
                         {
+                            if (LinuxApiWrapper.errno == EAGAIN)
+                            {
+                                // No data waiting yet
+                                return Array.Empty<byte>();
+                            }
+
                             // Error
                             var errorDetails = LibcHelper.GetErrorInfo(LinuxApiWrapper.errno);
                             throw new Exception($"Failed to read data from '{_fullPortName}'. Reason: {errorDetails}");
