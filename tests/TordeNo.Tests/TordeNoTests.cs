@@ -106,6 +106,9 @@ namespace TordeNo.Tests
             NoErrors(help);
             Assert.Contains($"CydaLio server {server.Address} --command fwlogs-lasttimestamp", help.GetProperty("response").GetString());
 
+            // a pretty-printed request is read whole
+            NoErrors(server.Ask("{\n  \"command\": \"help\",\n  \"args\": {}\n}"));
+
             var statistics = server.Ask("{\"command\":\"get-statistics\",\"args\":{}}");
             NoErrors(statistics);
             Assert.Equal(JsonValueKind.Object, statistics.GetProperty("response").ValueKind);

@@ -267,10 +267,10 @@ namespace Privito.Communication.Server.Commands
         public static ServerCommandContainer Parse(string data)
         {
             // Lazy match takes only the first message; for "a<EOM>b<EOM>" the result is "a" and
-            // the rest is dropped. "." does not cross newlines, so a payload containing one is not
-            // matched from its start.
+            // the rest is dropped. Singleline lets "." cross newlines, so a payload containing one
+            // is matched from its start.
             const string pattern = "(?<message>.*?)" + END_OF_MESSAGE;
-            var regex = System.Text.RegularExpressions.Regex.Match(data, pattern);
+            var regex = System.Text.RegularExpressions.Regex.Match(data, pattern, System.Text.RegularExpressions.RegexOptions.Singleline);
             if(regex.Success)
             {
                 return new ServerCommandContainer(regex.Groups["message"].Value);
