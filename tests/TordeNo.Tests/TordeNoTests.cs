@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -134,6 +135,8 @@ namespace TordeNo.Tests
             using var server = new Server("127.0.0.1");
             // the configuration file is written with defaults when missing
             Assert.True(File.Exists(ConfigFile));
+            // a client that leaves without a request does not end the pipe's service
+            using (var client = new NamedPipeClientStream(ServerPipeTransport.SERVER, ServerPipeTransport.NAME)) client.Connect(1000);
 
             Assert.Equal(server.Address, LocalServerPipe.RunRequest(ServerPipeMessage.GET_ADDRESS_REQUEST));
             Assert.False(server.Main.IsCompleted);

@@ -42,12 +42,23 @@ namespace Privito.Communication.Server
                         // One request and one reply per connection; the pipe is disconnected after
                         // each reply so the next client can connect.
                         var transport = new ServerPipeTransport(_pipe);
-                        var request = transport.Receive();
+                        string request;
+                        try
+                        {
+                            request = transport.Receive();
+                        }
+                        catch (Exception exception)
+                        {
+                            // A client that disconnects without a whole message is dropped so the
+                            // next client can connect.
+                            Logs.Default.Info(exception.Message);
+                            _pipe.Disconnect();
+                            continue;
+                        }
                         Logs.Default.Info($"Pipe <<<< '{request}'");
 
-                        // Matching is case-insensitive; an unknown text makes Single() throw,
-                        // which ends the whole loop.
-                        var requestMessage = Enum.GetValues(typeof(ServerPipeMessage)).Cast<ServerPipeMessage>().Single(x => x.ToString().ToLower() == request.ToLower());
+                        // Matching is case-insensitive; an unknown text gets an empty reply.
+                        var requestMessage = Enum.GetValues(typeof(ServerPipeMessage)).Cast<ServerPipeMessage?>().SingleOrDefault(x => x.ToString().ToLower() == request.ToLower());
                         var response = string.Empty;
                         switch (requestMessage)
                         {
@@ -57,7 +68,7 @@ namespace Privito.Communication.Server
                             case ServerPipeMessage.STOP_REQUEST:
                                 break;
                             default:
-                                Logs.Default.Info($"Not supported Server Pipe message - '{requestMessage}'");
+                                Logs.Default.Info($"Not supported Server Pipe message - '{request}'");
                                 break;
                         }
 
