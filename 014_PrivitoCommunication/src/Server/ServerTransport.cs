@@ -38,8 +38,8 @@ namespace Privito.Communication.Server
 
         public byte[] Exchange(byte[] payload, TransportContext context)
         {
-            // A null context skips this check, yet the Exchange call below still reads
-            // context.Options.
+            // A null context skips this check, and the Exchange call below then sends no
+            // options.
             if (!Protocol.SupportsVcp() && context != null)
             {
                 // GEN 1.0 Chips does not support VCP protocol on TordeNo yet.
@@ -58,8 +58,8 @@ namespace Privito.Communication.Server
                 port: definition,
                 protocol: protocol,
                 payload: payload,
-                expectedResponseLength: context.Options.ExpectedResponseLength,
-                rate: context.Options.Rate);
+                expectedResponseLength: context?.Options.ExpectedResponseLength,
+                rate: context?.Options.Rate);
         }
     }
 }
