@@ -213,7 +213,10 @@ namespace Privito.Communication.Sharing
 			{
 				var sw = System.Diagnostics.Stopwatch.StartNew();
 
-				if (_finished.WaitOne(timeout) && _responses.TryRemove(id, out var response))
+				// Short waits let a waiter whose signal another waiter took find its response soon.
+				_finished.WaitOne(Math.Min(timeout, 100));
+
+				if (_responses.TryRemove(id, out var response))
 				{
 					Logs.Default.Debug($"#4 Initiator got response {id} in session {session}");
 
