@@ -36,9 +36,10 @@ namespace Privito.Communication.Shells
 
 			process.Start();
 
-			// Stdout is read to the end before stderr, and both are read before WaitForExit.
+			// Stderr is read in the background while stdout is read, and both are read before WaitForExit.
+			var errorTask = process.StandardError.ReadToEndAsync();
 			result = process.StandardOutput.ReadToEnd();
-			error = process.StandardError.ReadToEnd();
+			error = errorTask.Result;
 
 			process.WaitForExit();
 
