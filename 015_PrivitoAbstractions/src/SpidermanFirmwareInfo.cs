@@ -79,8 +79,9 @@ namespace Privito.Abstractions
                 var versionString = version.Substring(0, 8);
                 Version = new FirmwareVersion(ParseVersionPart(versionString, 0), ParseVersionPart(versionString, 1), ParseVersionPart(versionString, 2));
 
-                // Only the type is known from text, so HostMode and Role stay null.
-                ServiceInfo = new SpidermanServiceInfo
+                // Only the type is known from text; host mode and role bytes other than 0 and 1
+                // leave HostMode and Role null.
+                ServiceInfo = new SpidermanServiceInfo(0, 0, byte.MaxValue, byte.MaxValue)
                 {
                     SpidermanType = version[8] == 'A' ? Privito.Abstractions.SpidermanType.A : version[8] == 'B' ? Privito.Abstractions.SpidermanType.B : new SpidermanType?()
                 };
