@@ -194,7 +194,7 @@ namespace Privito.Common
 
 			public override void WriteLine(char[] buffer, int index, int count)
 			{
-				base.WriteLine(buffer, index, count);
+				base.Write(buffer, index, count);
 				var copy = new char[count];
 				for (int i = 0; i < count; i++)
 				{
