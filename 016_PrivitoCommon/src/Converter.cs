@@ -131,7 +131,7 @@ namespace Privito.Common
 
 			else if (type == typeof(float) || type == typeof(float?) || type == typeof(double) || type == typeof(double?) || type == typeof(decimal) || type == typeof(decimal?))
 			{
-				var result = System.Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+				object result = (underlyingType ?? type) == typeof(decimal) ? (object)System.Convert.ToDecimal(value, CultureInfo.InvariantCulture) : System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
 				return System.Convert.ChangeType(result, underlyingType ?? type);
 			}
 			else if (type == typeof(string))
