@@ -60,12 +60,13 @@ namespace Privito.Common.Ihex
                     dataSize += (uint)data.Length;
                     // Each following block keeps its distance from Offset, e.g. a block at 0x1200
                     // with Offset 0x1000 lands at 0x200.
-                    newAddress = block.Address - Offset;
+                    newAddress = i + 1 < orderedByAddress.Length
+                        ? orderedByAddress[i + 1].Address - Offset : 0u;
                     sourceIndex = 0;
 
                     i++;
                 }
-                while (dataSize < DataSize);
+                while (dataSize < DataSize && i < orderedByAddress.Length);
 
                 break;
             }
