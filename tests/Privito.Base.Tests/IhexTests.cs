@@ -40,6 +40,18 @@ public class IhexTests
     }
 
     [Fact]
+    public void AdapterReportsBlocksWhereItsLookupsFindThem()
+    {
+        var storage = new ImageIhexStorage();
+        storage.SetData(0x1200, new byte[] { 1, 2, 3, 4 });
+        var adapter = new ImageStorageAdapter(storage) { Offset = 0x1000 };
+
+        var block = Assert.Single(adapter.GetBlocks());
+        Assert.Equal(0x200u, block.Address);
+        Assert.Equal(block.Data, adapter.GetData(block.Address, (uint)block.Data.Length));
+    }
+
+    [Fact]
     public void RejectsBadChecksum()
     {
         Assert.Equal(0x12345678u, ImageIhexStorage.Parse(":0401000012345678E7\n:00000001FF").GetUInt32(0x100));

@@ -36,9 +36,9 @@ namespace Privito.Common.Ihex
         {
           foreach (var block in this._storage.GetBlocks())
           {
-            // Blocks are reported at their stored address plus Offset, the same direction used for
-            // lookups below.
-            var address = GetEffectiveAddress(block.Address);
+            // Blocks are reported at their stored address minus Offset, the inverse of the mapping
+            // used for lookups below.
+            var address = block.Address - this.Offset;
             var data = GetEffectiveData(block.Data);
 
             blocks.Add(new DataBlock(address, data));
