@@ -54,6 +54,16 @@ namespace Privito.Common
       _innerStream?.Flush();
     }
 
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && _innerStream != null)
+      {
+        CloseInnerStream();
+        _innerStream = null;
+      }
+      base.Dispose(disposing);
+    }
+
     public override int Read(byte[] buffer, int offset, int count)
     {
       throw new NotImplementedException();
