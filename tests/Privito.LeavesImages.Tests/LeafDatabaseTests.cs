@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Privito.Abstractions;
 using Privito.Leaves;
+using Privito.Leaves.Fields;
 
 namespace Privito.LeavesImages.Tests;
 
@@ -63,6 +64,15 @@ public class LeafDatabaseTests
         Assert.Equal("0.1.3.0", update.Address.ToString());
         Assert.Contains("Size", update.Change);
         Assert.Contains("1.0.0 --> 1.1.0", diff.VersionUpdates.Single().Change);
+    }
+
+    [Fact]
+    public void CollectionWithoutNameAndFourByteCountReadsBackAsWritten()
+    {
+        var fields = new FieldsDefinition(XElement.Parse("<Fields><Collection><LengthSize>4</LengthSize><Fields>" +
+            "<Field><FieldName>X</FieldName><Type>Integer</Type><Size>1</Size></Field></Fields></Collection></Fields>"));
+        var again = new FieldsDefinition(fields.Serialize());
+        Assert.Equal(uint.MaxValue, again.InnerCollections.Single().Length);
     }
 
     [Fact]

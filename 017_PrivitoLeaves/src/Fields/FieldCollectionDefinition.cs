@@ -24,7 +24,7 @@ namespace Privito.Leaves.Fields
 
             // Falls back to CollectionName, the tag that Serialize writes.
             Name = data.GetOrDefault<string>("Name")
-                ?? data.Get<string>("CollectionName");
+                ?? data.GetOrDefault<string>("CollectionName");
             LengthSize = data.GetOrDefault<uint>("LengthSize", defaultValue: 1);
             // The default depends on LengthSize, so LengthSize must be read first.
             Length = data.GetOrDefault<uint>("Length", defaultValue: MaxLength);
@@ -49,6 +49,8 @@ namespace Privito.Leaves.Fields
                 element.Add(new XElement("Length", Length.ToString()));
             if (ForceFullLength)
                 element.Add(new XElement("ForceFullLength", ForceFullLength.ToString()));
+            if (LengthSize != 1)
+                element.Add(new XElement("LengthSize", LengthSize.ToString()));
 
             element.Add(SerializeFields());
 
@@ -63,6 +65,6 @@ namespace Privito.Leaves.Fields
         /// <summary>
         /// Largest count that fits in LengthSize bytes, e.g. 1 gives 255 and 2 gives 65535.
         /// </summary>
-        public uint MaxLength => (1u << (int)LengthSize * 8) - 1;
+        public uint MaxLength => (uint)((1ul << (int)LengthSize * 8) - 1);
     }
 }

@@ -41,7 +41,7 @@ namespace Privito.Leaves.Fields {
 			var d = new XmlData(xml);
 
 			// Accepts either Name or FieldName on read, but Serialize always writes FieldName.
-			Name = d.GetOrDefault<string>("Name") ?? d.Get<string>("FieldName");
+			Name = d.GetOrDefault<string>("Name") ?? d.GetOrDefault<string>("FieldName");
 			Type = d.Get<FieldType>("Type");
 			// Size is read as ushort, so values above 65535 fail even though the property is uint.
 			Size = d.Get<ushort>("Size");
