@@ -126,6 +126,10 @@ namespace Privito.Leaves {
                 }
             }
 
+            if(selectedCase == null) {
+                return false;
+            }
+
             return selectedCase.Nodes.Visit(br, sb, lookup);
         }
 
