@@ -156,9 +156,8 @@ namespace Privito.Leaves
             var removedGroups = basedb.Groups.Values.Except(workspaceDb.Groups.Values, groupAddressComparer);
             diff.Removals = removedGroups.Select(r => new LeafDatabaseRemoval(r)).ToList();
 
-            // A shared group counts as updated only when the working copy has a leaf whose Data
-            // and Location pair is missing from the base. A group that only lost leaves gives an
-            // empty Except and is not listed.
+            // A shared group counts as updated when either side has a leaf whose Data and
+            // Location pair is missing from the other, so added and removed leaves both count.
             var updatedgroups = basedb.Groups.Values.Intersect(workspaceDb.Groups.Values, groupAddressComparer).Select(i => i.Address).Select(addr =>
             new
             {
@@ -169,7 +168,8 @@ namespace Privito.Leaves
                 bGr = a.bGr,
                 wsGr = workspaceDb.Groups.FirstOrDefault(g => g.Key == a.addr).Value
             }).Where(a =>
-            a.wsGr.Leaves.Except(a.bGr.Leaves, new LeafDefinitionDataComparer()).Any()
+            a.wsGr.Leaves.Except(a.bGr.Leaves, new LeafDefinitionDataComparer()).Any() ||
+            a.bGr.Leaves.Except(a.wsGr.Leaves, new LeafDefinitionDataComparer()).Any()
             )
             .Select(a => new LeafDatabaseUpdate(
                 a.bGr, a.wsGr

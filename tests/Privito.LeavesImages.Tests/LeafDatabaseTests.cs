@@ -64,6 +64,12 @@ public class LeafDatabaseTests
         Assert.Equal("0.1.3.0", update.Address.ToString());
         Assert.Contains("Size", update.Change);
         Assert.Contains("1.0.0 --> 1.1.0", diff.VersionUpdates.Single().Change);
+
+        // A group that only lost one family's definition is an update too.
+        var vs6321 = Parse(Database("1.0.0", Leaf("0.1.3.0", "A", size: 8)).Replace("VS6320", "VS6321"));
+        var lost = LeafDatabaseDiff.GetDiff(new LeafDatabase(Parse(Database("1.0.0", Leaf("0.1.3.0", "A"))), vs6321),
+            new LeafDatabase(Parse(Database("1.0.0", Leaf("0.1.3.0", "A")))));
+        Assert.Contains("Location removed", lost.Updates.Single().Change);
     }
 
     [Fact]
