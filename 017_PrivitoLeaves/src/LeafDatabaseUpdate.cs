@@ -40,7 +40,7 @@ namespace Privito.Leaves
         /// <summary>
         /// <see cref="LeafDatabaseDiffItem.LeafName"/>
         /// </summary>
-        public override string LeafName => !_workspaceGroup.Leaves.Any() ? string.Empty : _group.Leaves.First().Data.Name;
+        public override string LeafName => !_group.Leaves.Any() ? string.Empty : _group.Leaves.First().Data.Name;
 
         /// <summary>
         /// Descriptions of the differences between the base and the workspace leaf definition groups.
