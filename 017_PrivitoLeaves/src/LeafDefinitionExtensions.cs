@@ -266,13 +266,13 @@ namespace Privito.Leaves
             while (localLeaves.Any())
             {
                 var current = localLeaves.First();
-                // Except also removes duplicates by the comparer, so each pass drops the whole
-                // group of the current element.
-                var withDifferentData = localLeaves.Except(new[] { current }, comparer);
+                // Every element equal to the current one by the comparer is dropped, so each pass
+                // removes the whole group of the current element.
+                var withDifferentData = localLeaves.Where(l => !comparer.Equals(l, current));
                 // The yielded group is lazy and evaluates against the current sequence when
                 // enumerated.
                 yield return localLeaves.Where(l => comparer.Equals(l, current));
-                // Each pass wraps the previous deferred query in another Except, so queries nest.
+                // Each pass wraps the previous deferred query in another Where, so queries nest.
                 // With n distinct groups the last query has n layers.
                 localLeaves = withDifferentData;
             }
