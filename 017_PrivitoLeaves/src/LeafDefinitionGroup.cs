@@ -131,6 +131,7 @@ namespace Privito.Leaves
                     // strictly after the end of the earlier one.
                     do
                     {
+                        if (fwRanges.Count == 0) break;
                         var first = fwRanges.First();
                         fwRanges = fwRanges.Skip(1).ToList();
                         didOverlap = fwRanges.Any(r => !(first.From < r.From && first.To < r.From && first.To < r.To));
