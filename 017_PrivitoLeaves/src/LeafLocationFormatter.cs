@@ -59,11 +59,12 @@ namespace Privito.Leaves
                 sb.Append("No Chips");
             }
 
-            if (anyChip && anyVersion)
+            if (anyChip && anyVersion && (!enabledFamilies.Any(f => f.HasSides())
+                || new HashSet<ChipSide>(location.Sides).SetEquals(new[] { ChipSide.A, ChipSide.B })))
             {
                 sb.Append("Everywhere");
             }
-            else if (!anyChip || !anyVersion)
+            else
             {
                 foreach (var fam in enabledFamilies)
                 {
