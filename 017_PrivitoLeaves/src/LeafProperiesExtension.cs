@@ -166,8 +166,11 @@ namespace Privito.Leaves
                     return LeafProperty.Tx;
                 case "FW":
                     return LeafProperty.Fw;
-                // MinVer and MaxVer are written by GetXmlName but have no case here, so such
-                // elements read back as Any.
+                // MinVer and MaxVer are written by GetXmlName and read back here.
+                case nameof(LeafProperty.MinVer):
+                    return LeafProperty.MinVer;
+                case nameof(LeafProperty.MaxVer):
+                    return LeafProperty.MaxVer;
                 case nameof(LeafProperty.Info):
                     return LeafProperty.Info;
                 case nameof(LeafProperty.Overrides):
