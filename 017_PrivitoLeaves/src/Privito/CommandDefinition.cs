@@ -34,8 +34,8 @@ namespace Privito
 
                 // A Parameter or Return element without a Fields child gives an empty field
                 // definition rather than null.
-                ParameterFields = ParseFields(xml.Element("Parameter").Element("Fields"));
-                ReturnFields    = ParseFields(xml.Element("Return").Element("Fields"));
+                ParameterFields = ParseFields(xml.Element("Parameter")?.Element("Fields"));
+                ReturnFields    = ParseFields(xml.Element("Return")?.Element("Fields"));
 
                 Info            = ParseInfo(xml.Element("Info"));
             }
