@@ -326,7 +326,7 @@ namespace Privito.Leaves
                 }
             }
 
-            return new FirmwareVersion(0, 0, 0);
+            return defaultVersion;
         }
 
         /// <summary>
