@@ -134,7 +134,7 @@ namespace Privito.Leaves
             if (filter == null)
                 return false;
 
-            bool chipMatch = filter.Chip == null || SupportedChips.Count == 0 || SupportedChips.Contains(filter.Chip.Value);
+            bool chipMatch = filter.Chip == null || SupportedChips == null || SupportedChips.Count == 0 || SupportedChips.Contains(filter.Chip.Value);
             bool sideMatch = filter.Side == null || SupportedSides.Count == 0 || SupportedSides.Contains(filter.Side.Value);
             bool versionMatch = filter.Version == null || filter.Version >= MinFw && filter.Version <= MaxFw;
 
