@@ -238,9 +238,9 @@ ttyUSB0:ttyUSB0_Description,ttyUSB3:ttyUSB3_Description";
                     {
                         sb.AppendLine($"<!--{Environment.NewLine}{metaItem.Help.Trim()}{Environment.NewLine}-->");
                     }
-                    // Values are written without XML escaping, so a value containing markup
-                    // characters produces an unreadable file.
-                    sb.AppendLine($"<{item.Key}>{item.Value}</{item.Key}>");
+                    // Values are XML escaped, so markup characters in a value keep the file
+                    // readable.
+                    sb.AppendLine($"<{item.Key}>{System.Security.SecurityElement.Escape(item.Value)}</{item.Key}>");
                 }
             }
             sb.AppendLine($"</config>");
