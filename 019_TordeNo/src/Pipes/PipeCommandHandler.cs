@@ -47,7 +47,13 @@ namespace TordeNo.Pipes
                         var request = transport.Receive();
                         Logs.Default.Info($"Pipe <<<< '{request}'");
 
-                        var command = Enum.GetValues(typeof(ServerPipeMessage)).Cast<ServerPipeMessage>().Single(x => x.ToString().ToLower() == request.ToLower());
+                        if (request == null)
+                        {
+                            _pipe.Disconnect();
+                            continue;
+                        }
+
+                        var command = Enum.GetValues(typeof(ServerPipeMessage)).Cast<ServerPipeMessage?>().SingleOrDefault(x => x.ToString().ToLower() == request.ToLower());
                         var response = string.Empty;
 
                         switch (command)
