@@ -38,7 +38,7 @@ namespace ValUE.Business
 		public void Remove(AcmpOverTerminalAPhyHostPortName session)
 		{
 			_sessions.Remove(session);
-			ValUESettings.RemoveAPhyRemoteSession((string)session);
+			ValUESettings.RemoveAPhyAcmpOverTerminalSession((string)session);
 			// Removing a session also drops its local port, not only the remembered entry.
 			LocalPortHost.Instance.RemovePort(session);
 		}
