@@ -40,8 +40,8 @@ namespace ValUE.Business
             var patternType = devCfg[CyletraBistParamE.BIST_TX_PATTERN_TYPE];
             var type = devCfg[CyletraBistParamE.BIST_TX_MODE];
             
-            // A missing mode register falls back to unit-data mode. This fallback is used only to
-            // pick the rate source.
+            // A missing mode register falls back to unit-data mode. This fallback picks the rate
+            // source and is the mode passed to the configuration.
             BistMode = (BistModeEnum?)(Byte?)type ?? BistModeEnum.FORMAT_IEEE_802_3_UNITDATA_MODE;
             
             uint? txRate;
@@ -60,10 +60,9 @@ namespace ValUE.Business
             // stays null.
             APhyLinkGearModeEnum? linkGear = (devCfg as APhyBistDeviceTxConfiguration)?.Gear;
                        
-            // This line dereferences patternType and type with .Value, so it throws
-            // InvalidOperationException if either register read failed, even though BistMode above
-            // tolerates a null type.
-            return new APhyBistTxConfiguration(null, payloadSizeMin, payloadSizeMax, txRate, ((Byte)patternType.Value).FromByte(), (BistModeEnum)(Byte)type.Value, linkGear);                     
+            // A missing pattern type register reads as its default value, and the mode is the
+            // resolved BistMode above.
+            return new APhyBistTxConfiguration(null, payloadSizeMin, payloadSizeMax, txRate, ((Byte)patternType.GetValueOrDefault()).FromByte(), BistMode, linkGear);                     
         }
 
         protected override APhyBistDeviceConfiguration ReadDeviceConfig()
