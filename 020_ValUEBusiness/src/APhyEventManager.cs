@@ -30,7 +30,7 @@ namespace ValUE.Business
         private readonly ThreadSafeGuard _runningGuard = new ThreadSafeGuard();
         private AutoResetEvent _started = new AutoResetEvent(false);
 
-        public BlockingCollection<Privito.Communication.APhyApp.APhyAppEventMessage> EventsAll { get; } = new BlockingCollection<Privito.Communication.APhyApp.APhyAppEventMessage>();
+        public BlockingCollection<Privito.Communication.APhyApp.APhyAppEventMessage> EventsAll { get; private set; } = new BlockingCollection<Privito.Communication.APhyApp.APhyAppEventMessage>();
 
         /// <summary>
         /// Only the first caller while not running starts a session; later calls return at once.
@@ -42,6 +42,10 @@ namespace ValUE.Business
             if (_runningGuard.TryLock())
             {
                 _started.Reset();
+                if (EventsAll.IsAddingCompleted)
+                {
+                    EventsAll = new BlockingCollection<Privito.Communication.APhyApp.APhyAppEventMessage>();
+                }
                 Task
                     .Run(() =>
                     {
@@ -69,9 +73,8 @@ namespace ValUE.Business
                     })
                     .ContinueWith(task =>
                     {
-                        // EventsAll is completed when the worker ends, and it is never recreated,
-                        // so adding to it after a restart throws InvalidOperationException inside
-                        // Run and that run is logged as failed.
+                        // EventsAll is completed when the worker ends; the next Start replaces it
+                        // with a new collection.
                         EventsAll.CompleteAdding();
                         _session = null;
                         // Unlocking last lets a new Start succeed only after the session is
