@@ -33,10 +33,11 @@ namespace ValUE.Business
 
     readonly ThreadSafeGuard _runningGuard = new ThreadSafeGuard();
     AutoResetEvent _stopped = new AutoResetEvent( false );
+    bool _subscribed;
 
 
 
-    public CancellationTokenSource Cancellation { get; } = new CancellationTokenSource();
+    public CancellationTokenSource Cancellation { get; private set; } = new CancellationTokenSource();
 
 
 
@@ -63,6 +64,11 @@ namespace ValUE.Business
       // queued releases the lock, so Start can be retried.
       if (_runningGuard.TryLock())
       {
+        if (Cancellation.IsCancellationRequested)
+        {
+          Cancellation = new CancellationTokenSource();
+        }
+
         try
         {
           if (!Port.APhyTopology.IsLoaded)
@@ -85,7 +91,11 @@ namespace ValUE.Business
 
           // The subscription comes last so that no event reaches the FSM before Local and Remotes
           // exist. The events are filtered to this port only.
-          EventAggregator.Subscribe<APhyEventManagerEventsReceivedEvent>( e => e.Port == Port, OnEventsReceived );
+          if (!_subscribed)
+          {
+            EventAggregator.Subscribe<APhyEventManagerEventsReceivedEvent>( e => e.Port == Port, OnEventsReceived );
+            _subscribed = true;
+          }
         }
         catch
         {
@@ -175,6 +185,8 @@ namespace ValUE.Business
 
     void ResolveRemoteConnections()
     {
+      Fsm.Remotes.Clear();
+
       foreach (var portNode in Port.APhyDeviceTree.Va7044_Node.APhyPorts)
       {
         // Only enabled ports get an entry in Remotes, so link-loss events on disabled ports reach
@@ -201,6 +213,11 @@ namespace ValUE.Business
 
     void OnEventsReceived( APhyEventManagerEventsReceivedEvent e )
     {
+      if (!IsRunning)
+      {
+        return;
+      }
+
       this.LogAction( $"received {e.Events.Length} event(s)" );
 
       foreach (var @event in e.Events)

@@ -48,6 +48,11 @@ namespace ValUE.Business.Tests
                 };
                 Discover(port);
                 chip = port.Network.Chips.Single();
+                // Stopping the A-PHY jobs and starting them again leaves the sync running.
+                port.StopAPhyJobs();
+                port.StartAPhyJobs();
+                System.Threading.Thread.Sleep(1000);
+                Assert.True(port.APhySync.IsRunning);
 
                 // Port 0's link up (status field bits 8..10) and its RX counters: received, bad CRC, MAC drop.
                 provider = new APhyDataMonitorProvider(chip);
