@@ -212,12 +212,13 @@ namespace ValUE.Business.Bist
         {
             // _session is only set inside Run, so this check avoids cancelling when no session
             // exists.
-            if (IsRunning)
+            BistAnalyzerSession session = _session;
+            if (IsRunning && session != null)
             {
                 ApplyConfig(new BistAnalyzerConfig());
                 // The config is applied before cancelling; the loop stops at the next StartCycle,
                 // so one sample in progress may still arrive.
-                _session.Cancellation.Cancel();
+                session.Cancellation.Cancel();
             }
         }
 
