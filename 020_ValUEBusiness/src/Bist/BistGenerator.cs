@@ -140,8 +140,8 @@ namespace ValUE.Business.Bist
         public void Run()
         {
             // A second poller is never started while one is running. A task that is still only
-            // scheduled is not caught by this check.
-            if (_task?.Status == TaskStatus.Running) return;
+            // scheduled is also caught by this check.
+            if (_task != null && !_task.IsCompleted) return;
 
             _stopEvent.Reset();
             _task = Task.Run(() =>
