@@ -182,9 +182,10 @@ namespace ValUE.Business
         {
             // IsRunning and _session are set at different moments, so _session can still be null
             // here just after Start or just before the guard unlocks.
-            if (IsRunning)
+            CountersMonitorSession session = _session;
+            if (IsRunning && session != null)
             {
-                _session.Cancellation.Cancel();
+                session.Cancellation.Cancel();
             }
         }
 
