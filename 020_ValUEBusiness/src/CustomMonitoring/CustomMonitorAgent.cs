@@ -206,11 +206,13 @@ namespace ValUE.Business.CustomMonitoring
         {
             if (_task != null)
             {
-                // When cancellation is already requested the task is dropped without waiting for
-                // it.
+                // When cancellation is already requested STOP_TASK is posted once to wake an idle
+                // worker, and the task is waited for a single bounded period.
                 if (_cancelSource.IsCancellationRequested)
                 {
-                    _task = null;
+                    Command = CollectorCommand.STOP_TASK;
+                    if (_task.Wait(2 * CommunicationOptions.DeviceResponseTimeout))
+                        _task = null;
                 }
                 else
                 {
