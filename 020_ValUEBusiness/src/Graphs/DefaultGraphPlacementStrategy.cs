@@ -18,6 +18,7 @@ namespace ValUE.Business.Graphs {
         /// </summary>
         public IEnumerable<IEnumerable<GraphNode>> GroupNodesIntoPlacementGroups(IEnumerable<GraphNode> nodes, IEnumerable<GraphLine> lines) {
             var unsortedList = GroupNodes(nodes, lines).ToList();
+            if (unsortedList.Count == 0) return unsortedList;
             return SortNodesGroups(unsortedList, lines);
         }
 
@@ -85,8 +86,8 @@ namespace ValUE.Business.Graphs {
 
         /// <summary>
         /// Builds one column per recursion step by following connections from the current column
-        /// into the nodes not yet placed. Leftover nodes that are never reached leave the next
-        /// column empty; that empty column ends the recursion and those nodes get no position.
+        /// into the nodes not yet placed. Leftover nodes that are never reached are placed together
+        /// in one final column, which ends the recursion.
         /// </summary>
         private IEnumerable<IEnumerable<GraphNode>> GroupNodesLeftToRight(IEnumerable<GraphNode> initial, IEnumerable<GraphNode> leftover, IEnumerable<GraphLine> connections) {
             //the initial group contains the first nodes, they have no other connections,
@@ -94,9 +95,9 @@ namespace ValUE.Business.Graphs {
 
             //base case
             if (leftover.Count() == 0) return new List<IEnumerable<GraphNode>> { initial };
-            // An empty column means nothing further is reachable; it is still returned as the last
+            // An empty column means nothing further is reachable; the unreached nodes form the last
             // column.
-            if (initial.Count() == 0) return new List<IEnumerable<GraphNode>> { initial };
+            if (initial.Count() == 0) return new List<IEnumerable<GraphNode>> { leftover };
 
             //left to right
             //determine next nodes, create next layer
@@ -118,9 +119,9 @@ namespace ValUE.Business.Graphs {
         }
 
         /// <summary>
-        /// Sorts the tail first, then replaces the next column with the targets of this column's
-        /// outgoing lines, in connector order, and repeats until that column already matches this
-        /// order.
+        /// Sorts the tail first, then reorders the next column so the targets of this column's
+        /// outgoing lines come first, in connector order, followed by its other nodes, and repeats
+        /// until that column already matches this order.
         /// </summary>
         private IEnumerable<IEnumerable<GraphNode>> SortGroupsNodesByConnectionsLeftToRigth(IEnumerable<IEnumerable<GraphNode>> nodeGroups, IEnumerable<GraphLine> lines) {
 
@@ -154,6 +155,7 @@ namespace ValUE.Business.Graphs {
                     }
                 }
 
+                nodesToPlaceForEquivalence = nodesToPlaceForEquivalence.Intersect(secondLayer).Union(secondLayer).ToList();
                 if (secondLayer.SequenceEqual(nodesToPlaceForEquivalence)) {
                     isChanged = false;
                 } else {
