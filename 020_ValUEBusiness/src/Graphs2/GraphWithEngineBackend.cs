@@ -123,10 +123,12 @@ namespace ValUE.Business.Graphs2
 
         public void RemoveNode(GraphNode entity)
         {
-            // Only the first edge entering one of the node's connectors is removed; outgoing edges
-            // and further incoming edges stay in the graph.
-            var edge = _graph.Edges.Where(x => x.UserData is GraphEdge).FirstOrDefault(x => entity.Connectors.Contains((x.UserData as GraphEdge).Input));
-            _graph.Edges.Remove(edge);
+            // Every edge entering or leaving one of the node's connectors is removed.
+            var edges = _graph.Edges.Where(x => x.UserData is GraphEdge).Where(x => entity.Connectors.Contains((x.UserData as GraphEdge).Input) || entity.Connectors.Contains((x.UserData as GraphEdge).Output)).ToList();
+            foreach (var edge in edges)
+            {
+                _graph.Edges.Remove(edge);
+            }
             var internalNode = _graph.FindNodeByUserData(entity);
             _graph.Nodes.Remove(internalNode);
         }
