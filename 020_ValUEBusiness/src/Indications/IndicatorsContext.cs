@@ -44,8 +44,12 @@ namespace ValUE.Business.Indications
                 if (!Chip.IsLocal)
                 {
                     var c = Chip.Unit.Network?.GetLocalChip();
-                    // GetLocalChip can return null here, and c is then dereferenced without a
+                    // GetLocalChip can return null here; there is then no local firmware to
                     // check.
+                    if (c == null)
+                    {
+                        return false;
+                    }
                     var family = c.Firmware.Family;
                     var version = c.Firmware.Version;
 
