@@ -60,16 +60,18 @@ namespace ValUE.Business.Logger
                     }
                     catch (OperationCanceledException)
                     {
+                        AfterRun();
                         this.LogStopped();
                         return;
                     }
                     catch (Exception exc)
                     {
+                        AfterRun();
                         this.LogFailed(exc);
                         return;
                     }
                     // Reached only on normal completion; after cancellation or failure the ACMP
-                    // FIFO created in BeforeRun is not destroyed here.
+                    // FIFO created in BeforeRun is destroyed in the catch blocks above.
                     AfterRun();
                     this.LogCompleted();
                 }).ContinueWith(task =>
