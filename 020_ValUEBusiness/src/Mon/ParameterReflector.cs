@@ -63,7 +63,7 @@ namespace ValUE.Business.Mon
          {
             if (temp.EndsWith("\"") || temp.EndsWith("'"))
             {
-               temp = arr[index].Remove(1, 1).Trim();
+               temp = temp.Remove(0, 1).Trim();
                ParameterAlias = temp.Remove(temp.Length - 1);
                index++;
             }
