@@ -196,7 +196,7 @@ namespace ValUE.Business
             System.Threading.Tasks.Task.Factory.StartNew(
                 () =>
                     {
-                        foreach (var chip in Chips)
+                        foreach (var chip in Units.SelectMany(x => x.Chips).ToArray())
                         {
                             DiscoverAie(chip);
                         }
