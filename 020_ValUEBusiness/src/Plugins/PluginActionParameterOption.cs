@@ -62,7 +62,7 @@ namespace ValUE.Business.Plugins {
 			if ((object)this == other)
 				return true;
 
-			return Value == other.Value;
+			return object.Equals(Value, other.Value);
 		}
 
 		public override bool Equals(object obj) => Equals(obj as PluginActionParameterOption);
