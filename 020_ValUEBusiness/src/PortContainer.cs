@@ -39,7 +39,7 @@ namespace ValUE.Business
         /// <summary>
         /// Returns a snapshot copy, so callers can enumerate while discovery adds or removes ports.
         /// </summary>
-        public IEnumerable<Port> Ports => _ports.Values.ToArray();
+        public IEnumerable<Port> Ports { get { lock (_ports) return _ports.Values.ToArray(); } }
         public bool IsEmpty => _ports.Count == 0;
         /// <summary>
         /// Yields tasks only from enabled ports that are non-empty or set to ShowIfEmpty: first the
@@ -101,14 +101,15 @@ namespace ValUE.Business
         {
             port.Container = this;
             // Dictionary.Add throws when a port with the same name already exists.
-            _ports.Add(port.Name, port);
+            lock (_ports) _ports.Add(port.Name, port);
             EventAggregator.Publish(new PortAddedEvent(port));
         }
 
         public void RemovePort(PortName name)
         {
             // The indexer throws KeyNotFoundException when no port has this name.
-            var port = _ports[name];
+            Port port;
+            lock (_ports) port = _ports[name];
             RemovePort(port);
         }
 
@@ -119,7 +120,7 @@ namespace ValUE.Business
         void RemovePort(Port port)
         {
             port.Container = null;
-            _ports.Remove(port.Name);
+            lock (_ports) _ports.Remove(port.Name);
             EventAggregator.Publish(new PortRemovedEvent(port));
             port.Free();
         }
@@ -189,7 +190,7 @@ namespace ValUE.Business
                         }
 
                         // remove old
-                        foreach (var port in _ports.Values.ToArray())
+                        foreach (var port in Ports)
                         {
                             if (!infos.Any(x => x.Name == port.Name))
                             {
