@@ -157,6 +157,8 @@ namespace ValUE.Business.Programming {
 
             foreach (var operation in operations) {
 
+                if (operation == null) continue;
+
                 // Add previous op
                 operation.PreviousOperation = CurrentOperation;
 
