@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using ValUE.Business.Resources;
 using Privito.Leaves;
@@ -36,14 +37,22 @@ namespace ValUE.Business.Upt.ValidationRules
                 return result;
             }
             var value = 0UL;
-            // A malformed value is not caught here, so the parse exception leaves Validate.
-            value = leaf.Data.ParameterDefValue.HexOrDecToUInt64();
+            var parsed = true;
+            // A malformed value is caught here and reported below as out of range.
+            try
+            {
+                value = leaf.Data.ParameterDefValue.HexOrDecToUInt64();
+            }
+            catch (Exception)
+            {
+                parsed = false;
+            }
 
             var parameterSize = leaf.Data.ParameterSize.Value;
             // Shifting by 64 or more would wrap in C#, so sizes of 8 and above use ulong.MaxValue;
             // size 2 gives 65535.
             var max = parameterSize >= 8 ? ulong.MaxValue : (1UL << (parameterSize * 8)) - 1UL;
-            if (value < 0 || value > max)
+            if (!parsed || value < 0 || value > max)
             {
                 result.Add(string.Format(UserMessages.ParameterDefValueShouldBeFrom, LeafDefinition.ParameterDefValuePropertyName, max));
             }
