@@ -38,6 +38,7 @@ namespace ValUE.Business
         public Dictionary<string, VariableInfo> EntitiesTypes { get; } = new Dictionary<string, VariableInfo>();
         public Dictionary<string, ParameterGroupInfo> GroupsTypes { get; } = new Dictionary<string, ParameterGroupInfo>();
         private Stack<string> _pathStack = new Stack<string>();
+        private HashSet<XmlSchemaComplexType> _visitingTypes = new HashSet<XmlSchemaComplexType>();
 
         public void Visit(XmlSchemaObject element)
         {
@@ -178,7 +179,7 @@ namespace ValUE.Business
 
                 var path = String.Join("/", _pathStack.Reverse().Skip(1));
 
-                var attributes = typeInfo.Attributes.OfType<XmlSchemaAttribute>().Select(i => GetAttrInfo(i)).ToList();
+                var attributes = typeInfo.AttributeUses.Values.OfType<XmlSchemaAttribute>().Select(i => GetAttrInfo(i)).ToList();
 
                 if (!GroupsTypes.ContainsKey(path))
                 {
@@ -186,7 +187,11 @@ namespace ValUE.Business
                     GroupsTypes.Add(path, groupInfo);
                 }
 
-                Visit(typeInfo.ContentTypeParticle);
+                if (_visitingTypes.Add(typeInfo))
+                {
+                    Visit(typeInfo.ContentTypeParticle);
+                    _visitingTypes.Remove(typeInfo);
+                }
 
                 _pathStack.Pop();
             }
