@@ -207,11 +207,13 @@ namespace ValUE.ViewModels
 
         public override void LoadConfig()
         {
+            bool locked = false;
             Task.Run(() =>
             {
                 // If another load holds the guard, this run does nothing, but the continuation
-                // below still publishes and unlocks.
-                if (_refreshingGuard.TryLock())
+                // below still publishes; only the load that took the guard releases it.
+                locked = _refreshingGuard.TryLock();
+                if (locked)
                 {
                     var cfg = _bist.LoadOrDefaultConfig() as APhyBistRxConfiguration;
 
@@ -226,7 +228,8 @@ namespace ValUE.ViewModels
                 // Runs whether or not the body ran or threw, so listeners always get a loaded
                 // event.
                 EventAggregator.Publish(new APhyBistConfigLoaded(Bist));
-                _refreshingGuard.Unlock();
+                if (locked)
+                    _refreshingGuard.Unlock();
             });
         }
 
@@ -444,9 +447,11 @@ namespace ValUE.ViewModels
 
         public override void LoadConfig()
         {
+            bool locked = false;
             Task.Run(() =>
             {
-                if (_refreshingGuard.TryLock())
+                locked = _refreshingGuard.TryLock();
+                if (locked)
                 {
                     var cfg = _bist.LoadOrDefaultConfig() as APhyBistTxConfiguration;
 
@@ -474,7 +479,8 @@ namespace ValUE.ViewModels
             }).ContinueWith((t) =>
             {
                 EventAggregator.Publish(new APhyBistConfigLoaded(this.Bist));
-                _refreshingGuard.Unlock();
+                if (locked)
+                    _refreshingGuard.Unlock();
             });
         }
 
@@ -566,7 +572,7 @@ namespace ValUE.ViewModels
             // utilization is left as it is.
             if (!value.Equals(double.NaN))
             {
-                _utilization = value.ToString();
+                _utilization = Math.Round(value).ToString();
                 RaisePropertyChanged(nameof(Utilization));
                 ValidateProperty(nameof(Utilization));
 
@@ -580,9 +586,9 @@ namespace ValUE.ViewModels
 
             if (!value.Equals(double.NaN))
             {
-                // The delay is written to Rate with double formatting, so a fractional value fails
-                // the uint Rate validator.
-                _rate = value.ToString();
+                // The delay is rounded to a whole number before it is written to Rate, as the uint
+                // Rate validator expects.
+                _rate = Math.Round(value).ToString();
             }
             else
             {
