@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using ValUE.Business;
@@ -5,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Tools.Mvvm;
 using Privito.Common.PubSubEvents;
+using Privito.Common.Notifying;
 
 namespace ValUE.ViewModels
 {
@@ -95,10 +97,17 @@ namespace ValUE.ViewModels
 
         #region ///// Methods /////////////////////////////
 
-        private void StartBist()
+        private async void StartBist()
         {
-            // Called without await, so errors from the start are not observed here.
-            _monitor.StartAsync(BistTx.GetConfig(), BistRx.GetConfig());
+            // Errors from the start are shown to the user.
+            try
+            {
+                await _monitor.StartAsync(BistTx.GetConfig(), BistRx.GetConfig());
+            }
+            catch (Exception ex)
+            {
+                DialogBox.AlertError(ex.Message);
+            }
         }
 
         private void StopBist()
