@@ -34,10 +34,10 @@ namespace ValUE.ViewModels
             {
                 if (HexNumberConvertor.ContainsHexPrefix(CaseExtension.ConditionValue))
                 {
-                    // The first three characters are dropped along with the hex prefix, so the
-                    // prefix is taken to be three characters long; the remaining text is handed to
+                    // The first two characters are dropped as the hex prefix, so the
+                    // prefix is taken to be two characters long; the remaining text is handed to
                     // ByteSequencer as hex digits.
-                    return new Common.Utilities.ByteSequencer(CaseExtension.ConditionValue.Substring(3));
+                    return new Common.Utilities.ByteSequencer(CaseExtension.ConditionValue.Substring(2));
                 }
                 // Without a hex prefix the text must parse as an unsigned 64-bit decimal, so a
                 // negative, empty or oversized value throws when the property is read.
