@@ -80,11 +80,15 @@ namespace ValUE.ViewModels {
                         // A second refresh that arrives while one is running is skipped rather
                         // than queued.
                         if (_refreshingGuard.TryLock()) {
-                            foreach (var c in Counters) {
-                                c.RefreshCommand.Execute(null);
+                            try {
+                                foreach (var c in Counters) {
+                                    c.RefreshCommand.Execute(null);
+                                }
+                            } finally {
+                                _refreshingGuard.Unlock();
                             }
                         }
-                    }).ContinueWith(x => { _refreshingGuard.Unlock(); });
+                    });
                     
                 });
             }
