@@ -185,11 +185,13 @@ namespace ValUE.ViewModels {
         /// the outcome.
         /// </summary>
         public void RefreshAsync() {
+            bool locked = false;
             Task.Run(() => {
                 if (_refreshingGuard.TryLock()) {
+                    locked = true;
                     Refresh();
                 }
-            }).ContinueWith(x => { _refreshingGuard.Unlock(); });
+            }).ContinueWith(x => { if (locked) { _refreshingGuard.Unlock(); } });
         }
 
         /// <summary>

@@ -104,11 +104,13 @@ namespace ValUE.ViewModels
             {
                 return new RelayCommand(() =>
                 {
+                    bool locked = false;
                     Task.Run(() =>
                     {
                         // Overlapping refreshes are dropped, not queued; the unlock in the
-                        // continuation always releases the guard.
-                        if (_refreshingGuard.TryLock())
+                        // continuation releases the guard that this refresh took.
+                        locked = _refreshingGuard.TryLock();
+                        if (locked)
                         {
                             // Returning here still releases the guard, because the unlock runs in
                             // the continuation.
@@ -122,7 +124,11 @@ namespace ValUE.ViewModels
                             }
                         }
                     })
-                    .ContinueWith(x => _refreshingGuard.Unlock());
+                    .ContinueWith(x =>
+                    {
+                        if (locked)
+                            _refreshingGuard.Unlock();
+                    });
                 });
             }
         }
