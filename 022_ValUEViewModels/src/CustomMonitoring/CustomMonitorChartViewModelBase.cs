@@ -458,9 +458,9 @@ namespace ValUE.ViewModels.CustomMonitoring
                     seriesGroup = scg;
                 }
 
-                // Membership uses Contains, so a group also picks up series whose group name has
-                // this name inside it.
-                seriesGroup.UpdateSeries(Series.Where(x => x.Group.Contains(group.Name)));
+                // Membership uses an exact group name match, so each series belongs to its own
+                // group only.
+                seriesGroup.UpdateSeries(Series.Where(x => x.Group == group.Name));
             }
         }
 
