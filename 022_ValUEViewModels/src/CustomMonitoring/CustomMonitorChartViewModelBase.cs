@@ -116,7 +116,7 @@ namespace ValUE.ViewModels.CustomMonitoring
                 // Both ',' and '.' are turned into the current culture's separator before parsing,
                 // so "1,5" and "1.5" both give 1.5. Text that does not parse, including an empty
                 // box, clears the limit, which makes the chart fall back to auto-scaling.
-                string separator = CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                string separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
                 if (!Double.TryParse(value.Replace(",", separator.ToString()).Replace(".", separator.ToString()), out double result))
                 {
@@ -150,7 +150,7 @@ namespace ValUE.ViewModels.CustomMonitoring
 
             set
             {
-                string separator = CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                string separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
                 if (!Double.TryParse(value.Replace(",", separator.ToString()).Replace(".", separator.ToString()), out double result))
                 {

@@ -146,7 +146,7 @@ namespace ValUE.ViewModels.CustomMonitoring {
             set { 
                 if(_selectedScale != value) {
                     _selectedScale = value ?? "x1";
-                    var decSeparator = System.Globalization.CultureInfo.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                    var decSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                     if(!Double.TryParse(_selectedScale.Replace("x", String.Empty).Replace(",",decSeparator.ToString()).Replace(".",decSeparator.ToString()), out double val)) {
                         val = 1;
                         _selectedScale = "x" + val.ToString();
