@@ -1176,11 +1176,18 @@ namespace ValUE.ViewModels.Monitoring
 
         private void OpenMonFileFolder()
         {
-            Process.Start(new ProcessStartInfo
+            try
             {
-                FileName = MonFilePath,
-                UseShellExecute = true
-            });
+                Process.Start(new ProcessStartInfo
+                {
+                    FileName = string.IsNullOrEmpty(MonFilePath) ? null : Path.GetDirectoryName(MonFilePath),
+                    UseShellExecute = true
+                });
+            }
+            catch (Exception ex)
+            {
+                DialogBox.AlertError(ex.Message);
+            }
 
         }
 
