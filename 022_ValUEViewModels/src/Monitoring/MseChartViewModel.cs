@@ -213,12 +213,12 @@ namespace ValUE.ViewModels.Monitoring
             base.UpdateControls();
 
             // Titles and visibility depend on the chip, which may change after construction, so
-            // bindings are refreshed here. IsChAVisible is not raised, so its binding keeps the
-            // value it first read.
+            // bindings are refreshed here.
             this.RaisePropertyChanged("ChATitle");
             this.RaisePropertyChanged("ChBTitle");
             this.RaisePropertyChanged("ChCTitle");
             this.RaisePropertyChanged("ChDTitle");
+            this.RaisePropertyChanged("IsChAVisible");
             this.RaisePropertyChanged("IsChBVisible");
             this.RaisePropertyChanged("IsChCVisible");
             this.RaisePropertyChanged("IsChDVisible");
