@@ -40,6 +40,7 @@ namespace ValUE.ViewModels.Options
 
                 // A null value would throw here, so only non-null groups may be selected.
                 _selectedGroup.ErrorsChanged += SelectedGroup_ErrorsChanged;
+                base.RaisePropertyChanged("IsSettingsOk");
             }
         }
 
