@@ -137,8 +137,10 @@ namespace ValUE.ViewModels
             this.Actions = Plugin.Actions.Where(x => x.Definition.Config.MatchesEdition).Select(x => new PluginActionViewModel(this, x)).ToArray();
             this.GroupFilters = Plugin.ActionGroups.Select(x => new PluginActionGroupFilterViewModel(this, x)).ToArray();
 
-            // GroupFilters is replaced without a notification of its own.
+            // GroupFilters is replaced and notified along with Actions and VisibleActions.
             this.RaisePropertyChanged(nameof(Actions));
+            this.RaisePropertyChanged(nameof(GroupFilters));
+            this.RaisePropertyChangedVisibleActions();
         }
 
         private void UpdateOperations()
