@@ -22,6 +22,9 @@ namespace ValUE.ViewModels
         /// </summary>
         private readonly ThreadSafeGuard _runningGuard = new ThreadSafeGuard();
 
+        private readonly object _sessionLock = new object();
+        private bool _stopRequested;
+
         public PluginMonitoringViewModel(ValUE.Business.Plugins.Plugin plugin)
             : base(plugin)
         {
@@ -70,6 +73,10 @@ namespace ValUE.ViewModels
             // A second Start while running is ignored.
             if (_runningGuard.TryLock())
             {
+                lock (_sessionLock)
+                {
+                    _stopRequested = false;
+                }
                 Task.Run(() =>
                 {
                     try
@@ -124,7 +131,12 @@ namespace ValUE.ViewModels
 
             // A new session is created per run, so Stop always cancels the session of the current
             // run.
-            this._session = new PluginMonitoringSession(this.Plugin, minutes);
+            lock (_sessionLock)
+            {
+                this._session = new PluginMonitoringSession(this.Plugin, minutes);
+                if (_stopRequested)
+                    this._session.Cancellation.Cancel();
+            }
             this._session.StartMonitoring();
 
             try
@@ -160,9 +172,15 @@ namespace ValUE.ViewModels
         public System.Windows.Input.ICommand StopCommand => new RelayCommand(this.Stop);
         public void Stop()
         {
-            // Unsafe before the first Start, as _session is then null; IsRunning guards that.
-            if (IsRunning)
-                this._session.Cancellation.Cancel();
+            // A stop before the run has created its session is remembered and applied by Run.
+            lock (_sessionLock)
+            {
+                if (IsRunning)
+                {
+                    _stopRequested = true;
+                    this._session?.Cancellation.Cancel();
+                }
+            }
         }
 
         private void ClearCharts()
