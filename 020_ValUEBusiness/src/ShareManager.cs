@@ -80,7 +80,7 @@ namespace ValUE.Business
             // registered.
             if (session.HasRunningTasks(true))
             {
-                if (DialogBox.Confirm("Share session has running tasks (see Task Manager for details). Do you want to Remove share session anyway?", DialogButtons.OKCancel) != DialogResult.Yes)
+                if (DialogBox.Confirm("Share session has running tasks (see Task Manager for details). Do you want to Remove share session anyway?", DialogButtons.OKCancel) != DialogResult.OK)
                 {
                     return;
                 }

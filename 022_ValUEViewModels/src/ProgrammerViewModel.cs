@@ -733,9 +733,9 @@ namespace ValUE.ViewModels
             }
 
             // The erase warning is shown only when erase is available but not selected and burn is
-            // selected. Any answer other than OK cancels the run.
+            // selected. Any answer other than Yes cancels the run.
             if(EraseEnabled && !EraseSelected && BurnSelected &&
-                DialogBox.ConfirmWarning(CommonStrings.ProgrammingWithoutErase_Warning, DialogButtons.YesNo) != DialogResult.OK)
+                DialogBox.ConfirmWarning(CommonStrings.ProgrammingWithoutErase_Warning, DialogButtons.YesNo) != DialogResult.Yes)
             {
                 return;
             }

@@ -48,6 +48,22 @@ namespace ValUE.ViewModels.Tests
         }
 
         [Fact]
+        public void ProgrammerBurnsWithoutEraseWhenTheWarningIsAnsweredYes()
+        {
+            var programmer = new ProgrammerViewModel(_standIn.Found());
+            ((Tools.Mvvm.IDropable)programmer).Add(new[] { Vs6320Images.FourBankHex() });
+            Assert.True(SpinWait.SpinUntil(() => programmer.Images.Count == 1 && programmer.CanAddImages, TimeSpan.FromSeconds(30)));
+            programmer.EraseSelected = false;
+            programmer.VerifySelected = false;
+
+            // The dialog seam answers Yes to the warning about burning without erase.
+            programmer.ExecuteProgrammingCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => programmer.TotalProgressState != OperationProgressStates.Default, TimeSpan.FromMinutes(2)));
+            Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);
+        }
+
+        [Fact]
         public void TreeShowsThePortAndChipTheStartDiscovers()
         {
             var chip = _standIn.Found();

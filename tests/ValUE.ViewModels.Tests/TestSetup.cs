@@ -18,7 +18,8 @@ namespace ValUE.ViewModels.Tests
 
         /// <summary>
         /// Settings go to a temporary folder; then ValUE starts as its App starts it, with a GUI
-        /// seam that runs UI calls in place and dialogs that save to the temporary folder.
+        /// seam that runs UI calls in place and dialogs that save to the temporary folder and answer
+        /// Yes to Yes/No questions.
         /// </summary>
         [ModuleInitializer]
         internal static void Init()
@@ -56,7 +57,7 @@ namespace ValUE.ViewModels.Tests
             public DialogResult Show(DialogBoxArgs args, out object value)
             {
                 value = Path.Combine(ConfigHome, Path.GetFileName(args.DefaultValue?.ToString() ?? ""));
-                return DialogResult.OK;
+                return args.Buttons == DialogButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
             }
 
             public Task<(DialogResult, object)> ShowFromContextMenuAsync(DialogBoxArgs args) => throw new NotSupportedException();
