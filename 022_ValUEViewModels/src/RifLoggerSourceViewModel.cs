@@ -230,12 +230,14 @@ namespace ValUE.ViewModels
             if (SelectedTargetAddr == null || !TargetAddresses.Contains(SelectedTargetAddr))
             {
                 // First() throws if the network has no local unit or the local unit has no local
-                // chip; if the chip has no unit or network, localChip is null and the next line
-                // throws.
+                // chip; if the chip has no unit or network, localChip is null and None is
+                // selected.
                 var localChip = Chip.Unit?.Network?.Port.Units.First(u => u.IsLocal).Chips.First(c => c.IsLocal);
                 // If the local chip's address is not in the list, the selection becomes null
                 // rather than None.
-                SelectedTargetAddr = TargetAddresses.FirstOrDefault(x => x.Address == localChip.Address);
+                SelectedTargetAddr = localChip == null
+                    ? TargetAddress.None
+                    : TargetAddresses.FirstOrDefault(x => x.Address == localChip.Address);
             }
         }
 
