@@ -125,9 +125,11 @@ namespace ValUE.ViewModels
         /// </summary>
         public void ForceRefreshAllAsync()
         {
+            bool locked = false;
             System.Threading.Tasks.Task.Run(() =>
             {
-                if (_refreshingGuard.TryLock())
+                locked = _refreshingGuard.TryLock();
+                if (locked)
                 {
                     // Returning here still reaches the continuation, so the guard is always
                     // released.
@@ -141,15 +143,18 @@ namespace ValUE.ViewModels
                 }
             }).ContinueWith(t =>
             {
-                _refreshingGuard.Unlock();
+                if (locked)
+                    _refreshingGuard.Unlock();
             });
         }
 
         public void RefreshAsync()
         {
+            bool locked = false;
             System.Threading.Tasks.Task.Run(() =>
             {
-                if (_refreshingGuard.TryLock())
+                locked = _refreshingGuard.TryLock();
+                if (locked)
                 {
                     if (!IsAvailable)
                         return;
@@ -165,7 +170,8 @@ namespace ValUE.ViewModels
                 }
             }).ContinueWith(t =>
             {
-                _refreshingGuard.Unlock();
+                if (locked)
+                    _refreshingGuard.Unlock();
             });
         }
 
