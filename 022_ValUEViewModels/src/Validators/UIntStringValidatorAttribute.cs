@@ -23,13 +23,19 @@ namespace ValUE.ViewModels.Validators
             }
 
             // Throws if the value is not a string. Digits past the ulong range pass the regex but
-            // make Convert.ToUInt64 throw.
+            // are rejected by the parse below.
             if (!Regex.IsMatch((string)value, @"\A\b[0-9]+\b\Z"))
             {
                 return "Only decimal digits expected";
             }
 
-            return base.Validate(Convert.ToUInt64(value));
+            ulong parsed;
+            if (!ulong.TryParse((string)value, out parsed))
+            {
+                return "Value is too large";
+            }
+
+            return base.Validate(parsed);
         }
 
     }
