@@ -129,14 +129,16 @@ namespace ValUE.ViewModels
         
         /// <summary>
         /// Runs on a worker thread and returns at once. If a refresh is already running, TryLock
-        /// fails and this call does nothing. Unlock runs in the continuation, so it still runs if
-        /// the body throws.
+        /// fails and this call does nothing. Unlock runs in the continuation of the call that took
+        /// the guard, so it still runs if the body throws.
         /// </summary>
         public void RefreshAsync()
         {
+            bool locked = false;
             Task.Run(() =>
             {
-                if (_refreshingGuard.TryLock())
+                locked = _refreshingGuard.TryLock();
+                if (locked)
                 {
                     Settings.RefreshAsync();
                     // Only southbound ports own routes, so northbound ports refresh their settings
@@ -147,7 +149,11 @@ namespace ValUE.ViewModels
                     }
                 }
             })
-            .ContinueWith(x => _refreshingGuard.Unlock());
+            .ContinueWith(x =>
+            {
+                if (locked)
+                    _refreshingGuard.Unlock();
+            });
         }
     }
 }

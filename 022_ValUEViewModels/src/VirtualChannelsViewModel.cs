@@ -89,12 +89,18 @@ namespace ValUE.ViewModels
 
         public void RefreshAsync()
         {
+            bool locked = false;
             Task.Run(() =>
             {
-                if (_refreshingGuard.TryLock())
+                locked = _refreshingGuard.TryLock();
+                if (locked)
                     Refresh();
             })
-            .ContinueWith(x => _refreshingGuard.Unlock());
+            .ContinueWith(x =>
+            {
+                if (locked)
+                    _refreshingGuard.Unlock();
+            });
         }
 
         public void WriteMappings()
