@@ -96,12 +96,14 @@ namespace CydaLio {
             var parts = arg.Split('/');
 
             // [tcp:]ip[:port]/id -> [tcp:]//ip:port/id
-            if (parts.Length == 2)
-                if (parts[0].Contains(":")) //[tcp:]ip:port
-                    parts = (ServerAddress.TcpPrefix + parts[0].Split(':')[0] + ":" + parts[0].Split(':')[1] 
-                                  + "/" + parts[1]).Split('/');
-                else //[tcp:]ip
-                    parts = string.Format("{0}{1}:{2}/{3}", ServerAddress.TcpPrefix, parts[0], 11000, parts[1]).Split('/');
+            if (parts.Length == 2) {
+                var host = parts[0].StartsWith(ServerAddress.TCP + ":", StringComparison.OrdinalIgnoreCase)
+                    ? parts[0].Substring(ServerAddress.TCP.Length + 1) : parts[0];
+                if (host.Contains(":")) //ip:port
+                    parts = (ServerAddress.TcpPrefix + host + "/" + parts[1]).Split('/');
+                else //ip
+                    parts = string.Format("{0}{1}:{2}/{3}", ServerAddress.TcpPrefix, host, 11000, parts[1]).Split('/');
+            }
             
             // [tcp:]//host/id -> [tcp:]//host:port/id
             else if (parts.Length == 4) {

@@ -334,6 +334,14 @@ namespace CydaLio.Tests
             Assert.Contains("0000002A", HexString.ToHex(image.GetPayload(), ""));
         }
 
+        [Theory]
+        [InlineData("tcp:10.0.0.5:12000/u3", "tcp://10.0.0.5:12000/COM3")]
+        [InlineData("tcp:10.0.0.5/u3", "tcp://10.0.0.5:11000/COM3")]
+        public void ShortServerPortTakesTheTcpPrefix(string argument, string portName)
+        {
+            Assert.Equal(portName, new ServerPortContext(argument).MakePortName());
+        }
+
         [Fact]
         public void ServerCommandsReachTordeNo()
         {
