@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Privito.Abstractions;
 using Privito.Leaves;
+using Privito.Leaves.Fields;
 
 namespace Privito.LeavesImages.Tests;
 
@@ -63,6 +64,21 @@ public class LeafDatabaseTests
         Assert.Equal("0.1.3.0", update.Address.ToString());
         Assert.Contains("Size", update.Change);
         Assert.Contains("1.0.0 --> 1.1.0", diff.VersionUpdates.Single().Change);
+
+        // A group that only lost one family's definition is an update too.
+        var vs6321 = Parse(Database("1.0.0", Leaf("0.1.3.0", "A", size: 8)).Replace("VS6320", "VS6321"));
+        var lost = LeafDatabaseDiff.GetDiff(new LeafDatabase(Parse(Database("1.0.0", Leaf("0.1.3.0", "A"))), vs6321),
+            new LeafDatabase(Parse(Database("1.0.0", Leaf("0.1.3.0", "A")))));
+        Assert.Contains("Location removed", lost.Updates.Single().Change);
+    }
+
+    [Fact]
+    public void CollectionWithoutNameAndFourByteCountReadsBackAsWritten()
+    {
+        var fields = new FieldsDefinition(XElement.Parse("<Fields><Collection><LengthSize>4</LengthSize><Fields>" +
+            "<Field><FieldName>X</FieldName><Type>Integer</Type><Size>1</Size></Field></Fields></Collection></Fields>"));
+        var again = new FieldsDefinition(fields.Serialize());
+        Assert.Equal(uint.MaxValue, again.InnerCollections.Single().Length);
     }
 
     [Fact]
