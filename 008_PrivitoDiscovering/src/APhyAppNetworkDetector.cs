@@ -93,13 +93,10 @@ namespace Privito.Discovering
                                 vaChip.Family = aphyApi.ReadReg<BndCfgReg>(vaChip).ChipFamily;
                                 vaChip.Type = aphyApi.ReadReg<EfuseReg>(vaChip).ChipType;
                                 vaChip.Firmware = regApi.ReadAPhyFirmwareInfo(vaChip);
-                                (var deviceState, var hostState, var hostDeviceState) = aphyApi.Run<GetStatesCommand>().On(vaChip).Execute().States;
-                                // The tuple parts are assigned crosswise (device state to host
-                                // state and so on); keep this order in step with the same code in
-                                // the local detector.
-                                vaChip.APhyHostState = deviceState;
-                                vaChip.APhyHostDeviceState = hostState;
-                                vaChip.APhyDeviceState = hostDeviceState;
+                                (var hostState, var hostDeviceState, var deviceState) = aphyApi.Run<GetStatesCommand>().On(vaChip).Execute().States;
+                                vaChip.APhyHostState = hostState;
+                                vaChip.APhyHostDeviceState = hostDeviceState;
+                                vaChip.APhyDeviceState = deviceState;
                                 units.Add(new UnitInfo(vaChip));
                             }
                             catch (Exception e)
