@@ -65,7 +65,7 @@ namespace Privito.Regs
         /// <summary>
         /// Bits of fieldValue beyond Length are dropped.
         /// </summary>
-        public uint ApplyFieldValue(uint regValue, uint fieldValue) => ByteConverter.ApplyField(regValue, fieldValue, (uint)Offset, (uint)Length);
+        public uint ApplyFieldValue(uint regValue, uint fieldValue) => ByteConverter.ApplyField(regValue, fieldValue, Offset, Length);
 
         public uint ApplyFieldValueS(uint regValue, int fieldValue) => ApplyFieldValue(regValue, unchecked((uint)fieldValue));
 

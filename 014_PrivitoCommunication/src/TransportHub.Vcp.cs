@@ -26,7 +26,7 @@ namespace Privito.Communication
             switch (protocol)
             {
                 case ProtocolType.VcpOverRif:
-                    return CommunicationOptions.RifBackgroundThreadEnabled ? (ITransport)new VcpRifTransport(Interface) : new VcpRifLiteTransport(Interface);
+                    return CommunicationOptions.RifBackgroundThreadEnabled ? new VcpRifTransport(Interface) : new VcpRifLiteTransport(Interface);
                 case ProtocolType.VcpOverDbg:
                     return new VcpDbgTransport(GetRawTransport(ProtocolType.Dbg));
                 case ProtocolType.VcpOverI2c:

@@ -54,7 +54,7 @@ namespace Privito.Leaves
                 file.Name = root.Attribute("name")?.Value ?? System.IO.Path.GetFileNameWithoutExtension(ResolveMainPath(path ?? string.Empty));
                 file.Family = ParseFamily(file.Name);
                 file.Version = FirmwareVersion.TryParse(root.Attribute("version")?.Value, out var version) ? version : FirmwareVersion.Empty;
-                file.MaxFwVersion = FirmwareVersion.TryParse(root.Attribute("maxfwver")?.Value, out var max) ? max : (FirmwareVersion?)null;
+                file.MaxFwVersion = FirmwareVersion.TryParse(root.Attribute("maxfwver")?.Value, out var max) ? max : null;
             }
             catch (Exception ex)
             {

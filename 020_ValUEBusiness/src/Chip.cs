@@ -141,7 +141,7 @@ namespace ValUE.Business
 
         public ProtocolType Protocol => Port?.Protocol ?? default(ProtocolType);
 
-        public ITransport ActiveTransport => ((IChipConnection)this).GetActiveTransport();
+        public ITransport ActiveTransport => this.GetActiveTransport();
 
         public ITransport GetTransport(ProtocolType protocol) => Port.GetTransport(protocol);
 
@@ -550,7 +550,7 @@ namespace ValUE.Business
 
         IPortConnection IChipConnection.PortConnection => Port;
 
-        IntPtr IChipConnection.TransportHandle => ((IChipConnection)this).GetTransportHandle();
+        IntPtr IChipConnection.TransportHandle => this.GetTransportHandle();
 
         ChipIdentity IChip.UniqueId => UniqueChipId;
 

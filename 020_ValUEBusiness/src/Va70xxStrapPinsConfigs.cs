@@ -109,7 +109,7 @@ namespace ValUE.Business
                 var value = RegApi.ReadReg<Va7031ResetConfigurationBusOvd>(Chip);
                 var select = RegApi.ReadReg<Va7031ResetConfigurationBusSel>(Chip);
                 APhyGears = new[] { select.APhyGear != 0 ? (APhyLinkGearModeEnum?)value.APhyGear : null };
-                BootFromEeprom = select.BootFromEeprom != 0 ? value.BootFromEeprom != 0 : (bool?)null;
+                BootFromEeprom = select.BootFromEeprom != 0 ? value.BootFromEeprom != 0 : null;
             });
         }
 

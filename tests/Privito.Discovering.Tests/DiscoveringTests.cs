@@ -73,7 +73,7 @@ public class DiscoveringTests
     public void TypedRegisterFieldsAreReadFromItsValue()
     {
         // One definition per port: the case picks the address.
-        var port = RegDefs.CreateReg<PortConfigReg>(new ChipInfo { Family = ChipFamily.Va7031 }, (byte)2);
+        var port = RegDefs.CreateReg<PortConfigReg>(new ChipInfo { Family = ChipFamily.Va7031 }, 2);
         port.Value = 0x00004200;
         Assert.Equal(40964u, port.Address);
         Assert.Equal(2u, port.ConGearSelect);

@@ -31,13 +31,13 @@ namespace Privito.Vcp.Tests
         public byte[] Read()
         {
             var buffer = new byte[4096];
-            var count = read(_master, buffer, (IntPtr)buffer.Length);
+            var count = read(_master, buffer, buffer.Length);
             return count > 0 ? buffer.Take(count).ToArray() : Array.Empty<byte>();
         }
 
         public void Write(byte[] data)
         {
-            write(_master, data, (IntPtr)data.Length);
+            write(_master, data, data.Length);
         }
 
         public void Dispose()

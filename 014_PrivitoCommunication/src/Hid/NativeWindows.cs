@@ -110,13 +110,13 @@ namespace Privito.Native.Windows
         public static SP_DEVINFO_DATA? SetupDiEnumDeviceInfo(IntPtr deviceInfoSet, uint index)
         {
             var data = new SP_DEVINFO_DATA { cbSize = (uint)Marshal.SizeOf(typeof(SP_DEVINFO_DATA)) };
-            return SetupApiWrapper.SetupDiEnumDeviceInfo(deviceInfoSet, index, out data) ? data : (SP_DEVINFO_DATA?)null;
+            return SetupApiWrapper.SetupDiEnumDeviceInfo(deviceInfoSet, index, out data) ? data : null;
         }
 
         public static SP_DEVICE_INTERFACE_DATA? SetupDiEnumDeviceInterfaces(IntPtr deviceInfoSet, SP_DEVINFO_DATA devInfo, Guid interfaceClassGuid, uint index)
         {
             var data = new SP_DEVICE_INTERFACE_DATA { cbSize = (uint)Marshal.SizeOf(typeof(SP_DEVICE_INTERFACE_DATA)) };
-            return SetupApiWrapper.SetupDiEnumDeviceInterfaces(deviceInfoSet, in devInfo, in interfaceClassGuid, index, out data) ? data : (SP_DEVICE_INTERFACE_DATA?)null;
+            return SetupApiWrapper.SetupDiEnumDeviceInterfaces(deviceInfoSet, in devInfo, in interfaceClassGuid, index, out data) ? data : null;
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace Privito.Native.Windows
         public static HIDD_ATTRIBUTES? HidD_GetAttributes(IntPtr handle)
         {
             var attributes = new HIDD_ATTRIBUTES { Size = (uint)Marshal.SizeOf(typeof(HIDD_ATTRIBUTES)) };
-            return HidWrapper.HidD_GetAttributes(handle, out attributes) ? attributes : (HIDD_ATTRIBUTES?)null;
+            return HidWrapper.HidD_GetAttributes(handle, out attributes) ? attributes : null;
         }
 
         /// <summary>

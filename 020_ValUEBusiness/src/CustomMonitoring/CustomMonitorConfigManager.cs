@@ -132,10 +132,10 @@ namespace ValUE.Business.CustomMonitoring
         private static bool Bool(XElement e, string name, bool @default = false) => (bool?)e.Attribute(name) ?? @default;
 
         private static double? Double(XElement e, string name) =>
-            e.Attribute(name) is XAttribute a ? double.Parse(a.Value, CultureInfo.InvariantCulture) : (double?)null;
+            e.Attribute(name) is XAttribute a ? double.Parse(a.Value, CultureInfo.InvariantCulture) : null;
 
         private static ulong? Hex(XElement e, string name) =>
-            e.Attribute(name) is XAttribute a ? Convert.ToUInt64(a.Value.Trim(), a.Value.Trim().StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? 16 : 10) : (ulong?)null;
+            e.Attribute(name) is XAttribute a ? Convert.ToUInt64(a.Value.Trim(), a.Value.Trim().StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? 16 : 10) : null;
 
         private static byte[] Bytes(XElement e, string name) =>
             e.Attribute(name) is XAttribute a ? Convert.FromHexString(a.Value.Replace(" ", string.Empty)) : null;

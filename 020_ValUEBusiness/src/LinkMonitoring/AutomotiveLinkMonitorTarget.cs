@@ -63,9 +63,9 @@ namespace ValUE.Business.LinkMonitoring
 
             foreach (var counter in _counters)
             {
-                counter.TransmittedPackets = (uint)counter.PTypes.Sum(x => (long)tx.GetPacketsCount(x));
-                counter.ReceivedPackeets = (uint)counter.PTypes.Sum(x => (long)rx.GetPacketsCount(x));
-                counter.ErrorPackets = (uint)counter.PTypes.Sum(x => (long)error.GetPacketsCount(x));
+                counter.TransmittedPackets = (uint)counter.PTypes.Sum(x => tx.GetPacketsCount(x));
+                counter.ReceivedPackeets = (uint)counter.PTypes.Sum(x => rx.GetPacketsCount(x));
+                counter.ErrorPackets = (uint)counter.PTypes.Sum(x => error.GetPacketsCount(x));
             }
 
             return new LinkMonitorSample

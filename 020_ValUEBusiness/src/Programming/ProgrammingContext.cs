@@ -237,7 +237,7 @@ namespace ValUE.Business.Programming
                 if (_options.HasFlag(ProgrammerOptions.Verify))
                     operations.Add(new VerifyOperation(_chip, image, _config));
                 if (_options.HasFlag(ProgrammerOptions.Load))
-                    operations.Add(image is UptImage upt ? (ProgrammingOperation)new ConfigureOperation(_chip, upt) : new LoadOperation(_chip, image, _config));
+                    operations.Add(image is UptImage upt ? new ConfigureOperation(_chip, upt) : new LoadOperation(_chip, image, _config));
             }
 
             if (_options.HasFlag(ProgrammerOptions.Reset))

@@ -65,7 +65,7 @@ namespace ValUE.Business.Upt
         /// <summary>
         /// The index of an indexed leaf (first parameter byte); null otherwise.
         /// </summary>
-        public byte? Index => Definition.HasIndex && ParameterValue.Length > 0 ? ParameterValue[0] : (byte?)null;
+        public byte? Index => Definition.HasIndex && ParameterValue.Length > 0 ? ParameterValue[0] : null;
 
         /// <summary>
         /// Records are written in address order, indexed leaves by index.
