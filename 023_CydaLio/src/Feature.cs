@@ -95,7 +95,7 @@ namespace CydaLio
                     }
                     else
                     {
-                        ServerUtils.StartServer(ServerUtils.DefaultPath, "tcp://127.0.0.1:11000");
+                        ServerUtils.StartServer(ServerUtils.DefaultPath, ServerAddress.DEFAULT_ADDRESS_TCP);
                     }
                 }
             }

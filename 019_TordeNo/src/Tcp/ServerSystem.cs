@@ -228,7 +228,6 @@ namespace TordeNo.Tcp
                 {
                     requestProcessingTimer.Start();
 
-                    const string endMarker = "<EOM>";
                     var receivedBuffer = new byte[1024];
                     var requestBuilder = new StringBuilder();
 
@@ -250,10 +249,10 @@ namespace TordeNo.Tcp
                             throw new Exception($"Connection '{client.Address}' closed while receiving request");
                         }
 
-                        var searchFrom = Math.Max(0, requestBuilder.Length - endMarker.Length + 1);
+                        var searchFrom = Math.Max(0, requestBuilder.Length - ServerCommandContainer.END_OF_MESSAGE.Length + 1);
                         requestBuilder.Append(Encoding.UTF8.GetString(receivedBuffer, 0, bytesReceived));
 
-                        if (requestBuilder.ToString(searchFrom, requestBuilder.Length - searchFrom).IndexOf(endMarker) <= -1)
+                        if (requestBuilder.ToString(searchFrom, requestBuilder.Length - searchFrom).IndexOf(ServerCommandContainer.END_OF_MESSAGE) <= -1)
                         {
                             continue;
                         }
