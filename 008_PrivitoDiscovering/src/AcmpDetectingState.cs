@@ -148,7 +148,7 @@ namespace Privito.Discovering
                 chip.Type = efuse.ChipType;
                 chip.Revision = efuse.Revision;
                 chip.Firmware = api.ReadAPhyFirmwareInfo(chip);
-                chip.APhyDeviceState = (DeviceStateEnum)api.ReadReg(chip, 0x80000F0C);
+                chip.APhyDeviceState = (DeviceStateEnum)api.ReadReg(chip, (uint)RegAddresses.SOFTWARE_REG_0_VA70XX);
             }
             catch (Exception exception)
             {

@@ -63,7 +63,7 @@ namespace Privito.Discovering
                             remoteChip.Type = efuse.ChipType;
                             remoteChip.Revision = efuse.Revision;
                             remoteChip.Firmware = regApi.ReadAPhyFirmwareInfo(remoteChip);
-                            remoteChip.APhyDeviceState = (DeviceStateEnum)(byte)api.ReadReg(remoteChip, 0x80000F0Cu);
+                            remoteChip.APhyDeviceState = (DeviceStateEnum)(byte)api.ReadReg(remoteChip, (uint)RegAddresses.SOFTWARE_REG_0_VA70XX);
                             // The unit is added only after every read has succeeded, so no
                             // half-filled chip reaches port or link resolution.
                             units.Add(new UnitInfo(remoteChip));

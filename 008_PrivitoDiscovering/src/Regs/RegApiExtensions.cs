@@ -25,7 +25,7 @@ namespace Privito.Discovering.Regs
             data = data.Concat(ByteConverter.GetBytes(firmwareInfoExReg.Value)).ToArray();
 
             // Only the low byte of this register is compared with the device state.
-            byte deviceState = (byte)api.ReadReg(chip, 0x80000F0C);
+            byte deviceState = (byte)api.ReadReg(chip, (uint)RegAddresses.SOFTWARE_REG_0_VA70XX);
             bool isSwProtocol = deviceState == (byte)DeviceStateEnum.AppRun;
 
             var va70xxSoftwareReg8 = api.ReadReg<Va70xxSoftwareReg8>(chip);
