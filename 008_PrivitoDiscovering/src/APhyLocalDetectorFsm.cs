@@ -108,10 +108,10 @@ namespace Privito.Discovering
             chip.Family = api.ReadReg<BndCfgReg>(chip, UseRetry).ChipFamily;
             chip.Type = api.ReadReg<EfuseReg>(chip).ChipType;
             chip.Firmware = regApi.ReadAPhyFirmwareInfo(chip);
-            (var deviceState, var hostState, var hostDeviceState) = api.Run<GetStatesCommand>().On(chip).Execute().States;
-            chip.APhyHostState = deviceState;
-            chip.APhyHostDeviceState = hostState;
-            chip.APhyDeviceState = hostDeviceState;
+            (var hostState, var hostDeviceState, var deviceState) = api.Run<GetStatesCommand>().On(chip).Execute().States;
+            chip.APhyHostState = hostState;
+            chip.APhyHostDeviceState = hostDeviceState;
+            chip.APhyDeviceState = deviceState;
             return chip;
         }
     }
