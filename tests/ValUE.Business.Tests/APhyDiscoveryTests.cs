@@ -12,7 +12,7 @@ namespace ValUE.Business.Tests
     /// </summary>
     public class APhyDiscoveryTests
     {
-        private static void Discover(IDiscoverable item)
+        internal static void Discover(IDiscoverable item)
         {
             item.Discover();
             foreach (var child in item.Children)

@@ -19,13 +19,6 @@ namespace ValUE.Business.Tests
     /// </summary>
     public class APhyMonitoringTests
     {
-        private static void Discover(IDiscoverable item)
-        {
-            item.Discover();
-            foreach (var child in item.Children)
-                Discover(child);
-        }
-
         [Fact]
         public void DataMonitorSamplesTheVa7044RxCounters()
         {
@@ -46,7 +39,7 @@ namespace ValUE.Business.Tests
                 {
                     Container = LocalPortHost.Instance,
                 };
-                Discover(port);
+                APhyDiscoveryTests.Discover(port);
                 chip = port.Network.Chips.Single();
                 // Stopping the A-PHY jobs and starting them again leaves the sync running.
                 port.StopAPhyJobs();
