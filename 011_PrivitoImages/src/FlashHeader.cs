@@ -189,12 +189,12 @@ namespace Privito.Images
             return result;
         }
 
-        public void Deserialize(ImageStorage image)
+        public void Deserialize(ImageStorage image, uint magic = MagicNumberDefault)
         {
             var reader = new ImageReader(image);
 
             MagicNumber = reader.ReadUInt32();
-            if (MagicNumber != MagicNumberDefault)
+            if (MagicNumber != magic)
             {
                 throw new ImageParsingError("Flash header is not detected.");
             }

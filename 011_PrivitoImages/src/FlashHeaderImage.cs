@@ -10,12 +10,12 @@ namespace Privito.Images
         public FlashHeader Header { get; }
 
         /// <summary>
-        /// The magic argument is not used; Deserialize always requires the default magic number.
+        /// Deserialize requires the header to start with the given magic number.
         /// </summary>
         public FlashHeaderImage(ImageStorage storage, uint magic = FlashHeader.MagicNumberDefault) : base(storage, ParseFamily(storage))
         {
             Header = new FlashHeader();
-            Header.Deserialize(storage);
+            Header.Deserialize(storage, magic);
         }
         
         public override BankType BankType => BankType.Header;

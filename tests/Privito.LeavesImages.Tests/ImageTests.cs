@@ -41,6 +41,16 @@ public class ImageTests
     }
 
     [Fact]
+    public void FlashHeaderWithCustomMagicIsBuiltAndReadBack()
+    {
+        var banks = new[] { new FlashHeaderBankInfo(ChipFamily.VS6320, BankType.ApplicationFw, 0, 0x1000, 0x1000) };
+        var header = FlashHeaderImage.Create(0x12345678, 3, 0x200, banks, new ActiveHeader(1, new uint[] { 1 }));
+
+        Assert.Equal(0x12345678u, header.MagicNumber);
+        Assert.Equal(1u, header.BanksCount);
+    }
+
+    [Fact]
     public void BuiltInFlashLayoutsLoad()
     {
         Assert.Contains(DescriptorStorage.GetDescriptors("APhy"), x => x.HeaderFamily == ChipFamily.VA7044);
