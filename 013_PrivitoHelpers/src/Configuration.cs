@@ -28,9 +28,8 @@ namespace Privito.Helpers {
         if(!_instances.ContainsKey(scope)){
           _instances[scope] = new Configuration(scope);
         }
+        return _instances[scope];
       }
-      // The read happens outside the lock. Entries are never removed, so the key is present.
-      return _instances[scope];
     }
   }
 }
