@@ -24,8 +24,7 @@ namespace Privito.Abstractions
         }
 
         /// <summary>
-        /// Code 2 has no mapping here and throws, the same as any code above 4. The codes are not
-        /// contiguous.
+        /// Codes are the enum's own values 0 to 3; any code above 3 throws.
         /// </summary>
         public static HdcpActualProtocolType FromByte(byte code)
         {
@@ -35,9 +34,9 @@ namespace Privito.Abstractions
                     return HdcpActualProtocolType.HDCP_TYPE_NONE;
                 case 1:
                     return HdcpActualProtocolType.HDCP_TYPE_22T;
-                case 3:
+                case 2:
                     return HdcpActualProtocolType.HDCP_TYPE_14H;
-                case 4:
+                case 3:
                     return HdcpActualProtocolType.HDCP_TYPE_22H;
                 default:
                     // Throws a plain Exception, not InvalidOperationException, so callers that

@@ -85,5 +85,12 @@ namespace Privito.Abstractions.Tests
             Assert.Equal(0x10000u, bank.SizeB);
             Assert.Equal((ushort)0x92, ProductCodes.GetFamilyCode(ChipFamily.IsaacBig));
         }
+
+        [Fact]
+        public void HdcpActualProtocolCodesAreTheEnumValues()
+        {
+            Assert.Equal(HdcpActualProtocolType.HDCP_TYPE_14H, HdcpActualProtocolTypeExtension.FromByte(2));
+            Assert.Equal(HdcpActualProtocolType.HDCP_TYPE_22H, HdcpActualProtocolTypeExtension.FromByte(3));
+        }
     }
 }
