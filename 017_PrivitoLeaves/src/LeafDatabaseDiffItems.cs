@@ -77,7 +77,7 @@ namespace Privito.Leaves
                 new Tuple<string, string>("ForceFullSize", l.ForceFullSize.ToString()),
                 new Tuple<string, string>("Parameter Size", l.ParameterSize.ToString()),
                 new Tuple<string, string>("Parameter Default Value", l.ParameterDefValue),
-                new Tuple<string, string>("Parameter Index Size", l.ParameterDefValue),
+                new Tuple<string, string>("Parameter Index Size", l.ParameterIndexSize.ToString()),
                 new Tuple<string, string>("Index", l.Index.ToString()),
                 new Tuple<string, string>("AllowMultiple", l.AllowMultiple.ToString()),
                 new Tuple<string, string>("BU", l.BU.ToString()),

@@ -54,11 +54,13 @@ public class LeafDatabaseTests
     public void DiffListsAddedRemovedAndChangedLeaves()
     {
         var baseDb = new LeafDatabase(Parse(Database("1.0.0", Leaf("0.1.3.0", "A"), Leaf("0.1.3.1", "B"), Leaf("0.1.3.3", "D"))));
-        var workDb = new LeafDatabase(Parse(Database("1.1.0", Leaf("0.1.3.0", "A", size: 8), Leaf("0.1.3.2", "C"), Leaf("0.1.3.3", "D"))));
+        var workDb = new LeafDatabase(Parse(Database("1.1.0", Leaf("0.1.3.0", "A", size: 8),
+            Leaf("0.1.3.2", "C", extra: "<Parameter><Size>2</Size><Default>7</Default><IndexSize>1</IndexSize></Parameter>"), Leaf("0.1.3.3", "D"))));
 
         var diff = LeafDatabaseDiff.GetDiff(baseDb, workDb);
 
         Assert.Equal("0.1.3.2", diff.Additions.Single().Address.ToString());
+        Assert.Contains("Parameter Index Size: 1" + Environment.NewLine, diff.Additions.Single().Change);
         Assert.Equal("0.1.3.1", diff.Removals.Single().Address.ToString());
         var update = diff.Updates.Single();
         Assert.Equal("0.1.3.0", update.Address.ToString());
