@@ -1,7 +1,9 @@
 using Privito.Common;
 using Privito.Common.Bytes;
+using Privito.Leaves.Fields;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace Privito.Leaves {
@@ -91,6 +93,14 @@ namespace Privito.Leaves {
                 }
                 sb.Append(" }");
                 itemSeparator = ", ";
+            }
+            // A full-length collection always spans Length item slots; the unused slots are skipped.
+            if(def.ForceFullLength && itemsCount < def.Length) {
+                var padding = (int)(FieldNodeDefinition.CalculateFieldSize(def.Nodes.OfType<FieldNodeDefinition>()) * (def.Length - itemsCount));
+                if(!br.CanReadBytes(padding)) {
+                    return false;
+                }
+                br.ReadBytes(padding);
             }
             sb.Append("]");
             return true;

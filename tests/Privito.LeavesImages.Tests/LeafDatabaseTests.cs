@@ -84,6 +84,15 @@ public class LeafDatabaseTests
     }
 
     [Fact]
+    public void FullLengthCollectionSkipsItsUnusedSlots()
+    {
+        var fields = new FieldsDefinition(XElement.Parse("<Fields><Collection><CollectionName>L</CollectionName><Length>3</Length>" +
+            "<ForceFullLength>true</ForceFullLength><Fields><Field><FieldName>X</FieldName><Type>Integer</Type><Size>1</Size></Field></Fields></Collection>" +
+            "<Field><FieldName>Y</FieldName><Type>Integer</Type><Size>1</Size></Field></Fields>"));
+        Assert.Equal("{ \"L\":[{ \"X\":7 }], \"Y\":9 }", fields.FormatValue(new byte[] { 1, 7, 0, 0, 9 }));
+    }
+
+    [Fact]
     public void ValidationReportsBrokenFiles()
     {
         // Schema: a permission outside None/RO/WO/RW is fatal, so the database gives no leaves.
