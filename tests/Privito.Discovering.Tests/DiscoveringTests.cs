@@ -6,7 +6,9 @@ using Privito.Common.Bytes;
 using Privito.Communication;
 using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
+using Privito.DeviceTree.Dts;
 using Privito.Discovering;
+using Privito.Discovering.APhy;
 using Privito.Discovering.APhyApp;
 using Privito.Discovering.Hif;
 using Privito.Discovering.Regs;
@@ -108,4 +110,29 @@ public class DiscoveringTests
         Assert.Equal(new MacAddress(new byte[] { 0x00, 0x15, 0x5D, 0x01, 0x02, 0x03 }), device.Mac);
         Assert.Equal((ushort)0x0101, device.SubsystemId);
     }
+
+    [Fact]
+    public void APhyI2cBusIsTheAliasOfThe7044sBus()
+    {
+        var dt = DtsParser.Parse2(@"/dts-v1/;
+
+/ {
+    aliases {
+        i2c0 = ""/i2c@1000"";
+        i2c1 = ""/i2c@2000"";
+    };
+    i2c@1000 {
+    };
+    i2c@2000 {
+        va7044@28 {
+            aphyports {
+            };
+        };
+    };
+};
+");
+
+        Assert.Equal(new byte[] { 1 }, dt.GetI2cBuses());
+    }
+
 }

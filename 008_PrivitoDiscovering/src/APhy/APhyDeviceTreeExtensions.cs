@@ -110,12 +110,12 @@ namespace Privito.Discovering.APhy
         }
 
         /// <summary>
-        /// Gets the i2c bus whose alias points to the 70xx i2c root node.
+        /// Gets the i2c bus whose alias points to the bus node that holds the 7044.
         /// </summary>
         /// <param name="dt"></param>
         public static byte[] GetI2cBuses(this IDeviceTree dt)
         {
-            var rootNode = dt.GetVa70xxI2cRootNode();
+            var va7044 = dt.FindVa70xxNode(Va70xxDeviceIdEnum.Va7044_Id);
 
             var aliases = dt.Root.Node("aliases");
             if (aliases == null)
@@ -127,10 +127,9 @@ namespace Privito.Discovering.APhy
             {
                 Logs.Default.Info($"{x.Name}:{x.ValueAsString}");
 
-                // Unlike the device tree class, this matches any alias whose value merely contains
-                // the root node name, so with the root itself the check is weak; the first match
-                // wins.
-                if (x.Name.StartsWith("i2c") && uint.TryParse(x.Name.Replace("i2c", string.Empty), out uint i2cId) && x.ValueAsString.Contains(rootNode.Name))
+                // Like the device tree class, the alias value must equal the full path of the
+                // 7044's parent bus node; without a 7044 no alias matches.
+                if (x.Name.StartsWith("i2c") && uint.TryParse(x.Name.Replace("i2c", string.Empty), out uint i2cId) && x.ValueAsString == va7044?.Parent.FullPath())
                 {
                     return new byte[] { (byte)i2cId };
                 }
