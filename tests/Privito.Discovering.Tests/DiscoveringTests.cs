@@ -135,4 +135,24 @@ public class DiscoveringTests
         Assert.Equal(new byte[] { 1 }, dt.GetI2cBuses());
     }
 
+    [Fact]
+    public void FixedBankListNamesEachFullBankByItsNumber()
+    {
+        // Sizes, then firmware records: degraded (bank 4), healthy (bank 3), UPT, application.
+        var data = new[] { 16u * 1024, 32u * 1024, 0u, 0u }.SelectMany(x => ByteConverter.GetBytes(x))
+            .Concat(new byte[] { 0x80, 0x06, 4, 0, 0, 0, 4, 0 })
+            .Concat(new byte[] { 0x80, 0x02, 3, 0, 0, 0, 3, 0 })
+            .Concat(new byte[16]).ToArray();
+        var banks = new BanksInfoFixedLeaf { Data = data }.Banks.ToArray();
+
+        var healthy = Assert.Single(banks, x => x.Number == 3);
+        Assert.Equal(BankType.FullHealthy, healthy.Type);
+        Assert.Equal(32u, healthy.UsedSpaceKB);
+        Assert.Equal(3, healthy.Firmware.Version.Major);
+        var degraded = Assert.Single(banks, x => x.Number == 4);
+        Assert.Equal(BankType.FullDegraded, degraded.Type);
+        Assert.Equal(16u, degraded.UsedSpaceKB);
+        Assert.Equal(4, degraded.Firmware.Version.Major);
+    }
+
 }

@@ -116,24 +116,24 @@ namespace Privito.Discovering.Hif
                         Firmware = uptFirmware
                     };
                 }
-                // The second size and firmware record are reported as bank 3, FullDegraded.
+                // The second size and firmware record are reported as bank 3, FullHealthy.
                 if (fullHFirmware.Version.Major > 0)
                 {
                     yield return new BankInfo
                     {
                         Number = 3,
-                        Type = BankType.FullDegraded,
+                        Type = BankType.FullHealthy,
                         UsedSpaceKB = fullHSize,
                         Firmware = fullHFirmware
                     };
                 }
-                // The first size and firmware record are reported as bank 4, FullHealthy.
+                // The first size and firmware record are reported as bank 4, FullDegraded.
                 if (fullDFirmware.Version.Major > 0)
                 {
                     yield return new BankInfo
                     {
                         Number = 4,
-                        Type = BankType.FullHealthy,
+                        Type = BankType.FullDegraded,
                         UsedSpaceKB = fullDSize,
                         Firmware = fullDFirmware
                     };
