@@ -175,6 +175,7 @@ namespace Privito.Discovering
             catch (Exception e)
             {
                 DiscoveryLog.Warn(new DiscoveryLogMessage("Discovering chain failed."), e);
+                chain = null;
             }
 
             return chain;

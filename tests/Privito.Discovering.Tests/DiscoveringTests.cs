@@ -6,6 +6,8 @@ using Privito.Common.Bytes;
 using Privito.Communication;
 using Privito.Communication.APhy;
 using Privito.Communication.APhyApp;
+using Privito.Communication.Hif;
+using Privito.Communication.Vcp;
 using Privito.DeviceTree.Dts;
 using Privito.Discovering;
 using Privito.Discovering.APhy;
@@ -34,6 +36,36 @@ public class DiscoveringTests
             Requests.Add((request, context));
             return Replies.Dequeue();
         }
+    }
+
+    /// <summary>
+    /// Plays a chip on a HID port: answers each HIF request of a VCP frame from its leaf values.
+    /// </summary>
+    private class LeafPort : IInterface, IPortConnection
+    {
+        private readonly Queue<byte[]> _replies = new Queue<byte[]>();
+
+        public Dictionary<uint, byte[]> Leaves { get; } = new();
+
+        public PortName Definition { get; } = new HidPortName("HID:leaves");
+        public InterfaceType Type => InterfaceType.Hid;
+        public string Name => Definition.ToString();
+        public string Alias => Name;
+        public IInterface Interface => this;
+        public ProtocolType Protocol => ProtocolType.VcpOverHid;
+        public TransportHub Transports => TransportHub.GetOrCreate(this);
+
+        public void Send(byte[] buffer, TransportContext context)
+        {
+            var frame = new VcpFrame(buffer);
+            var replies = frame.Tlvs.Select(x => new HifPacket(x.Bytes)).Select(x => HifPacket.Create(x.CommandType, x.LeafAddress, x.LeafSize,
+                x.CommandType == HifCommandType.Set ? null : Leaves[x.LeafAddress].Concat(new byte[x.LeafSize]).Take(x.LeafSize).ToArray(), HifReturnCode.CommandReady));
+            _replies.Enqueue(new VcpFrame(frame.Header, replies.ToArray()).Bytes);
+        }
+
+        public byte[] Receive(TransportContext context) => _replies.Dequeue();
+
+        public void Close() { }
     }
 
     private static byte[] Words(int first, int count) =>
@@ -155,4 +187,20 @@ public class DiscoveringTests
         Assert.Equal(4, degraded.Firmware.Version.Major);
     }
 
+    [Fact]
+    public void ChainWithDuplicatedUnitAddressesIsNotTakenAsTheNetwork()
+    {
+        var firmware = new byte[] { ProductCodes.GetChipCode(ChipType.VS6320), 0x02, 2, 0, 0, 0, 1, 0 };
+        var port = new LeafPort();
+        port.Leaves[LeafAddresses.VersionID] = firmware;
+        port.Leaves[LeafAddresses.EntityData] = new byte[] { 0, 0, 0, firmware[0] };
+        port.Leaves[LeafAddresses.UniqueChipId] = new byte[] { 1, 2, 3, 4, 5, 6 };
+        // Two units, local and remote, both at subsystem 1.
+        port.Leaves[LeafAddresses.Chain] = new byte[] { 2, 0, 1, 0, 0, 0, 1, 1, 0 };
+        var local = new ChipInfo { Address = VcpNetworkAddress.Local, Family = ChipFamily.VS6320, Type = ChipType.VS6320, Firmware = FirmwareInfo.Parse(firmware) };
+
+        var network = new HdbtNetworkDetector(port, null, new LocalInfo(ProtocolType.VcpOverHid, local)).Detect();
+
+        Assert.Same(local, Assert.Single(network.Chips));
+    }
 }
