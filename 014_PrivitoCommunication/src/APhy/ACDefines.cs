@@ -850,12 +850,12 @@ namespace Privito.Communication.APhy
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 6)]
         public ushort[] numOfSer;
         /// <summary>
-        /// ByValArray with SizeConst 6 applies to the outer array only, and a jagged array of
-        /// HostApplication arrays cannot be laid out inline by the default marshaller, so this
-        /// field cannot be marshalled as it stands.
+        /// The 6 cluster slots' apps inline, cluster by cluster, APHY_PORT_MAX (4) serializer apps
+        /// per cluster, one per A-PHY port; App(cluster, serializer) reads one.
         /// </summary>
-        [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 6)]
-        public HostApplication[][] apps;
+        [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 6 * (int)APhyPortEnum.APHY_PORT_MAX)]
+        public HostApplication[] apps;
+        public HostApplication App(int cluster, int serializer) => apps[cluster * (int)APhyPortEnum.APHY_PORT_MAX + serializer];
     }
 
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
