@@ -64,7 +64,7 @@ namespace Privito.Communication.APhyApp
             LogRequest(id, request);
             // The awaiter is registered before the request is pending, so events caused by this
             // command cannot arrive before the awaiter is listening.
-            if (context.Options.APhy.EventAwaiter != null) _awaiters.AddLast(new WeakReference<APhyEventAwaiter>(context.Options.APhy.EventAwaiter));
+            if (context.Options.APhy.EventAwaiter != null) lock (_awaiters) _awaiters.AddLast(new WeakReference<APhyEventAwaiter>(context.Options.APhy.EventAwaiter));
             var pending = PendRequest(request, context);
             // The extra 10000 ms lets the worker report its own TransportTimeoutException first;
             // this wait only guards against a worker that has stopped looping.
@@ -228,36 +228,39 @@ namespace Privito.Communication.APhyApp
                                 while (_events.Count > EventBufferLimit)
                                     _events.RemoveFirst();
                             }
-                            // The worker walks the awaiter list while Exchange may append to it;
-                            // the next node is read first so that removing the current node does
-                            // not end the walk.
-                            var awaiter = _awaiters.First;
-                            while (awaiter != null)
+                            // The worker walks the awaiter list under its lock, which Exchange
+                            // takes to append; the next node is read first so that removing the
+                            // current node does not end the walk.
+                            lock (_awaiters)
                             {
-                                var nextAwaiter = awaiter.Next;
-                                if (awaiter.Value.TryGetTarget(out var target))
+                                var awaiter = _awaiters.First;
+                                while (awaiter != null)
                                 {
-                                    // The first event the filter accepts completes the awaiter and
-                                    // removes it; every event before that is collected in
-                                    // AllEvents. An awaiter with no filter only collects events.
-                                    if (target.Filter?.Invoke(message) == true)
+                                    var nextAwaiter = awaiter.Next;
+                                    if (awaiter.Value.TryGetTarget(out var target))
                                     {
-                                        _awaiters.Remove(awaiter);
-                                        target.Event = message;
-                                        target.Done.Set();
+                                        // The first event the filter accepts completes the awaiter and
+                                        // removes it; every event before that is collected in
+                                        // AllEvents. An awaiter with no filter only collects events.
+                                        if (target.Filter?.Invoke(message) == true)
+                                        {
+                                            _awaiters.Remove(awaiter);
+                                            target.Event = message;
+                                            target.Done.Set();
+                                        }
+                                        else
+                                        {
+                                            target.AllEvents.Add(message);
+                                        }
                                     }
                                     else
                                     {
-                                        target.AllEvents.Add(message);
+                                        // The awaiter was collected by the GC, so its weak entry is
+                                        // dropped.
+                                        _awaiters.Remove(awaiter);
                                     }
+                                    awaiter = nextAwaiter;
                                 }
-                                else
-                                {
-                                    // The awaiter was collected by the GC, so its weak entry is
-                                    // dropped.
-                                    _awaiters.Remove(awaiter);
-                                }
-                                awaiter = nextAwaiter;
                             }
                         }
                         else
