@@ -297,9 +297,8 @@ namespace Privito.Communication.APhyApp
         }
 
         /// <summary>
-        /// Returns buffered events strictly newer than timestamp, oldest first. Only the tail is
-        /// read under the lock; walking backwards from it relies on nodes keeping their Previous
-        /// links.
+        /// Returns buffered events strictly newer than timestamp, oldest first. The walk back from
+        /// the tail runs under the lock, since the worker drops the oldest nodes as it adds events.
         /// </summary>
         public APhyAppEventMessage[] GetEvents(DateTime timestamp)
         {
@@ -308,11 +307,11 @@ namespace Privito.Communication.APhyApp
             lock (_events)
             {
                 newest = _events.Last;
-            }
-            while (newest != null && newest.Value.Timestamp > timestamp)
-            {
-                events.Add(newest.Value);
-                newest = newest.Previous;
+                while (newest != null && newest.Value.Timestamp > timestamp)
+                {
+                    events.Add(newest.Value);
+                    newest = newest.Previous;
+                }
             }
             events.Reverse();
             return events.ToArray();
