@@ -30,8 +30,12 @@ namespace Privito.Communication.Ethernet.Native
         [DllImport(LIB)]
         unsafe public static extern int pcap_sendpacket(IntPtr device, IntPtr data, int len);
 
-        [DllImport(LIB, CharSet = CharSet.Ansi)]
-        public static extern string pcap_next(IntPtr device, ref IntPtr pkt_header);
+        /// <summary>
+        /// Returns the library's packet buffer, caplen bytes long; pkt_header points to a header
+        /// struct the caller provides for the library to fill.
+        /// </summary>
+        [DllImport(LIB)]
+        public static extern IntPtr pcap_next(IntPtr device, IntPtr pkt_header);
 
         [DllImport(LIB)]
         public static extern int pcap_next_ex(IntPtr device, ref IntPtr pkt_header, ref IntPtr pkt_data);
