@@ -46,8 +46,11 @@ namespace Privito.Communication.Ethernet.Native
         [DllImport(LIB)]
         public static extern int pcap_activate(IntPtr p);
 
-        [DllImport(LIB, CharSet = CharSet.Ansi)]
-        public static extern string pcap_geterr(IntPtr handle);
+        /// <summary>
+        /// The text stays owned by the library; read it with Marshal.PtrToStringAnsi.
+        /// </summary>
+        [DllImport(LIB)]
+        public static extern IntPtr pcap_geterr(IntPtr handle);
 
         [DllImport(LIB)]
         public static extern int pcap_datalink(IntPtr handle);
