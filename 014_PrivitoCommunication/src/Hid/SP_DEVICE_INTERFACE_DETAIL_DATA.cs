@@ -9,5 +9,6 @@ namespace Privito.Communication.Hid;
 public struct SP_DEVICE_INTERFACE_DETAIL_DATA
 {
     public uint cbSize;
+    [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
     public string DevicePath;
 }

@@ -30,7 +30,7 @@ public static class SetupApiWrapper
     /// Overload that fills a managed detail struct and also returns the device info.
     /// </summary>
     [DllImport("setupapi.dll", CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-    public static extern bool SetupDiGetDeviceInterfaceDetail(nint hDevInfo, in SP_DEVICE_INTERFACE_DATA deviceInterfaceData, [In][Out] SP_DEVICE_INTERFACE_DETAIL_DATA deviceInterfaceDetailData, uint deviceInterfaceDetailDataSize, out uint requiredSize, out SP_DEVINFO_DATA deviceInfoData);
+    public static extern bool SetupDiGetDeviceInterfaceDetail(nint hDevInfo, in SP_DEVICE_INTERFACE_DATA deviceInterfaceData, ref SP_DEVICE_INTERFACE_DETAIL_DATA deviceInterfaceDetailData, uint deviceInterfaceDetailDataSize, out uint requiredSize, out SP_DEVINFO_DATA deviceInfoData);
 
     /// <summary>
     /// Overload for the sizing call: pass a zero buffer to receive requiredSize, then allocate and
