@@ -851,11 +851,10 @@ namespace Privito.Communication.APhy
         public ushort[] numOfSer;
         /// <summary>
         /// The 6 cluster slots' apps inline, cluster by cluster, APHY_PORT_MAX (4) serializer apps
-        /// per cluster, one per A-PHY port; App(cluster, serializer) reads one.
+        /// per cluster, one per A-PHY port.
         /// </summary>
         [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 6 * (int)APhyPortEnum.APHY_PORT_MAX)]
         public HostApplication[] apps;
-        public HostApplication App(int cluster, int serializer) => apps[cluster * (int)APhyPortEnum.APHY_PORT_MAX + serializer];
     }
 
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
