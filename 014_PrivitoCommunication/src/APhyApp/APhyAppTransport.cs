@@ -64,7 +64,7 @@ namespace Privito.Communication.APhyApp
             LogRequest(id, request);
             // The awaiter is registered before the request is pending, so events caused by this
             // command cannot arrive before the awaiter is listening.
-            if (context.Options.APhy.EventAwaiter != null) _awaiters.AddLast(new WeakReference<APhyEventAwaiter>(context.Options.APhy.EventAwaiter));
+            if (context.Options.APhy.EventAwaiter != null) lock (_awaiters) _awaiters.AddLast(new WeakReference<APhyEventAwaiter>(context.Options.APhy.EventAwaiter));
             var pending = PendRequest(request, context);
             // The extra 10000 ms lets the worker report its own TransportTimeoutException first;
             // this wait only guards against a worker that has stopped looping.
@@ -228,36 +228,39 @@ namespace Privito.Communication.APhyApp
                                 while (_events.Count > EventBufferLimit)
                                     _events.RemoveFirst();
                             }
-                            // The worker walks the awaiter list while Exchange may append to it;
-                            // the next node is read first so that removing the current node does
-                            // not end the walk.
-                            var awaiter = _awaiters.First;
-                            while (awaiter != null)
+                            // The worker walks the awaiter list under its lock, which Exchange
+                            // takes to append; the next node is read first so that removing the
+                            // current node does not end the walk.
+                            lock (_awaiters)
                             {
-                                var nextAwaiter = awaiter.Next;
-                                if (awaiter.Value.TryGetTarget(out var target))
+                                var awaiter = _awaiters.First;
+                                while (awaiter != null)
                                 {
-                                    // The first event the filter accepts completes the awaiter and
-                                    // removes it; every event before that is collected in
-                                    // AllEvents. An awaiter with no filter only collects events.
-                                    if (target.Filter?.Invoke(message) == true)
+                                    var nextAwaiter = awaiter.Next;
+                                    if (awaiter.Value.TryGetTarget(out var target))
                                     {
-                                        _awaiters.Remove(awaiter);
-                                        target.Event = message;
-                                        target.Done.Set();
+                                        // The first event the filter accepts completes the awaiter and
+                                        // removes it; every event before that is collected in
+                                        // AllEvents. An awaiter with no filter only collects events.
+                                        if (target.Filter?.Invoke(message) == true)
+                                        {
+                                            _awaiters.Remove(awaiter);
+                                            target.Event = message;
+                                            target.Done.Set();
+                                        }
+                                        else
+                                        {
+                                            target.AllEvents.Add(message);
+                                        }
                                     }
                                     else
                                     {
-                                        target.AllEvents.Add(message);
+                                        // The awaiter was collected by the GC, so its weak entry is
+                                        // dropped.
+                                        _awaiters.Remove(awaiter);
                                     }
+                                    awaiter = nextAwaiter;
                                 }
-                                else
-                                {
-                                    // The awaiter was collected by the GC, so its weak entry is
-                                    // dropped.
-                                    _awaiters.Remove(awaiter);
-                                }
-                                awaiter = nextAwaiter;
                             }
                         }
                         else
@@ -294,9 +297,8 @@ namespace Privito.Communication.APhyApp
         }
 
         /// <summary>
-        /// Returns buffered events strictly newer than timestamp, oldest first. Only the tail is
-        /// read under the lock; walking backwards from it relies on nodes keeping their Previous
-        /// links.
+        /// Returns buffered events strictly newer than timestamp, oldest first. The walk back from
+        /// the tail runs under the lock, since the worker drops the oldest nodes as it adds events.
         /// </summary>
         public APhyAppEventMessage[] GetEvents(DateTime timestamp)
         {
@@ -305,11 +307,11 @@ namespace Privito.Communication.APhyApp
             lock (_events)
             {
                 newest = _events.Last;
-            }
-            while (newest != null && newest.Value.Timestamp > timestamp)
-            {
-                events.Add(newest.Value);
-                newest = newest.Previous;
+                while (newest != null && newest.Value.Timestamp > timestamp)
+                {
+                    events.Add(newest.Value);
+                    newest = newest.Previous;
+                }
             }
             events.Reverse();
             return events.ToArray();
