@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -7,9 +8,11 @@ using Privito.Abstractions;
 using Privito.Communication.APhy;
 using Tests.Shared;
 using ValUE.Business;
+using ValUE.Business.CustomMonitoring;
 using ValUE.Business.Tests;
 using ValUE.Common.Resources;
 using ValUE.Common.Settings;
+using ValUE.ViewModels.CustomMonitoring;
 using ValUE.ViewModels.Monitoring;
 
 namespace ValUE.ViewModels.Tests
@@ -149,6 +152,34 @@ namespace ValUE.ViewModels.Tests
             Assert.True(SpinWait.SpinUntil(() => programmer.TotalProgressState != OperationProgressStates.Default, TimeSpan.FromMinutes(1)));
             Assert.Equal(OperationProgressStates.Success, programmer.TotalProgressState);
             Assert.True(new FileInfo(Directory.GetFiles(TestSetup.ConfigHome, "*.Bank*Image.*").Single()).Length > 0);
+        }
+    }
+
+    /// <summary>
+    /// A loaded custom monitoring log's series, with the settings a config's target gives them.
+    /// </summary>
+    public class CustomMonitorLogTests
+    {
+        private static CustomMonitorSeriesViewModel LoadSeries(Action<CustomMonitorSeries> configure, params double[] readings)
+        {
+            var log = Path.Combine(TestSetup.ConfigHome, "CustomMonitorLog.csv");
+            File.WriteAllLines(log, new[] { "Port,u0", "Device,Unit", "Chip,VS6320", "Timestamp,Temp" }
+                .Concat(readings.Select((x, i) => $"2024-01-01 00:00:0{i}.000,{x.ToString(CultureInfo.InvariantCulture)}")));
+            var series = new CustomMonitorLogLoader().LoadLog(log).SelectMany(x => x.Series).ToList();
+            configure(series.Single());
+            return new CustomMonitorChartViewModel(null, new CustomMonitorScopeConfig { Name = "Log" }, series).Series.Single();
+        }
+
+        [Fact]
+        public void ScaleChangeRescalesTheAccumulatedReadings()
+        {
+            var vm = LoadSeries(x => { x.Scale = 10; x.Target.Accumulate = true; }, 1, 2, 3);
+            Assert.Equal(new[] { 10d, 30, 60 }, vm.Points.Select(x => x.Value));
+
+            vm.SelectedScale = "x100";
+            Assert.Equal(new[] { 100d, 300, 600 }, vm.Points.Select(x => x.Value));
+            vm.SelectedScale = "x1";
+            Assert.Equal(new[] { 1d, 3, 6 }, vm.Points.Select(x => x.Value));
         }
     }
 }

@@ -173,25 +173,29 @@ namespace ValUE.ViewModels.CustomMonitoring {
         }
 
         /// <summary>
-        /// Rebuilds stored points only when scaling, averaging or a sample offset apply; with scale
-        /// 1 and none of these, the points stay as they are and only the notifications and min/max
-        /// refresh run. Series with a chip model are skipped entirely.
+        /// Rebuilds stored points from their readings (NoFormattedValue, kept as loaded) when
+        /// scaling, accumulation, averaging or a sample offset apply, or when an earlier rebuild
+        /// changed them; otherwise the points stay as they are and only the notifications and
+        /// min/max refresh run. Series with a chip model are skipped entirely.
         /// </summary>
         protected void HandlePoints() {
             if(ChipModel == null) {
-                if(Series.Scale != 1d || Series.Average != null || Series.Target.SamplesOffset > 0) {
+                if(Series.Scale != 1d || Series.Average != null || Series.Accumulate || Series.Target.SamplesOffset > 0 || Series.Any(x => x.Value != x.NoFormattedValue)) {
                     // The points are copied first because Clear empties Series and resets
                     // LastPointValue and the average before they are added again.
                     var points = new List<CustomMonitorPoint>(Series);
                     Clear();
                     foreach(var point in points) {
+                        var reading = point.NoFormattedValue;
                         if(Series.PointShouldBeIgnored) { 
                             point.Value = Double.NaN;
                         } else {
-                            point.Value *= Series.Scale;
+                            point.Value = reading * Series.Scale;
                             HandleAccumulate(point);
                             HandleThreshold(point);
                             HandleAverage(point);
+                            LastPointValue = point.Value;
+                            point.NoFormattedValue = reading;
                         }
                         Series.AddLast(point);
                     }
