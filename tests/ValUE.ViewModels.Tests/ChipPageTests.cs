@@ -181,5 +181,12 @@ namespace ValUE.ViewModels.Tests
             vm.SelectedScale = "x1";
             Assert.Equal(new[] { 1d, 3, 6 }, vm.Points.Select(x => x.Value));
         }
+
+        [Fact]
+        public void AverageIsTakenOverTheLastReadings()
+        {
+            var vm = LoadSeries(x => x.Target.Average = 2, 0, 10, 10, 10);
+            Assert.Equal(new[] { 0d, 5, 10, 10 }, vm.Points.Select(x => x.Value));
+        }
     }
 }

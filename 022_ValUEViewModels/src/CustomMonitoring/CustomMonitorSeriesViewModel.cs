@@ -239,7 +239,9 @@ namespace ValUE.ViewModels.CustomMonitoring {
         /// </summary>
         protected void HandleAverage(CustomMonitorPoint point) {
             if(Average != null && !point.IsEmpty) {
-                Average.Add(point);
+                // A copy is counted, so that replacing or scaling this point's value later does
+                // not change the readings the next averages are taken over.
+                Average.Add(new CustomMonitorPoint(point.Timestamp, point.Value));
                 var average = Average.Value;
                 point.Value = average;
                 point.NoFormattedValue = average;
