@@ -91,6 +91,8 @@ namespace ValUE.ViewModels
 					return "Device-Host Sync inconsistent state";
 				case TreeNodeNotificationType.APhyDeviceHostSyncErrorState:
 					return "Device-Host Sync is in Error state";
+				case TreeNodeNotificationType.APhyLoadDeviceTreeError:
+					return "Failed to load device tree";
 				case TreeNodeNotificationType.APhyControllerStatusLost:
 					return "Controller status lost";
 				case TreeNodeNotificationType.APhyChipTypeNone:

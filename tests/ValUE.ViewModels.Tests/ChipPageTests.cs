@@ -76,6 +76,10 @@ namespace ValUE.ViewModels.Tests
             var port = tree.FindNodeByEntity(_standIn.Port);
             Assert.Equal(_standIn.PortName, port.Name);
             Assert.Same(chip, port.Children.SelectMany(x => x.Children).OfType<ChipNodeViewModel>().Single().Chip);
+
+            // A notification added without a message shows its type's text as the node's status.
+            port.Notifications.Add(new TreeNodeNotification(TreeNodeNotificationSeverity.Error, TreeNodeNotificationType.APhyLoadDeviceTreeError, null, null));
+            Assert.Equal("Failed to load device tree", port.Status);
         }
 
         [Fact]
