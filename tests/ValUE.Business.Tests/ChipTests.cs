@@ -10,6 +10,7 @@ using Privito.Images;
 using Privito.Leaves;
 using Tests.Shared;
 using Tools.Scripting;
+using ValUE.Business.Bist;
 using ValUE.Business.CustomMonitoring;
 using ValUE.Business.Hif;
 using ValUE.Business.Indications;
@@ -113,6 +114,23 @@ namespace ValUE.Business.Tests
             Assert.True(completed.Wait(TimeSpan.FromMinutes(2)));
             Assert.Null(error);
             Assert.Equal(Vs6320Images.Version, _standIn.Discover().FirmwareVersion);
+        }
+    }
+
+    /// <summary>
+    /// Calculations and lookups behind the chip screens that need no chip.
+    /// </summary>
+    public class ChipDataTests
+    {
+        [Fact]
+        public void BistCalculationsTakeTheCalculatorsModes()
+        {
+            var calculations = new BistCalculations();
+
+            // 21 tokens (10 and an 11-token header) of 1 ns over (2 * 12 + 10 + 8) clocks of 8 ns.
+            Assert.Equal(50.0, calculations.CalculateUtilization(PamMode.Pam3, PamMode.Pam3, 12, ClockFrequency.Clock_125_MHz, 10, SymbolRate.Msps1000));
+            Assert.Equal(0, calculations.CalculateUtilization(PamMode.PAM2, PamMode.Pam3, 12, ClockFrequency.Clock_125_MHz, 10, SymbolRate.Msps1000));
+            Assert.Equal(0, calculations.CalculatePacketDelay(PamMode.PAM2, PamMode.Pam3, ClockFrequency.Clock_125_MHz, SymbolRate.Msps1000, 10, 50));
         }
     }
 }

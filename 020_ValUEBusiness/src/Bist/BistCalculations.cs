@@ -25,9 +25,9 @@ namespace ValUE.Business.Bist
         {
             switch (mode)
             {
-                case PamMode.PAM2:
-                case PamMode.PAM2_32p4G:
-                case PamMode.PAM4:
+                case PamMode.Pam1:
+                case PamMode.Pam3:
+                case PamMode.Pam4:
                     return true;
                 default:
                     return false;
