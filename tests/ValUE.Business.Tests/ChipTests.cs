@@ -132,5 +132,13 @@ namespace ValUE.Business.Tests
             Assert.Equal(0, calculations.CalculateUtilization(PamMode.PAM2, PamMode.Pam3, 12, ClockFrequency.Clock_125_MHz, 10, SymbolRate.Msps1000));
             Assert.Equal(0, calculations.CalculatePacketDelay(PamMode.PAM2, PamMode.Pam3, ClockFrequency.Clock_125_MHz, SymbolRate.Msps1000, 10, 50));
         }
+
+        [Fact]
+        public void BistConversionAddsTheRemainderToken()
+        {
+            // 11 Pam3 tokens are 132 bits, 16.5 Pam4 tokens: 17, the 12-token header and one for
+            // the partial token make 30, over (2 * 28 + 11 + 8) clocks of 8 ns.
+            Assert.Equal(40.0, BistCalculator.CalculateUtilization(PamMode.Pam3, PamMode.Pam4, SymbolRate.Msps1000, ClockFrequency.Clock_125_MHz, 11, 28), 9);
+        }
     }
 }

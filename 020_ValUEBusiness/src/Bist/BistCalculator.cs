@@ -147,8 +147,8 @@ namespace ValUE.Business.Bist
             int reminderValue = 0;
             if (linkPam == PamMode.Pam3 || linkPam == PamMode.Pam4)
             {
-                // Strictly greater than 1 is required, so a helper at or below 1 adds nothing.
-                reminderValue = reminderHelper > 1 ? 1 : 0;
+                // Any bits left over after the whole link tokens make a partial token.
+                reminderValue = reminderHelper > 0 ? 1 : 0;
             }
 
             return Convert.ToByte(reminderValue);
@@ -162,12 +162,11 @@ namespace ValUE.Business.Bist
                 switch (linkPam)
                 {
                     case PamMode.Pam3:
-                        // The difference between the exact token count and the count rounded to
-                        // three decimals.
-                        reminderHelper = ((bitsInPacket * 1d / 12) - Math.Round(bitsInPacket * 1d / 12, 3));
+                        // The bits left over after the whole link tokens.
+                        reminderHelper = bitsInPacket % 12;
                         break;
                     case PamMode.Pam4:
-                        reminderHelper = ((bitsInPacket * 1d / 8) - Math.Round(bitsInPacket * 1d / 8, 3));
+                        reminderHelper = bitsInPacket % 8;
                         break;
                 }
             }
