@@ -15,6 +15,7 @@ using ValUE.Business.CustomMonitoring;
 using ValUE.Business.Hif;
 using ValUE.Business.Indications;
 using ValUE.Business.Indications.Indicators;
+using ValUE.Business.Mon;
 using ValUE.Business.Programming;
 using EventAggregator = Privito.Common.PubSubEvents.EventAggregator;
 
@@ -139,6 +140,15 @@ namespace ValUE.Business.Tests
             // 11 Pam3 tokens are 132 bits, 16.5 Pam4 tokens: 17, the 12-token header and one for
             // the partial token make 30, over (2 * 28 + 11 + 8) clocks of 8 ns.
             Assert.Equal(40.0, BistCalculator.CalculateUtilization(PamMode.Pam3, PamMode.Pam4, SymbolRate.Msps1000, ClockFrequency.Clock_125_MHz, 11, 28), 9);
+        }
+
+        [Fact]
+        public void MapperLookupAppliesTheMask()
+        {
+            var reflector = new ParameterReflector();
+            reflector.ParseDataString("State,mask:0x0F,0x1:On,0x2:Off,any:Unknown");
+
+            Assert.Equal("On", reflector.GetStringValue(0x31));
         }
     }
 }

@@ -22,12 +22,12 @@ namespace ValUE.Business.Mon
       #region methods
 
       /// <summary>
-      /// The value is looked up as given; Mask is not applied here. With no match it falls back to
-      /// the "any" text, or else to an empty string.
+      /// The value is looked up with Mask applied. With no match it falls back to the "any" text, or
+      /// else to an empty string.
       /// </summary>
       public string GetStringValue(uint value)
       {
-         uint maskedValue = value;
+         uint maskedValue = value & (Mask ?? uint.MaxValue);
          if (!_values.ContainsKey(maskedValue))
          {
             if (DefaultValue != null)
