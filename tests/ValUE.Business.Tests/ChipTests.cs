@@ -12,6 +12,7 @@ using Tests.Shared;
 using Tools.Scripting;
 using ValUE.Business.Bist;
 using ValUE.Business.CustomMonitoring;
+using ValUE.Business.Graphs;
 using ValUE.Business.Hif;
 using ValUE.Business.Indications;
 using ValUE.Business.Indications.Indicators;
@@ -149,6 +150,37 @@ namespace ValUE.Business.Tests
             reflector.ParseDataString("State,mask:0x0F,0x1:On,0x2:Off,any:Unknown");
 
             Assert.Equal("On", reflector.GetStringValue(0x31));
+        }
+
+        private class Node : GraphNode
+        {
+            public readonly List<IGraphConnector> Connectors = new List<IGraphConnector>();
+            public override IEnumerable<IGraphConnector> ToConnectors => Connectors;
+            public override IEnumerable<IGraphConnector> FromConnectors => Enumerable.Empty<IGraphConnector>();
+        }
+
+        private class OtherNode : Node
+        {
+        }
+
+        private static SingleExternalGraphConnector Connector(Node node)
+        {
+            var connector = new SingleExternalGraphConnector { Node = node };
+            node.Connectors.Add(connector);
+            return connector;
+        }
+
+        private static void Link(SingleExternalGraphConnector from, SingleExternalGraphConnector to) => from.Link = to.Link = new GraphLine(from, to);
+
+        [Fact]
+        public void NodesChainStopsAtANodeOfAnotherType()
+        {
+            Node a = new OtherNode(), b = new Node(), c = new OtherNode();
+            var start = Connector(a);
+            Link(start, Connector(b));
+            Link(Connector(b), Connector(c));
+
+            Assert.Empty(GraphHelper.GetNodesChain<OtherNode>(start));
         }
     }
 }

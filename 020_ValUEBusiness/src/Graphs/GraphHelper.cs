@@ -7,8 +7,9 @@ namespace ValUE.Business.Graphs {
     public static class GraphHelper {
         /// <summary>
         /// Follows links from connector across nodes and collects the nodes reached. It stops at
-        /// unlinked connectors or when the chain comes back to the initiator. The default selector
-        /// takes every other linked SingleExternalGraphConnector of the node.
+        /// unlinked connectors, at a node that is not a T, or when the chain comes back to the
+        /// initiator. The default selector takes every other linked SingleExternalGraphConnector of
+        /// the node.
         /// </summary>
         public static List<T> GetNodesChain<T>(SingleExternalGraphConnector connector, SingleExternalGraphConnector initiator = null, Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>> nodeConnectorsSelector = null) where T : GraphNode {
             var result = new List<T>();
@@ -29,11 +30,10 @@ namespace ValUE.Business.Graphs {
 
             //determine forth node and add it
             var partner = connector.Link.GetConnectorPartner(connector) as SingleExternalGraphConnector;
-            if (partner == null) {
+            if (partner == null || !(partner.Node is T)) {
                 return result;
             }
 
-            // Adds null when the partner's node is not a T.
             result.Add(partner.Node as T);
 
             //find connected component (connectors) of the node
