@@ -173,6 +173,20 @@ namespace ValUE.Business.Tests
         private static void Link(SingleExternalGraphConnector from, SingleExternalGraphConnector to) => from.Link = to.Link = new GraphLine(from, to);
 
         [Fact]
+        public void NodesChainEndsInARing()
+        {
+            // a - b, then b - c - d - b.
+            Node a = new Node(), b = new Node(), c = new Node(), d = new Node();
+            var start = Connector(a);
+            Link(start, Connector(b));
+            Link(Connector(b), Connector(c));
+            Link(Connector(c), Connector(d));
+            Link(Connector(d), Connector(b));
+
+            Assert.Equal(new[] { b, c, d }, GraphHelper.GetNodesChain<Node>(start));
+        }
+
+        [Fact]
         public void NodesChainStopsAtANodeOfAnotherType()
         {
             Node a = new OtherNode(), b = new Node(), c = new OtherNode();

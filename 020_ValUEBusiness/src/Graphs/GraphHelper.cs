@@ -7,13 +7,14 @@ namespace ValUE.Business.Graphs {
     public static class GraphHelper {
         /// <summary>
         /// Follows links from connector across nodes and collects the nodes reached. It stops at
-        /// unlinked connectors, at a node that is not a T, or when the chain comes back to the
-        /// initiator. The default selector takes every other linked SingleExternalGraphConnector of
-        /// the node.
+        /// unlinked connectors, at a node that is not a T or was reached already, or when the chain
+        /// comes back to the initiator. The default selector takes every other linked
+        /// SingleExternalGraphConnector of the node.
         /// </summary>
-        public static List<T> GetNodesChain<T>(SingleExternalGraphConnector connector, SingleExternalGraphConnector initiator = null, Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>> nodeConnectorsSelector = null) where T : GraphNode {
+        public static List<T> GetNodesChain<T>(SingleExternalGraphConnector connector, SingleExternalGraphConnector initiator = null, Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>> nodeConnectorsSelector = null, HashSet<GraphNode> visited = null) where T : GraphNode {
             var result = new List<T>();
             initiator = initiator ?? connector;
+            visited = visited ?? new HashSet<GraphNode>();
             nodeConnectorsSelector = nodeConnectorsSelector ?? new Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>>((node, currentConnector) => {
                 return (IEnumerable<SingleExternalGraphConnector>)node.FromConnectors.Concat(node.ToConnectors).Except(new[] { currentConnector }).OfType<SingleExternalGraphConnector>().Where(x => x.Link != null);
             });
@@ -30,7 +31,7 @@ namespace ValUE.Business.Graphs {
 
             //determine forth node and add it
             var partner = connector.Link.GetConnectorPartner(connector) as SingleExternalGraphConnector;
-            if (partner == null || !(partner.Node is T)) {
+            if (partner == null || !(partner.Node is T) || !visited.Add(partner.Node)) {
                 return result;
             }
 
@@ -46,7 +47,7 @@ namespace ValUE.Business.Graphs {
             }
 
             foreach (var nodeConnector in nodeConnectors) {
-                result.AddRange(GetNodesChain(nodeConnector, initiator, nodeConnectorsSelector));
+                result.AddRange(GetNodesChain(nodeConnector, initiator, nodeConnectorsSelector, visited));
             }
 
             return result;
