@@ -196,5 +196,15 @@ namespace ValUE.Business.Tests
 
             Assert.Empty(GraphHelper.GetNodesChain<OtherNode>(start));
         }
+
+        [Fact]
+        public void NoPathToAnUnlinkedConnector()
+        {
+            Node a = new Node(), b = new Node();
+            var start = Connector(a);
+            Link(start, Connector(b));
+
+            Assert.Empty(GraphHelper.FindShortestPathBetweenConnectors(start, Connector(new Node())));
+        }
     }
 }

@@ -55,8 +55,7 @@ namespace ValUE.Business.Graphs {
 
         /// <summary>
         /// Breadth-first search over Neighbors, so the returned path has the fewest hops. If
-        /// endPoint cannot be reached, current is the last node dequeued, and the path leads from
-        /// start to that node instead.
+        /// endPoint cannot be reached, the path is empty.
         /// </summary>
         public static List<T> FindShortestPathBetweenConnectors<T>(T startPoint, T endPoint) where T : GraphConnector { 
 
@@ -82,7 +81,7 @@ namespace ValUE.Business.Graphs {
 
             // Construct the path from end to start
             var path = new List<T>();
-            if (current != null) {
+            if (current == endPoint) {
                 path.Add(current);
                 while (current != startPoint) {
                     current = visitedTiles[current];
