@@ -10,10 +10,13 @@ using Privito.Images;
 using Privito.Leaves;
 using Tests.Shared;
 using Tools.Scripting;
+using ValUE.Business.Bist;
 using ValUE.Business.CustomMonitoring;
+using ValUE.Business.Graphs;
 using ValUE.Business.Hif;
 using ValUE.Business.Indications;
 using ValUE.Business.Indications.Indicators;
+using ValUE.Business.Mon;
 using ValUE.Business.Programming;
 using EventAggregator = Privito.Common.PubSubEvents.EventAggregator;
 
@@ -113,6 +116,95 @@ namespace ValUE.Business.Tests
             Assert.True(completed.Wait(TimeSpan.FromMinutes(2)));
             Assert.Null(error);
             Assert.Equal(Vs6320Images.Version, _standIn.Discover().FirmwareVersion);
+        }
+    }
+
+    /// <summary>
+    /// Calculations and lookups behind the chip screens that need no chip.
+    /// </summary>
+    public class ChipDataTests
+    {
+        [Fact]
+        public void BistCalculationsTakeTheCalculatorsModes()
+        {
+            var calculations = new BistCalculations();
+
+            // 21 tokens (10 and an 11-token header) of 1 ns over (2 * 12 + 10 + 8) clocks of 8 ns.
+            Assert.Equal(50.0, calculations.CalculateUtilization(PamMode.Pam3, PamMode.Pam3, 12, ClockFrequency.Clock_125_MHz, 10, SymbolRate.Msps1000));
+            Assert.Equal(0, calculations.CalculateUtilization(PamMode.PAM2, PamMode.Pam3, 12, ClockFrequency.Clock_125_MHz, 10, SymbolRate.Msps1000));
+            Assert.Equal(0, calculations.CalculatePacketDelay(PamMode.PAM2, PamMode.Pam3, ClockFrequency.Clock_125_MHz, SymbolRate.Msps1000, 10, 50));
+        }
+
+        [Fact]
+        public void BistConversionAddsTheRemainderToken()
+        {
+            // 11 Pam3 tokens are 132 bits, 16.5 Pam4 tokens: 17, the 12-token header and one for
+            // the partial token make 30, over (2 * 28 + 11 + 8) clocks of 8 ns.
+            Assert.Equal(40.0, BistCalculator.CalculateUtilization(PamMode.Pam3, PamMode.Pam4, SymbolRate.Msps1000, ClockFrequency.Clock_125_MHz, 11, 28), 9);
+        }
+
+        [Fact]
+        public void MapperLookupAppliesTheMask()
+        {
+            var reflector = new ParameterReflector();
+            reflector.ParseDataString("State,mask:0x0F,0x1:On,0x2:Off,any:Unknown");
+
+            Assert.Equal("On", reflector.GetStringValue(0x31));
+        }
+
+        private class Node : GraphNode
+        {
+            public readonly List<IGraphConnector> Connectors = new List<IGraphConnector>();
+            public override IEnumerable<IGraphConnector> ToConnectors => Connectors;
+            public override IEnumerable<IGraphConnector> FromConnectors => Enumerable.Empty<IGraphConnector>();
+        }
+
+        private class OtherNode : Node
+        {
+        }
+
+        private static SingleExternalGraphConnector Connector(Node node)
+        {
+            var connector = new SingleExternalGraphConnector { Node = node };
+            node.Connectors.Add(connector);
+            return connector;
+        }
+
+        private static void Link(SingleExternalGraphConnector from, SingleExternalGraphConnector to) => from.Link = to.Link = new GraphLine(from, to);
+
+        [Fact]
+        public void NodesChainEndsInARing()
+        {
+            // a - b, then b - c - d - b.
+            Node a = new Node(), b = new Node(), c = new Node(), d = new Node();
+            var start = Connector(a);
+            Link(start, Connector(b));
+            Link(Connector(b), Connector(c));
+            Link(Connector(c), Connector(d));
+            Link(Connector(d), Connector(b));
+
+            Assert.Equal(new[] { b, c, d }, GraphHelper.GetNodesChain<Node>(start));
+        }
+
+        [Fact]
+        public void NodesChainStopsAtANodeOfAnotherType()
+        {
+            Node a = new OtherNode(), b = new Node(), c = new OtherNode();
+            var start = Connector(a);
+            Link(start, Connector(b));
+            Link(Connector(b), Connector(c));
+
+            Assert.Empty(GraphHelper.GetNodesChain<OtherNode>(start));
+        }
+
+        [Fact]
+        public void NoPathToAnUnlinkedConnector()
+        {
+            Node a = new Node(), b = new Node();
+            var start = Connector(a);
+            Link(start, Connector(b));
+
+            Assert.Empty(GraphHelper.FindShortestPathBetweenConnectors(start, Connector(new Node())));
         }
     }
 }

@@ -7,12 +7,14 @@ namespace ValUE.Business.Graphs {
     public static class GraphHelper {
         /// <summary>
         /// Follows links from connector across nodes and collects the nodes reached. It stops at
-        /// unlinked connectors or when the chain comes back to the initiator. The default selector
-        /// takes every other linked SingleExternalGraphConnector of the node.
+        /// unlinked connectors, at a node that is not a T or was reached already, or when the chain
+        /// comes back to the initiator. The default selector takes every other linked
+        /// SingleExternalGraphConnector of the node.
         /// </summary>
-        public static List<T> GetNodesChain<T>(SingleExternalGraphConnector connector, SingleExternalGraphConnector initiator = null, Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>> nodeConnectorsSelector = null) where T : GraphNode {
+        public static List<T> GetNodesChain<T>(SingleExternalGraphConnector connector, SingleExternalGraphConnector initiator = null, Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>> nodeConnectorsSelector = null, HashSet<GraphNode> visited = null) where T : GraphNode {
             var result = new List<T>();
             initiator = initiator ?? connector;
+            visited = visited ?? new HashSet<GraphNode>();
             nodeConnectorsSelector = nodeConnectorsSelector ?? new Func<T, SingleExternalGraphConnector, IEnumerable<SingleExternalGraphConnector>>((node, currentConnector) => {
                 return (IEnumerable<SingleExternalGraphConnector>)node.FromConnectors.Concat(node.ToConnectors).Except(new[] { currentConnector }).OfType<SingleExternalGraphConnector>().Where(x => x.Link != null);
             });
@@ -29,11 +31,10 @@ namespace ValUE.Business.Graphs {
 
             //determine forth node and add it
             var partner = connector.Link.GetConnectorPartner(connector) as SingleExternalGraphConnector;
-            if (partner == null) {
+            if (partner == null || !(partner.Node is T) || !visited.Add(partner.Node)) {
                 return result;
             }
 
-            // Adds null when the partner's node is not a T.
             result.Add(partner.Node as T);
 
             //find connected component (connectors) of the node
@@ -46,7 +47,7 @@ namespace ValUE.Business.Graphs {
             }
 
             foreach (var nodeConnector in nodeConnectors) {
-                result.AddRange(GetNodesChain(nodeConnector, initiator, nodeConnectorsSelector));
+                result.AddRange(GetNodesChain(nodeConnector, initiator, nodeConnectorsSelector, visited));
             }
 
             return result;
@@ -54,8 +55,7 @@ namespace ValUE.Business.Graphs {
 
         /// <summary>
         /// Breadth-first search over Neighbors, so the returned path has the fewest hops. If
-        /// endPoint cannot be reached, current is the last node dequeued, and the path leads from
-        /// start to that node instead.
+        /// endPoint cannot be reached, the path is empty.
         /// </summary>
         public static List<T> FindShortestPathBetweenConnectors<T>(T startPoint, T endPoint) where T : GraphConnector { 
 
@@ -81,7 +81,7 @@ namespace ValUE.Business.Graphs {
 
             // Construct the path from end to start
             var path = new List<T>();
-            if (current != null) {
+            if (current == endPoint) {
                 path.Add(current);
                 while (current != startPoint) {
                     current = visitedTiles[current];
