@@ -38,27 +38,32 @@ namespace Privito.Programming
         public void EraseFull(IChip target, Progress progress, CancellationToken cancel)
         {
             progress.Report(0);
-            Api.FifoInitI2c(target);
-            Api.FifoVcpSet<EpromLeaf>(x => x.InitEraseFullGen3()).On(target).Execute();
-
             var eraseTimeoutMs = 1000 * 240;
-            var stopwatch = Api.Stopwatch.StartNew();
             var success = false;
-            while (stopwatch.ElapsedMilliseconds < eraseTimeoutMs)
+            Api.FifoInitI2c(target);
+            try
             {
-                success = !ReadStatus(target).HasFlag(EpromStatus.WIP);
-                if (success)
+                Api.FifoVcpSet<EpromLeaf>(x => x.InitEraseFullGen3()).On(target).Execute();
+
+                var stopwatch = Api.Stopwatch.StartNew();
+                while (stopwatch.ElapsedMilliseconds < eraseTimeoutMs)
                 {
-                    break;
+                    success = !ReadStatus(target).HasFlag(EpromStatus.WIP);
+                    if (success)
+                    {
+                        break;
+                    }
+
+                    progress.Report((int)(stopwatch.ElapsedMilliseconds * 100 / eraseTimeoutMs));
+                    cancel.ThrowIfCancellationRequested();
+                    Api.Thread.Sleep(333);
                 }
-
-                progress.Report((int)(stopwatch.ElapsedMilliseconds * 100 / eraseTimeoutMs));
-                cancel.ThrowIfCancellationRequested();
-                Api.Thread.Sleep(333);
             }
-
-            // The FIFO is closed before a timeout is reported.
-            Destroy(target);
+            finally
+            {
+                // The FIFO is closed before a timeout is reported or a failure is thrown.
+                Destroy(target);
+            }
             progress.Report(100);
 
             if (!success)
@@ -76,9 +81,15 @@ namespace Privito.Programming
         {
             var bank = image.BankNumberFromImage(target.Family);
             Api.FifoInitI2c(target);
-            ForEachBlock(image, progress, cancel, block =>
-                Api.FifoVcpSet<EpromLeaf>(x => x.InitWrite(bank, block.Address, block.Data)).On(target).Execute());
-            Destroy(target);
+            try
+            {
+                ForEachBlock(image, progress, cancel, block =>
+                    Api.FifoVcpSet<EpromLeaf>(x => x.InitWrite(bank, block.Address, block.Data)).On(target).Execute());
+            }
+            finally
+            {
+                Destroy(target);
+            }
         }
 
         /// <summary>
@@ -88,15 +99,21 @@ namespace Privito.Programming
         {
             var bank = image.BankNumberFromImage(target.Family);
             Api.FifoInitI2c(target);
-            ForEachBlock(image, progress, cancel, block =>
+            try
             {
-                var actual = Api.FifoVcpSet<EpromLeaf>(x => x.InitRead(bank, block.Address, (ushort)block.Data.Length)).On(target).Execute(x => x.Data);
-                if (!block.Data.SequenceEqual(actual))
+                ForEachBlock(image, progress, cancel, block =>
                 {
-                    throw new Exception(string.Format(ProgrammingMessages.VerifyFailedAt, block.Address, HexString.ToHex(block.Data, ""), HexString.ToHex(actual, "")));
-                }
-            });
-            Destroy(target);
+                    var actual = Api.FifoVcpSet<EpromLeaf>(x => x.InitRead(bank, block.Address, (ushort)block.Data.Length)).On(target).Execute(x => x.Data);
+                    if (!block.Data.SequenceEqual(actual))
+                    {
+                        throw new Exception(string.Format(ProgrammingMessages.VerifyFailedAt, block.Address, HexString.ToHex(block.Data, ""), HexString.ToHex(actual, "")));
+                    }
+                });
+            }
+            finally
+            {
+                Destroy(target);
+            }
         }
 
         /// <summary>
@@ -108,15 +125,21 @@ namespace Privito.Programming
             var bank = (byte)((image as SingleImage)?.BankNumber ?? 0);
             progress.Report(0, "IRAM initialized");
             Api.FifoInitI2c(target);
-            Api.FifoVcpSet<IramLeaf>(x => x.InitIramInit()).On(target).Execute();
-            progress.Report(100, "IRAM initialized");
+            try
+            {
+                Api.FifoVcpSet<IramLeaf>(x => x.InitIramInit()).On(target).Execute();
+                progress.Report(100, "IRAM initialized");
 
-            ForEachBlock(image, progress, cancel, block =>
-                Api.FifoVcpSet<IramLeaf>(x => x.InitIramWrite(bank, block.Address, block.Data)).On(target).Execute());
+                ForEachBlock(image, progress, cancel, block =>
+                    Api.FifoVcpSet<IramLeaf>(x => x.InitIramWrite(bank, block.Address, block.Data)).On(target).Execute());
 
-            progress.Report(0, "IRAM activated");
-            Api.FifoVcpSet<IramLeaf>(x => x.InitIramActivate()).On(target).Execute();
-            Destroy(target);
+                progress.Report(0, "IRAM activated");
+                Api.FifoVcpSet<IramLeaf>(x => x.InitIramActivate()).On(target).Execute();
+            }
+            finally
+            {
+                Destroy(target);
+            }
             progress.Report(100, "IRAM activated");
         }
 

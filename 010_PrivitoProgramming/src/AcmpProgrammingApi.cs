@@ -57,7 +57,7 @@ namespace Privito.Programming
 
         /// <summary>
         /// Starts a full erase, then polls the status word until WIP clears or 240 s pass.
-        /// Cancelling between polls throws, so Destroy is not reached on that path.
+        /// Cancelling between polls throws after Destroy has closed the FIFO.
         /// </summary>
         public void EraseFull(IChip target, Common.Progress progress, CancellationToken cancel)
         {
@@ -76,41 +76,44 @@ namespace Privito.Programming
         {
             progress.Report(0);
 
-            Init(target);
-
-            start();
-
             var success = false;
 
             // 1000 * 240 = 240000 ms in total.
             var eraseTimeoutMs = 1000 * 240;
             var eraseCheckPeriodMs = 333;
 
-            var stopwatch = Stopwatch.StartNew();
-
-            while (stopwatch.ElapsedMilliseconds < eraseTimeoutMs)
+            Init(target);
+            try
             {
-                success = CheckEraseCompleted(target);
+                start();
 
-                if (success)
-                {
-                    break;
-                }
+                var stopwatch = Stopwatch.StartNew();
 
-                // Only sleeps when another full poll period still fits before the deadline.
-                if (stopwatch.ElapsedMilliseconds + eraseCheckPeriodMs < eraseTimeoutMs)
+                while (stopwatch.ElapsedMilliseconds < eraseTimeoutMs)
                 {
-                    // Progress is the share of the timeout used, not of the erase done. For
-                    // example, 120000 ms elapsed gives 50.
-                    progress.Report((int)(stopwatch.ElapsedMilliseconds * 100 / eraseTimeoutMs));
-                    cancel.ThrowIfCancellationRequested();
-                    Thread.Sleep(eraseCheckPeriodMs);
+                    success = CheckEraseCompleted(target);
+
+                    if (success)
+                    {
+                        break;
+                    }
+
+                    // Only sleeps when another full poll period still fits before the deadline.
+                    if (stopwatch.ElapsedMilliseconds + eraseCheckPeriodMs < eraseTimeoutMs)
+                    {
+                        // Progress is the share of the timeout used, not of the erase done. For
+                        // example, 120000 ms elapsed gives 50.
+                        progress.Report((int)(stopwatch.ElapsedMilliseconds * 100 / eraseTimeoutMs));
+                        cancel.ThrowIfCancellationRequested();
+                        Thread.Sleep(eraseCheckPeriodMs);
+                    }
                 }
             }
-
-            // The FIFO is closed before any timeout is reported, so a timed-out erase still
-            // releases it.
-            Destroy(target);
+            finally
+            {
+                // The FIFO is closed before any timeout is reported or a failure is thrown.
+                Destroy(target);
+            }
 
             progress.Report(100);
 
@@ -154,15 +157,19 @@ namespace Privito.Programming
             var progressTotal = new ProgressCounter(progress, blocks.Count);
 
             Init(target);
-
-            foreach (var block in blocks)
+            try
             {
-                cancel.ThrowIfCancellationRequested();
-                WriteBlock(target, bankNumber, block.Address, block.Data);
-                progressTotal.Increment();
+                foreach (var block in blocks)
+                {
+                    cancel.ThrowIfCancellationRequested();
+                    WriteBlock(target, bankNumber, block.Address, block.Data);
+                    progressTotal.Increment();
+                }
             }
-
-            Destroy(target);
+            finally
+            {
+                Destroy(target);
+            }
 
             progress.Report(100);
         }
@@ -189,15 +196,19 @@ namespace Privito.Programming
             var progressTotal = new ProgressCounter(progress, blocks.Count());
 
             Init(target);
-
-            foreach (var block in blocks)
+            try
             {
-                cancel.ThrowIfCancellationRequested();
-                VerifyBlock(target, bankNumber, block.Address, block.Data);
-                progressTotal.Increment();
+                foreach (var block in blocks)
+                {
+                    cancel.ThrowIfCancellationRequested();
+                    VerifyBlock(target, bankNumber, block.Address, block.Data);
+                    progressTotal.Increment();
+                }
             }
-
-            Destroy(target);
+            finally
+            {
+                Destroy(target);
+            }
 
             progress.Report(100);
         }
@@ -242,16 +253,20 @@ namespace Privito.Programming
             var progressTotal = new ProgressCounter(progress, blocks.Length);
 
             Init(target);
-
-            foreach (var block in blocks)
+            try
             {
-                cancel.ThrowIfCancellationRequested();
-                var data = ReadBlock(target, bankNumber, block.Address, block.Size);
-                result.SetData(block.Address, data);
-                progressTotal.Increment();
+                foreach (var block in blocks)
+                {
+                    cancel.ThrowIfCancellationRequested();
+                    var data = ReadBlock(target, bankNumber, block.Address, block.Size);
+                    result.SetData(block.Address, data);
+                    progressTotal.Increment();
+                }
             }
-
-            Destroy(target);
+            finally
+            {
+                Destroy(target);
+            }
 
             return result;
         }
@@ -268,17 +283,21 @@ namespace Privito.Programming
         public void Load(IChip target, Image image, Progress progress, CancellationToken cancel)
         {
             Init(target);
-
-            if (target.IsVa7031A0())
+            try
             {
-                LoadA0(target, image, progress, cancel);
+                if (target.IsVa7031A0())
+                {
+                    LoadA0(target, image, progress, cancel);
+                }
+                else
+                {
+                    LoadB0(target, image, progress, cancel);
+                }
             }
-            else
+            finally
             {
-                LoadB0(target, image, progress, cancel);
+                Destroy(target);
             }
-
-            Destroy(target);
         }
 
         void LoadA0(IChip target, Image image, Progress progress, CancellationToken cancel)

@@ -187,7 +187,10 @@ namespace Privito.Common
 			var prefix = FindCommonPrefix(Enum.GetNames(@enum.GetType()));
 
 			if (!string.IsNullOrEmpty(prefix) && name.StartsWith(prefix))
-				return name.Substring(prefix.Length).TrimEnd(new[] { 'E' }).TrimEnd(new[] { '_' });
+			{
+				var trimmed = name.Substring(prefix.Length);
+				return (trimmed.EndsWith("_E") ? trimmed.Substring(0, trimmed.Length - 1) : trimmed).TrimEnd(new[] { '_' });
+			}
 			return name;
 		}
 

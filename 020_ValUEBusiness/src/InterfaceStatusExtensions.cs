@@ -6,13 +6,15 @@ namespace ValUE.Business
     public static class InterfaceStatusExtensions
     {
         /// <summary>
-        /// Locked and Unlocked use their enum names; an unlisted value throws.
+        /// Disabled, Enabled, Locked and Unlocked use their enum names; an unlisted value throws.
         /// </summary>
         public static string ToText(this InterfaceStatus state)
         {
             switch (state)
             {
                 case InterfaceStatus.NotAvailable: return "N/A";
+                case InterfaceStatus.Disabled:
+                case InterfaceStatus.Enabled:
                 case InterfaceStatus.Unlocked:
                 case InterfaceStatus.Locked: return state.ToString();
             }

@@ -13,6 +13,9 @@ namespace ValUE.Business
             switch (mode)
             {
                 case LvdsPhyMode.NotAvailable: return "N/A";
+                case LvdsPhyMode.Single:
+                case LvdsPhyMode.Dual:
+                case LvdsPhyMode.Twin:
                 case LvdsPhyMode.DPhy:
                 case LvdsPhyMode.CphyCsi2:
                 case LvdsPhyMode.CphyCsi1: return mode.ToString();

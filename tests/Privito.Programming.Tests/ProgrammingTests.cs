@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Privito.Abstractions;
 using Privito.Common.Ihex;
 using Privito.Communication;
+using Privito.Discovering;
 using Privito.Helpers;
 using Privito.Images;
 using Tests.Shared;
@@ -112,6 +114,37 @@ namespace Privito.Programming.Tests
             var dumped = ImageIhexStorage.Load(dump);
             Assert.All(ImageIhexStorage.Load(hex).GetBlocks().Where(x => x.Address >= 0x1000 && x.Address < 0x2000),
                 x => Assert.Equal(x.Data, dumped.GetData(x.Address - 0x1000, (uint)x.Data.Length)));
+        }
+    
+        /// <summary>
+        /// Counts the FIFOs left open; every block reads back as zeros.
+        /// </summary>
+        class FifoCountingAcmpProgrammingApi : AcmpProgrammingApi
+        {
+            public int OpenFifos;
+
+            public FifoCountingAcmpProgrammingApi() : base((Communication.Acmp.AcmpApi)null) { }
+
+            protected override void Init(IChip target) => OpenFifos++;
+
+            protected override void Destroy(IChip target) => OpenFifos--;
+
+            protected override byte[] ReadBlock(IChip target, byte bank, uint address, ushort length) => new byte[length];
+
+            protected override void WriteBlock(IChip target, byte bank, uint address, byte[] data) { }
+        }
+
+        [Fact]
+        public void AcmpFifoIsClosedAfterAFailedVerifyOrACancelledBurn()
+        {
+            var api = new FifoCountingAcmpProgrammingApi();
+            var image = Image.Load(FourBankHex());
+
+            Assert.Throws<Exception>(() => api.Verify(new ChipInfo(), image, new Common.Progress(), CancellationToken.None));
+            Assert.Equal(0, api.OpenFifos);
+
+            Assert.Throws<OperationCanceledException>(() => api.Burn(new ChipInfo(), image, new Common.Progress(), new CancellationToken(true)));
+            Assert.Equal(0, api.OpenFifos);
         }
     }
 }

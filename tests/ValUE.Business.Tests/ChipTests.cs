@@ -206,5 +206,14 @@ namespace ValUE.Business.Tests
 
             Assert.Empty(GraphHelper.FindShortestPathBetweenConnectors(start, Connector(new Node())));
         }
+
+        [Fact]
+        public void InterfaceStatusAndLvdsModeTextsNameEachValue()
+        {
+            Assert.Equal("Enabled", InterfaceStatus.Enabled.ToText());
+            Assert.Equal("Disabled", InterfaceStatus.Disabled.ToText());
+            Assert.Equal(new[] { "N/A", "Single", "Dual", "Twin" },
+                new[] { LvdsPhyMode.NotAvailable, LvdsPhyMode.Single, LvdsPhyMode.Dual, LvdsPhyMode.Twin }.Select(x => x.ToText()));
+        }
     }
 }
